@@ -1,0 +1,212 @@
+using KubeOps.BatchEngine.Data;
+using KubeOps.BatchEngine.Formats;
+using KubeOps.BatchEngine.Taskrunner;
+using KubeOps.Commons.Archive;
+using KubeOps.Commons.Fio;
+using KubeOps.Commons.Interface.Archive;
+using KubeOps.Commons.Interface.Fio;
+using KubeOps.Commons.Interface.Logging;
+using KubeOps.Commons.Logging;
+
+namespace KubeOps.BatchEngine.Observer;
+
+/// <summary>
+/// Handles batch/v1 definitions for the build, lint and run phases. Data with any other API version
+/// is skipped without calling Finish, so another observer can take it.
+/// </summary>
+internal class V1 : IObserver<BuildData>, IObserver<LintData>, IObserver<RunData>
+{
+    private Assistance asc = new Assistance();
+    public ILogging Log = LoggingManager.Instance;
+
+    public void OnNext(BuildData value)
+    {
+        if (value.APIVersion != "mivavia/kubeops/batchengine/batch/v1")
+        {
+            Log.Debug1("default", "Ignore file .. invalide format");
+            return;
+        }
+
+        if (!Validator.Validate(value.FIOFile))
+        {
+            Log.Error("default", "File is not valid");
+            value.Finish();
+            return;
+        }
+
+        Log.Debug1("default", "Use mivavia/kubeops/batchengine/batch/v1 ");
+
+        var fileDict = new Dictionary<string, string>();
+        // Keys are matched by substring, so any top-level key containing "includes" enters this
+        // branch.
+        if (value.FIOFile.Tree.GetAllKeys().FirstOrDefault(s => s.Contains("includes")) != null)
+        {
+            var includes = value.FIOFile.Tree.GetSubTree("includes");
+            if (value.FIOFile.Tree.GetSubTree("includes").GetAllKeys().FirstOrDefault(s => s.Contains("files")) !=
+                null)
+            {
+                // Every value in each files entry is treated as a path relative to the current
+                // directory.
+                foreach (var lines in includes.GetSubTreeList("files"))
+                foreach (var s in lines.Value.GetAllKeys())
+                {
+                    var f = (string)lines.Value.GetElement(s);
+                    if (!System.IO.File.Exists(Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + f))
+                    {
+                        Log.Error("default", "File: " + f + " is missing.");
+                        // Returns without calling Finish or writing the archive, so one missing
+                        // include stops the build.
+                        return;
+                    }
+
+                    Log.Debug1("default", "add IncludeFiles " + f);
+                    var ff = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + f;
+                    // A duplicate include path makes Dictionary.Add throw ArgumentException.
+                    fileDict.Add(f, ff);
+                }
+            }
+        }
+
+        var name = (string)value.FIOFile.Tree.GetElement("name");
+        // batch.yaml is always packed from the current directory, so the build must run from the
+        // definition's folder. Example: name "deploy" gives "<cwd>/deploy.batch".
+        var batchfile = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + "batch.yaml";
+        fileDict.Add("batch.yaml", batchfile);
+        Log.Debug1("default", "Compress to .batch file");
+        var fileName = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + name + ".batch";
+        ((IArchive)new Archive()).Compress(fileDict, fileName);
+        value.Finish();
+    }
+
+    public void OnNext(LintData value)
+    {
+        if (value.APIVersion != "mivavia/kubeops/batchengine/batch/v1")
+        {
+            Log.Debug1("default", "Ignore file .. invalide format");
+            return;
+        }
+
+        if (!Validator.Validate(value.FIOFile))
+        {
+            Log.Error("default", "File is not valid");
+            value.Finish();
+            return;
+        }
+
+        if (value.FIOFile.Tree.GetAllKeys().FirstOrDefault(s => s.Contains("includes")) != null)
+        {
+            ITree includes = value.FIOFile.Tree.GetSubTree("includes");
+            // This checks for the key "includes.files" inside the includes subtree. Missing files
+            // here are only logged and do not stop linting.
+            if (includes.GetAllKeys().FirstOrDefault(s => s.Contains("includes.files")) != null)
+            {
+                foreach (var lines in includes.GetSubTreeList("files"))
+                foreach (var s in lines.Value.GetAllKeys())
+                {
+                    var f = (string)lines.Value.GetElement(s);
+                    if (!System.IO.File.Exists(Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + f))
+                    {
+                        Log.Error("default", "File: " + f + " is missing.");
+                    }
+                }
+            }
+        }
+
+        Log.Debug1(ILogging.channelDefault, "Calling the taskrunner");
+        var t = new Tree();
+        // Only the run list is handed to the batchlint plugin; the other parts of the definition
+        // are not linted here.
+        t.SetList("run", value.FIOFile.Tree.GetList("run"));
+        value.BatchEngine.RunPlugin<bool>("batchlint", t);
+        value.Finish();
+    }
+
+    public void OnNext(RunData value)
+    {
+        if (value.APIVersion != "mivavia/kubeops/batchengine/batch/v1")
+        {
+            Log.Debug1("default", "Ignore file .. invalide format");
+            return;
+        }
+
+        if (!Validator.Validate(value.FIOFile))
+        {
+            Log.Error("default", "File is not valid");
+            value.Finish();
+            return;
+        }
+
+        IFile fioFile = new Commons.Fio.File();
+        // Builds the template settings that the task handlers read later from config._template.
+        fioFile.Tree.SetElement("apiversion", "mivavia/kubeops/batchengine/plugin/template/v1");
+        ITree _includes = new Tree();
+        if (value.FIOFile.Tree.GetAllKeys().FirstOrDefault(s => s.Contains("includes")) != null)
+        {
+            _includes = value.FIOFile.Tree.GetSubTree("includes");
+            fioFile.Tree.SetSubTree("includes", _includes);
+        }
+
+        if (value.FIOFile.Tree.GetAllKeys().FirstOrDefault(s => s.Contains("import")) != null)
+        {
+            var import = value.FIOFile.Tree.GetSubTree("import");
+            var includes2 = new Tree();
+            if (import.GetAllKeys().FirstOrDefault(s => s.Contains("files")) != null)
+            {
+                var fl = import.GetSubTreeList("files");
+                IList<object> l = new List<object>();
+                foreach (var lines in fl)
+                {
+                    ITree t = new Tree();
+                    // Only the last key of each import entry is used; its value is the source
+                    // path.
+                    var keyV1 = lines.Value.GetAllKeys().Last();
+                    string k = lines.Value.GetElement(keyV1);
+                    // The template keeps only the file name. Example: "dir/a/x.yaml" becomes
+                    // "x.yaml", matching where CopyFile is expected to place the copy.
+                    t.SetElement(keyV1, k.Split("/").Last());
+                    asc.CopyFile(k);
+                    l.Add((object)t);
+                }
+
+                new Tree();
+                includes2.SetList("files", l);
+            }
+
+            if (import.GetAllKeys().FirstOrDefault(s => s.Contains("containers")) != null)
+            {
+                var tree = import.GetSubTree("containers");
+                new Tree();
+
+                includes2.SetSubTree("containers", tree);
+            }
+            // When an import section exists, it replaces the includes set above, so the includes
+            // block is not kept in the template.
+            fioFile.Tree.SetSubTree("includes", includes2);
+            
+            Log.Debug1(Commons.Interface.Logging.ILogging.channelDefault, "templatev1 " + fioFile.Tree.Map);
+        }
+
+        // Assumes the config variable already holds a Tree; a missing or different value throws
+        // here.
+        var config = (Tree)value.BatchEngine.GetVariable("config");
+
+        config.SetSubTree("_template", fioFile.Tree);
+        value.BatchEngine.SetVariable("config", config);
+        Log.Debug1(ILogging.channelDefault, "Calling the taskrunner");
+        var t2 = new Tree();
+        t2.SetList("run", value.FIOFile.Tree.GetList("run"));
+        // Lint runs before batchrun with the same run list so a faulty definition is caught before
+        // any step executes.
+        value.BatchEngine.RunPlugin<bool>("batchlint", t2);
+        value.BatchEngine.RunPlugin<NoResponse>("batchrun", t2);
+        value.Finish();
+    }
+
+    public void OnCompleted()
+    {
+    }
+
+    public void OnError(Exception error)
+    {
+    }
+}

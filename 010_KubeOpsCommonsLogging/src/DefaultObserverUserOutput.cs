@@ -1,0 +1,38 @@
+using System;
+using KubeOps.Commons.Interface.Fio;
+using KubeOps.Commons.Interface.Logging;
+using KubeOps.Commons.Logging;
+
+namespace KubeOps.Commons.Logging;
+
+public class DefaultObserverUserOutput : IChannelObserver
+{
+
+    private string name = "DefaultObserverUserOutput";
+
+    public void Trigger(ITree message, LoggingLevel level)
+    {
+        string output = string.Empty;
+        // For an enum, GetHashCode yields its underlying value, so this compares levels
+        // numerically. Debug1 and above get a timestamp and level prefix.
+        if (level.GetHashCode() >= LoggingLevel.Debug1.GetHashCode())
+        {
+            // Width 20 gives the 19-character timestamp one extra padding space.
+            output = string.Format("{0, -20} {1, -10} {2}",
+                DateTime.Now.ToString("yyyy-MM-dd HH':'mm':'ss"),
+                $"{level}:",
+                message.GetElement("message"));
+        }
+        else
+        {
+            output = message.GetElement("message");
+        }
+
+        Console.WriteLine(output);
+    }
+
+    public string GetName()
+    {
+        return name;
+    }
+}
