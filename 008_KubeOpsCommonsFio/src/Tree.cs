@@ -60,7 +60,7 @@ namespace KubeOps.Commons.Fio
         /// </summary>
         /// <param name="keys"> The keys of data in tree, in array version</param>
         /// <returns>The value of keys in tree</returns>
-        public object GetElement(string[] keys)
+        public dynamic GetElement(string[] keys)
         {
             // Parts are joined with dots, so a part that has a dot of its own is split into two
             // levels.
@@ -72,7 +72,7 @@ namespace KubeOps.Commons.Fio
         /// </summary>
         /// <param name="keys">The keys of tree combine as string</param>
         /// <returns>The value of keys in tree</returns>
-        public object GetElement(string keys)
+        public dynamic GetElement(string keys)
         {
             // The key is a JSON path; SelectToken gives null for a missing key rather than
             // throwing.

@@ -92,7 +92,7 @@ namespace KubeOps.Commons.Fio
         {
             byte[] map = Serialize(tree, format);
             // Overwrites any existing file at the target path.
-            File.WriteAllBytes(target, map);
+            System.IO.File.WriteAllBytes(target, map);
         }
 
         public void Write(string target, string format)

@@ -12,6 +12,8 @@ namespace KubeOps.Commons.Logging;
 ///<summary>
 public class LoggingManager : ILogging
 {
+    public static readonly string STANDARDREALM = ILogging.channelDefault;
+
     private Dictionary<string, Channel> channel;
     /// <summary>
     /// Lazy creates its value thread-safely by default, so Instance builds exactly one manager. The

@@ -202,7 +202,7 @@ public interface ITree
     /// representing the keys e.g. of a map
     /// </summary>
     /// <returns>the data value</returns>
-    object GetElement(string[] keys);
+    dynamic GetElement(string[] keys);
 
     /// <summary>
     /// a getter for data containing a string representing
@@ -210,7 +210,7 @@ public interface ITree
     /// any keys
     /// </summary>
     /// <returns>the data value</returns>
-    object GetElement(string keys);
+    dynamic GetElement(string keys);
 
     /// <summary>
     /// a setter for storing data containing a string representing

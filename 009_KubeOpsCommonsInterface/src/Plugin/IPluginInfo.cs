@@ -12,7 +12,7 @@ public interface IPluginInfo
     /// </summary>
     /// <param name="version">the version to choose</param>
     /// <returns>the object type for the version requested</returns>
-    object GetInstance(int version);
+    dynamic GetInstance(int version);
 
     /// <summary>
     /// Takes the versions the caller supports and returns a list of versions, presumably the ones

@@ -72,7 +72,7 @@ public interface ISandbox
     /// <summary>
     /// Retrieve a stored variable from within the sandbox
     /// </summary>
-    object GetVariable(string name);
+    dynamic GetVariable(string name);
 
     /// <summary>
     /// Create a new ITree Model-Component
