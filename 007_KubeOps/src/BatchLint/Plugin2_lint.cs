@@ -72,7 +72,12 @@ public class V2 : KubeOps.Commons.Interface.Plugin.V2.IPlugin
 
             try
             {
-                sandbox.LintPlugin(key, fio.Tree);
+                // The sandbox turns a failed lint into a non-zero result.
+                if (sandbox.LintPlugin(key, fio.Tree) != 0)
+                {
+                    sandbox.GetLoggingManager().Error(LoggingManager.STANDARDREALM, "Error while validating plugin " + key + ".");
+                    linterror = 1;
+                }
             }
             catch (Exception ex) // plugin dont have implemnted lint -> NotImplementedException
             {

@@ -13,7 +13,7 @@ namespace Tasklist;
 /// <summary>
 /// Entry point for the "tasklist" plugin; only interface version 1 is served.
 /// </summary>
-public class Info : KubeOps.Commons.Interface.Plugin.V1.IPluginInfo
+public class Info : KubeOps.Commons.Interface.Plugin.IPluginInfo
 {
     public object GetInstance(int version)
     {

@@ -133,11 +133,10 @@ public class Action
 
 	public bool Lint(ITree runTree)
 	{
-		// Runs "batchlint" by plugin name; the cast to bool depends on what the plugin manager
-		// returns for it.
-		bool result =  taskrunner.RunPlugin<bool>("batchlint",runTree);
+		// Runs "batchlint" by plugin name; its result's "return" is "0" when every task passed.
+		ITree result = taskrunner.RunPlugin<ITree>("batchlint",runTree);
 		
-		return result;
+		return (string)result.GetElement("return") == "0";
 	}
 	public void Run(string batchyaml, List<System.IO.FileStream> list)
 	{

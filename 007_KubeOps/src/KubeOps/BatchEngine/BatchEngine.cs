@@ -1,6 +1,7 @@
 using System;
 using System.CommandLine;
 using KubeOps.Commons.Fio;
+using KubeOps.Commons.Interface.Fio;
 using KubeOps.Commons.Interface.Logging;
 using KubeOps.Commons.Logging;
 
@@ -23,19 +24,19 @@ public class BatchEngine
 		switch (config.loglevel)
 		{
 			case("info"):
-				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.V0Info);
+				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.Info);
 				break;
 			case("debug1"):
-				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.V1Debug1);
+				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.Debug1);
 				break;
 			case("debug2"):
-				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.V2Debug2);
+				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.Debug2);
 				break;
 			case("debug3"):
-				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.V3Debug3);
+				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.Debug3);
 				break;
 			default:
-				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.V0Info);
+				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.Info);
 				break;
 		}
 		

@@ -50,7 +50,7 @@ namespace KubeOps.BatchEngine.Commands
                     batchEngine.Log.Debug1("default", string.Join(" ", "Start BatchEngine Run."));
                     batchEngine.Log.Debug1("default", string.Join(" ", "Read batchfile ", batch));
 
-                    Taskrunner.Action action = new Taskrunner.Action(batchEngine.config.PluginPath, batchEngine.config.WorkspacePath, new Commons.Fio.Tree());
+                    Action action = new Action(batchEngine.config.PluginPath, batchEngine.config.WorkspacePath, new Commons.Fio.Tree());
                     List<FileStream> fileStreams = [];
                     // Without -f, files is empty or null and the action runs with an empty stream
                     // list.

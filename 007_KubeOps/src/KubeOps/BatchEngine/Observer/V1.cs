@@ -19,9 +19,19 @@ internal class V1 : IObserver<BuildData>, IObserver<LintData>, IObserver<RunData
     private Assistance asc = new Assistance();
     public ILogging Log = LoggingManager.Instance;
 
+    protected virtual string Version => "mivavia/kubeops/batchengine/batch/v1";
+
+    /// <summary>
+    /// The entries of import.files, each a map of key to source path.
+    /// </summary>
+    protected virtual IEnumerable<ITree> ImportFiles(ITree import)
+    {
+        return import.GetSubTreeList("files").Values;
+    }
+
     public void OnNext(BuildData value)
     {
-        if (value.APIVersion != "mivavia/kubeops/batchengine/batch/v1")
+        if (value.APIVersion != Version)
         {
             Log.Debug1("default", "Ignore file .. invalide format");
             return;
@@ -34,7 +44,7 @@ internal class V1 : IObserver<BuildData>, IObserver<LintData>, IObserver<RunData
             return;
         }
 
-        Log.Debug1("default", "Use mivavia/kubeops/batchengine/batch/v1 ");
+        Log.Debug1("default", "Use " + Version + " ");
 
         var fileDict = new Dictionary<string, string>();
         // Keys are matched by substring, so any top-level key containing "includes" enters this
@@ -80,7 +90,7 @@ internal class V1 : IObserver<BuildData>, IObserver<LintData>, IObserver<RunData
 
     public void OnNext(LintData value)
     {
-        if (value.APIVersion != "mivavia/kubeops/batchengine/batch/v1")
+        if (value.APIVersion != Version)
         {
             Log.Debug1("default", "Ignore file .. invalide format");
             return;
@@ -117,13 +127,13 @@ internal class V1 : IObserver<BuildData>, IObserver<LintData>, IObserver<RunData
         // Only the run list is handed to the batchlint plugin; the other parts of the definition
         // are not linted here.
         t.SetList("run", value.FIOFile.Tree.GetList("run"));
-        value.BatchEngine.RunPlugin<bool>("batchlint", t);
+        value.BatchEngine.RunPlugin<ITree>("batchlint", t);
         value.Finish();
     }
 
     public void OnNext(RunData value)
     {
-        if (value.APIVersion != "mivavia/kubeops/batchengine/batch/v1")
+        if (value.APIVersion != Version)
         {
             Log.Debug1("default", "Ignore file .. invalide format");
             return;
@@ -152,20 +162,19 @@ internal class V1 : IObserver<BuildData>, IObserver<LintData>, IObserver<RunData
             var includes2 = new Tree();
             if (import.GetAllKeys().FirstOrDefault(s => s.Contains("files")) != null)
             {
-                var fl = import.GetSubTreeList("files");
                 IList<object> l = new List<object>();
-                foreach (var lines in fl)
+                foreach (var entry in ImportFiles(import))
                 {
                     ITree t = new Tree();
                     // Only the last key of each import entry is used; its value is the source
                     // path.
-                    var keyV1 = lines.Value.GetAllKeys().Last();
-                    string k = lines.Value.GetElement(keyV1);
+                    var keyV1 = entry.GetAllKeys().Last();
+                    string k = entry.GetElement(keyV1);
                     // The template keeps only the file name. Example: "dir/a/x.yaml" becomes
                     // "x.yaml", matching where CopyFile is expected to place the copy.
                     t.SetElement(keyV1, k.Split("/").Last());
                     asc.CopyFile(k);
-                    l.Add((object)t);
+                    l.Add(t.Map);
                 }
 
                 new Tree();
@@ -197,8 +206,8 @@ internal class V1 : IObserver<BuildData>, IObserver<LintData>, IObserver<RunData
         t2.SetList("run", value.FIOFile.Tree.GetList("run"));
         // Lint runs before batchrun with the same run list so a faulty definition is caught before
         // any step executes.
-        value.BatchEngine.RunPlugin<bool>("batchlint", t2);
-        value.BatchEngine.RunPlugin<NoResponse>("batchrun", t2);
+        value.BatchEngine.RunPlugin<ITree>("batchlint", t2);
+        value.BatchEngine.RunPlugin<ITree>("batchrun", t2);
         value.Finish();
     }
 

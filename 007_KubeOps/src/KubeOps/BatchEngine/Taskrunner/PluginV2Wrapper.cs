@@ -45,6 +45,10 @@ public class PluginV2Wrapper : IPluginWrapper, IPluginSupportInternal
     public void Lint(Sandbox sandbox, ITree parameter)
     {
         var s = new SandboxV2Wrapper(sandbox);
-        this.plugin.Lint(s, parameter);
+        // A V2 plugin reports its lint in the result's "return"; a failure throws, as a V1 lint does.
+        if (this.plugin.Lint(s, parameter).GetElement("return")?.ToString() != "0")
+        {
+            throw new Exception("Validation for Plugin " + GetName() + " failed");
+        }
     }
 }
