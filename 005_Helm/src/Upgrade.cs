@@ -8,6 +8,16 @@ namespace Helm
 {
     public class Upgrade
     {
+        /// <summary>
+        /// helm's subcommand; Install and Delete read the task as Upgrade does.
+        /// </summary>
+        protected virtual string Verb => "upgrade";
+
+        /// <summary>
+        /// Whether the task must name a chart tgz.
+        /// </summary>
+        protected virtual bool NeedsChart => true;
+
         public bool Execute(ISandbox sandbox, ITree runConfiguration)
         {
             string absworkingpath = string.Empty;
@@ -32,7 +42,7 @@ namespace Helm
                 return false;
             }
 
-            if (string.IsNullOrEmpty(chartPath))
+            if (NeedsChart && string.IsNullOrEmpty(chartPath))
             {
                 sandbox.GetLoggingManager().Error("plugin-helm", "No chart tgz found.");
                 return false;
@@ -120,25 +130,7 @@ namespace Helm
 
             var fullchartpath = absworkingpath + "/" + chartPath;
 
-            string commandString = string.Empty;
-            if(!string.IsNullOrWhiteSpace(kubernetesNamespace)){
-                if(!string.IsNullOrEmpty(valuesParams)){
-                    commandString = $"helm upgrade {deploymentname} --namespace {kubernetesNamespace} {fullchartpath} {flagsParams} {valuesParams}";
-                }
-                else{
-                    commandString = $"helm upgrade {deploymentname} --namespace {kubernetesNamespace} {fullchartpath} {flagsParams}";
-                }
-                
-            }else{
-                 
-                if(!string.IsNullOrEmpty(valuesParams)){
-                    commandString = $"helm upgrade {deploymentname} {fullchartpath} {flagsParams} {valuesParams}";
-                }
-                else{
-                    commandString = $"helm upgrade {deploymentname} {fullchartpath} {flagsParams}";
-                }
-              
-            }
+            string commandString = CommandString(deploymentname, kubernetesNamespace, fullchartpath, flagsParams, valuesParams);
             sandbox.GetLoggingManager().Debug1("plugin-helm", "commandString: " + commandString);
             var cmdFio = sandbox.NewFio();
             cmdFio.Tree.SetElement("command", commandString);
@@ -152,6 +144,30 @@ namespace Helm
                 return false;
             }
             return true;
+        }
+
+        protected virtual string CommandString(string deploymentname, string kubernetesNamespace, string fullchartpath, string flagsParams, string valuesParams)
+        {
+            string commandString = string.Empty;
+            if(!string.IsNullOrWhiteSpace(kubernetesNamespace)){
+                if(!string.IsNullOrEmpty(valuesParams)){
+                    commandString = $"helm {Verb} {deploymentname} --namespace {kubernetesNamespace} {fullchartpath} {flagsParams} {valuesParams}";
+                }
+                else{
+                    commandString = $"helm {Verb} {deploymentname} --namespace {kubernetesNamespace} {fullchartpath} {flagsParams}";
+                }
+                
+            }else{
+                 
+                if(!string.IsNullOrEmpty(valuesParams)){
+                    commandString = $"helm {Verb} {deploymentname} {fullchartpath} {flagsParams} {valuesParams}";
+                }
+                else{
+                    commandString = $"helm {Verb} {deploymentname} {fullchartpath} {flagsParams}";
+                }
+              
+            }
+            return commandString;
         }
     }
 }

@@ -1,4 +1,4 @@
-using KubeOps.Commons.Interface.Plugin.V2;
+using KubeOps.Commons.Interface.Plugin;
 
 namespace PluginIf;
 /// <summary>

@@ -201,9 +201,8 @@ ITree IPlugin.Lint(ISandbox sandbox, ITree parameter) {
       return retvalTree.Tree;
     }
   }
-  // Only the "then" tasks are linted here, because the parameter root holds no "tasks" list of its
-  // own.
-  int retval = LintChildPlugins(sandbox, parameter);
+  // Only the "then" tasks are linted here.
+  int retval = LintChildPlugins(sandbox, parameter.GetSubTree("then"));
   if(retval == 0){
     retvalTree.Tree.SetElement("return", 0);
   }else{

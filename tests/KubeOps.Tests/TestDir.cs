@@ -64,3 +64,19 @@ internal class LogRecorder : IChannelObserver
         }
     }
 }
+
+/// <summary>The stand-ins for hosts these machines lack, in stubs/bin.</summary>
+internal static class Stubs
+{
+    public static readonly string Bin = Path.Combine(TestDir.Repo, "stubs", "bin");
+
+    /// <summary>Puts stubs/bin first on PATH, for this process and what it starts.</summary>
+    public static void OnPath()
+    {
+        var path = Environment.GetEnvironmentVariable("PATH")!;
+        if (!path.StartsWith(Bin))
+        {
+            Environment.SetEnvironmentVariable("PATH", Bin + ":" + path);
+        }
+    }
+}
