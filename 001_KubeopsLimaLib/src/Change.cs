@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 using Kubeops.Lima.Lib.Models.Lima.Storage;
-using Kubeops.Lima.Lib.Run.Ansible;
 using KubeOps.Commons.Interface.Fio;
 using KubeOps.Commons.Interface.Logging;
 using YamlDotNet.Serialization;

@@ -14,8 +14,8 @@ namespace Kubeops.Lima.Lib
 {
     public class CopyImage
     {
-        LoggingManager Log;
-        const string logChannel = "lima";
+        protected LoggingManager Log;
+        protected const string logChannel = "lima";
 
         /// <summary>
         /// constructor CopyImage for method runCopyImage
@@ -323,7 +323,7 @@ namespace Kubeops.Lima.Lib
         /// <param name="clusterStor"></param>
         /// <param name="storageTree"></param>
         /// <returns></returns>
-        InventoryModel genInventory(ClusterStorageModel clusterStor, ITree storageTree)
+        protected virtual InventoryModel genInventory(ClusterStorageModel clusterStor, ITree storageTree)
         {
             var invModel = new InventoryModel();
             invModel.all = new allModel();

@@ -1,4 +1,3 @@
-using KubeOps.Commons.Exceptions;
 using KubeOps.Commons.Interface.Fio;
 using KubeOps.Commons.Interface.Logging;
 using KubeOps.Commons.Logging;

@@ -1,5 +1,4 @@
 using Kubeops.Lima.Lib.Interfaces;
-using KubeOps.Commons.CustomExceptions;
 using KubeOps.Commons.Logging;
 using KubeOps.Commons.Interface.Fio;
 using Kubeops.Lima.Lib.CHelpers;
@@ -43,7 +42,7 @@ namespace Kubeops.Lima.Lib
         /// <param name="loglevel"></param>
         public LimaLib(LoggingLevel loglevel)
         {
-            this.Log = LoggingManager.Instance;
+            this.Log = (LoggingManager)LoggingManager.Instance;
 
             Log.AddChannel(logChannel);
             Log.SetLogLevel(logChannel, loglevel);
@@ -62,7 +61,7 @@ namespace Kubeops.Lima.Lib
         public LimaLib()
         {
             LoggingLevel loglevel = LoggingLevel.Info;
-            this.Log = LoggingManager.Instance;
+            this.Log = (LoggingManager)LoggingManager.Instance;
             Log.AddChannel(logChannel);
             Log.SetLogLevel(logChannel, loglevel);
             Log.AddChannel("kosi");

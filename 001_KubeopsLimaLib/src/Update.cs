@@ -9,6 +9,7 @@ using KubeOps.Commons.Logging;
 using Kubeops.Lima.Lib.Package;
 using Kubeops.Lima.Lib.Models.Lima.Storage;
 using YamlDotNet.Serialization;
+using File = System.IO.File;
 
 
 namespace Kubeops.Lima.Lib;
@@ -582,7 +583,7 @@ public class Update
     {
         KosiManager kosi = new KosiManager(this.Log);
         string[] addition = { };
-        kosi.Install("kubeops/lima-images:1.7.0", addition);
+        kosi.Install("kubeops/lima-images:1.7.0", addition, false);
 
         return 0;
     }

@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using KubeOps.Commons.Fio;
 using KubeOps.Commons.Interface.Fio;
 using KubeOps.Commons.Logging;
-using KubeOps.Kosi.KosiLib;
 using Kubeops.Lima.Lib.Models.Lima.Storage;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;

@@ -12,7 +12,7 @@ namespace Kubeops.DralaVio.Lib;
 /// Shared helper for format conversion, external process runs and console redirection. Only the
 /// constructor that takes a logger sets Log; RunCommand needs it.
 /// </summary>
-public class Helper
+public class Helper : Kubeops.Lima.Lib.Helper
 {
     private ILogging Log;
 
@@ -38,67 +38,6 @@ public class Helper
         json = JsonConvert.SerializeObject(obj, Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
 
         return json;
-    }
-
-    public string JsonToYaml<T>(string json)
-    {
-        string yaml = string.Empty;
-        // The JSON is read into T before being written as YAML, so the YAML carries T's member
-        // names and shape.
-        T? jsonObject = JsonConvert.DeserializeObject<T>(json);
-        var serializer = new Serializer();
-        using (var writer = new StringWriter())
-        {
-            serializer.Serialize(writer, jsonObject);
-            yaml = writer.ToString();
-        }
-        return yaml;
-
-    }
-    /// <summary>
-    /// Converts Yaml-Text to an Object defined by Type T (For example ClusterModel)
-    /// </summary>
-    /// <typeparam name="T">Type of the Object the Yaml is parsed to</typeparam>
-    /// <param name="yamlText">A String which transports the text of the Yaml</param>
-    public T YamlToModel<T>(string yamlText)
-    {
-        string json = string.Empty;
-        var deserializer = new DeserializerBuilder().Build();
-        StringReader reader = new StringReader(yamlText);
-        var obj = deserializer.Deserialize(reader);
-        json = JsonConvert.SerializeObject(obj, Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-        T model = JsonConvert.DeserializeObject<T>(json);
-        return model;
-
-    }
-
-    /// <summary>
-    /// Converts FileIO IFile to Object defined by Type T
-    /// </summary>
-    /// <typeparam name="T">Type of the Model the Json of the file is converted into</typeparam>
-    /// <param name="myFile">Interface File which transports the json of the object.</param>
-    public T FioFileToModel<T>(IFile myFile)
-    {
-        // The file's tree map is rendered as text and read back as JSON into T.
-        T model = JsonConvert.DeserializeObject<T>(myFile.Tree.Map.ToString());
-        return model;
-    }
-
-    /// <summary>
-    /// Converts Object defined by Type T (for example V1Pod) to FileIO IFile
-    /// </summary>
-    /// <typeparam name="T">Type of the Model to Convert into Json Object Model</typeparam>
-    /// <param name="model">Object to Convert</param>
-
-    public IFile ModelToFioFile<T>(T model)
-    {
-        IFile file = new KubeOps.Commons.Fio.File();
-        string json = JsonConvert.SerializeObject(model, Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-        // The model goes in as UTF-8 JSON bytes through the file's reader.
-        byte[] bytes = Encoding.UTF8.GetBytes(json);
-        file.Reader.Read(bytes);
-        return file;
-
     }
 
     /// <summary>
