@@ -296,7 +296,7 @@ internal class Change
     /// </summary>
     public int Runtime(string clusterName, string containerRuntime, int parallel)
     {
-        var returnCode = 1;
+        var returnCode = 0;
         var storageManager = new StorageManager(Log);
         var pathToAnsiblefolder = Path.Combine(storageManager.limaroot, "ansible");
         var pathToAnsibleRunfolder = Path.Combine(storageManager.limaroot, "ansibleRun");
@@ -305,9 +305,7 @@ internal class Change
         if (Directory.Exists(pathToAnsibleRunfolder)) Directory.Delete(pathToAnsibleRunfolder, true);
         Directory.CreateDirectory(pathToAnsibleRunfolder);
         var cluster = storageManager.GetClusterByName(clusterName);
-        // GetClusterByName is dereferenced directly here. Auditlog instead checks the returned
-        // object itself for null.
-        if (cluster.Map == null)
+        if (cluster == null || cluster.Map == null)
         {
             Log.Error(logChannel, "clusterStorage not found.");
             return -1;

@@ -56,7 +56,7 @@ namespace Kubeops.Lima.Lib
             KubeOps.Commons.Interface.Fio.ITree? tmpClusterStorage = storageManagerLib.GetClusterByName(clusterName);
             // Only the stored tree's Map is checked here. The same cluster's clusterStorage.yaml
             // is then read separately below to get the typed model.
-            if (tmpClusterStorage.Map == null)
+            if (tmpClusterStorage == null || tmpClusterStorage.Map == null)
             {
                 Log.Error(logChannel, "clusterStorage not found.");
                 return -1;

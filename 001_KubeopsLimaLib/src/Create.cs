@@ -235,7 +235,7 @@ namespace Kubeops.Lima.Lib
                 Directory.CreateDirectory(clusterPath);
                 string clusterStoragePath = Path.Combine(clusterPath, "clusterStorage.yaml");
                 File.WriteAllText(clusterStoragePath, clusterStorageModel_yaml);
-
+                error = 0;
 
                 Log.Info(logChannel, "clusterStorage.yaml written to " + clusterStoragePath);
                 if (!error.Equals(0))
@@ -465,9 +465,11 @@ namespace Kubeops.Lima.Lib
             // Only nodes the container run reported as successful are written back to
             // clusterStorage.yaml. Failed nodes can be retried later because they stay absent.
             clusterStorageModel = AddNodeToClusterStorageModel(inventoryModel, successfulNodes, clusterStorageModel);
-            // Retagging with the calico package happens here regardless of the stored network
-            // type.
-            updateInstance.retagCNI(clusterStorageModel, storage.limaroot, calicoPackage);
+            // Only calico clusters get the calico package retagged, as in CreateCluster.
+            if (clusterStorageModel.config.pluginNetwork.Contains("calico"))
+            {
+                updateInstance.retagCNI(clusterStorageModel, storage.limaroot, calicoPackage);
+            }
             string clusterStorageModel_yaml = string.Empty;
             ISerializer clusterStorageSerializer = new SerializerBuilder().Build();
             clusterStorageModel_yaml = clusterStorageSerializer.Serialize(clusterStorageModel);

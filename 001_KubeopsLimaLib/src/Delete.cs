@@ -68,7 +68,8 @@ internal class Delete
             return 1;
         }
         var nodeM = cluster.GetSubTree("nodes.masters");
-        var nodeW = cluster.GetSubTree("nodes.workers");
+        // A cluster without workers stores nodes.workers as null.
+        var nodeW = cluster.GetElement("nodes.workers") is Newtonsoft.Json.Linq.JObject ? cluster.GetSubTree("nodes.workers") : new KubeOps.Commons.Fio.Tree();
         bool isWorker = false;
         // The masters map is checked first; only when the node is absent there is it treated as a
         // worker, which decides later whether masterIPs is also pruned.

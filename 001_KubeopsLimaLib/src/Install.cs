@@ -32,6 +32,10 @@ namespace Kubeops.Lima.Lib
             string clusterName, string packageName, string? parameterFile, string remoteList)
         {
             this.remoteList = remoteList;
+            if (new StorageManager(Log).GetClusterByName(clusterName) == null)
+            {
+                return -1;
+            }
             PackageManager pm = new PackageManager(Log, this.remoteList);
             Package.Package package = pm.GetPackage(packageName);
             if (package == null)
@@ -67,7 +71,8 @@ namespace Kubeops.Lima.Lib
             }
 
             // unzip package
-            string extractPath = System.IO.Path.Combine(dir, $"{package.name}-{package.version}");
+            // The folder is named as PullMaintenance names it, so the package list reads it back.
+            string extractPath = System.IO.Path.Combine(dir, $"{package.name.Split("/").Last()}-{package.version}");
             // The archive is read as gzip-compressed tar and unpacked into "<name>-<version>"
             // under the package directory. The archive is deleted afterwards, so the next call has
             // to pull again.
@@ -86,7 +91,7 @@ namespace Kubeops.Lima.Lib
             ITree node = new Reader(new Tree()).Read(valuesPath);
             // The second segment of apiVersion is taken as the registry, so "a/b" yields "b". A
             // value without a slash throws IndexOutOfRangeException.
-            string registry = node.GetElement("apiVersion").Split("/")[1];
+            string registry = ((string)node.GetElement("apiVersion")).Split("/")[1];
             // This writes config.pluginNetwork to storage before the install runs, so the value
             // stays recorded even when the install later fails.
             PluginNetworkAddToStorage(registry, clusterName);

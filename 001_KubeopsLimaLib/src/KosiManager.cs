@@ -31,11 +31,7 @@ namespace Kubeops.Lima.Lib
             this.pluginroot = Path.Combine(KubeOpsRoot, "plugins");
             this.kosilib = new KosiLib();
 
-            // This throws if KosiRoot/config.yaml is absent. Note that the file read here and the
-            // yamlPath written below can be different paths.
-            string ConfigYamlContents = File.ReadAllText((Path.Combine(KosiRoot, "config.yaml")));
-            Models.Kosi.ConfigModel ConfigData = new YamlDotNet.Serialization.DeserializerBuilder().Build().Deserialize<Models.Kosi.ConfigModel>(ConfigYamlContents);
-
+            Models.Kosi.ConfigModel ConfigData = new Models.Kosi.ConfigModel();
 
             string yamlPath = Path.Combine(Path.Combine(KubeOpsRoot, "kosi"), "config.yaml");
             // config writing and setting log level
@@ -81,11 +77,13 @@ namespace Kubeops.Lima.Lib
                 spec.proxy = "false";
                 ConfigData.spec = spec;
                 string yamlFile = new YamlDotNet.Serialization.SerializerBuilder().Build().Serialize(ConfigData);
+                Directory.CreateDirectory(KosiRoot);
                 System.IO.File.WriteAllText(yamlPath, yamlFile);
                 Log.Info(logChannel, "configyaml written to " + yamlPath);
             }
-            // The settings come from the config read at construction, not from the default config
-            // file just written.
+            // Read after a missing config has got its default, which is the same file.
+            string ConfigYamlContents = File.ReadAllText((Path.Combine(KosiRoot, "config.yaml")));
+            ConfigData = new YamlDotNet.Serialization.DeserializerBuilder().Build().Deserialize<Models.Kosi.ConfigModel>(ConfigYamlContents);
             string hub = ConfigData.spec.hub;
             string plugins = ConfigData.spec.plugins;
             bool housekeeping = ConfigData.spec.housekeeping;

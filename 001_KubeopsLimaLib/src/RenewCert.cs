@@ -36,6 +36,8 @@ namespace Kubeops.Lima.Lib
                 {
                     Directory.CreateDirectory(Path.Combine(limaroot, "ansibleRun"));
                 }
+                // WriteVarsYamlForRenewCert writes vars.yaml into the ansible folder.
+                Directory.CreateDirectory(Path.Combine(limaroot, "ansible"));
 
                 Helper helper = new Helper(Log);
                 // The stored tree is round-tripped from JSON to YAML and back so it can be bound
@@ -201,9 +203,7 @@ namespace Kubeops.Lima.Lib
                     Log.Error(logChannel, $"Program terminated with Error: {errortxt}");
                     throw new Exception(errortxt);
                 }
-                // The target folder here is "ansible", not "ansibleRun", and nothing in this
-                // method creates it. If it is absent the write throws and the method returns
-                // false.
+                // The target folder here is "ansible", not "ansibleRun"; renewCert creates it.
                 File.WriteAllText(Path.Combine(kubeopsroot, logChannel, "ansible", "vars.yaml"), varsJson);
 
                 return true;

@@ -658,11 +658,11 @@ public class Update
             // image is still called with the bare container name.
             foreach (string line in File.ReadLines(regImages))
             {
-                if (line.Contains("calico/node"))
+                if (line.StartsWith("node:"))
                 {
                     nodeimage = registry + "/" + line;
                 }
-                if (line.Contains("calico/cni"))
+                if (line.StartsWith("cni:"))
                 {
                     cniimage = registry + "/" + line;
                 }

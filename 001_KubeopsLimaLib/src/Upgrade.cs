@@ -701,7 +701,7 @@ public class Upgrade
         string ansibleExtracted = Path.Combine(storage.limaroot, "ansibleRun");
 
         var temptree = storage.GetClusterByName(clusterName);
-        var clusterKeys = temptree.Map;
+        var clusterKeys = temptree?.Map;
         // The cast to object makes this a plain null-reference check on the map.
         if ((object)clusterKeys == null)
         {
@@ -737,8 +737,12 @@ public class Upgrade
         {
             bool delete = false;
             string packageItemVersion = packageItem.version;//1.24.5
-            // Every package's version is split here, not only kubernetes packages, so any listed
-            // version with fewer than three dot-separated parts throws.
+            // Only kubernetes packages with a three-part version are compared; an only-local
+            // package has no version.
+            if (!packageItem.name.Contains("kubernetes") || packageItemVersion.Split(".").Length < 3)
+            {
+                continue;
+            }
             string[] tokens = currentKubVersion.Split(".");
             string currentMajor = tokens[1];//currentMajor
             string currentMinor = tokens[2];//currentMinor

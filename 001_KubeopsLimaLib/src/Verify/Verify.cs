@@ -360,6 +360,9 @@ namespace Kubeops.Lima.Lib.Verify
                     ""type"": [ ""string"", ""boolean"" ],
                     ""pattern"": ""^((true)|(false))$""
                 },
+                ""auditLogPath"": {
+                    ""type"": ""string""
+                },
                 ""serial"": {
                     ""type"": [ ""string"", ""integer"" ],
                     ""pattern"": ""^[0-9]+$""

@@ -97,7 +97,8 @@ public class KosiLib : IKosi
                 deployments.Reader.Read(deploymentsPath);
             }
             var recorded = (JObject)deployments.Tree.Map;
-            if (step == "install" && recorded.ContainsKey(name))
+            // A named deployment is installed once and then updated; unnamed installs may repeat.
+            if (step == "install" && deploymentName != null && recorded.ContainsKey(name))
             {
                 throw new Exception($"Deployment {name} already exists.");
             }
