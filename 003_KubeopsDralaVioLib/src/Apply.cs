@@ -1580,7 +1580,6 @@ rules:
                 }
                 i++;
             }
-            var log = new KubeOpsLib(LoggingLevel.Debug1);
             var buffer2 = new StringBuilder();
 
             if (files.Length > 0)

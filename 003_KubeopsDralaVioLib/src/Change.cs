@@ -1,19 +1,14 @@
-using KubeOps.Commons.Extension;
 using KubeOps.Commons.Fio;
 using KubeOps.Commons.Interface.Logging;
 using KubeOps.Commons.Interface.Fio;
 using KubeOps.Kosi.KosiLib;
-using KubeOps.Kosi.Lib;
-using KubeOps.Kosi.Models.Args;
 using Kubeops.DralaVio.Lib;
 using DralavioModelV1 = Kubeops.DralaVio.Lib.Models.Dralavio.AlphaV1.DralavioModel;
 using DralavioModelV2 = Kubeops.DralaVio.Lib.Models.Dralavio.AlphaV2.DralavioModel;
 using DralavioModelV3 = Kubeops.DralaVio.Lib.Models.Dralavio.AlphaV3.DralavioModel;
 using DralavioModelV4 = Kubeops.DralaVio.Lib.Models.Dralavio.AlphaV4.DralavioModel;
 using DralavioModel = Kubeops.DralaVio.Lib.Models.Dralavio.AlphaV5.DralavioModel;
-using Kubeops.Lima.Lib.Models.Lima.Cluster;
 using Kubeops.Lima.Lib.Models.Lima.Storage;
-using LimaLib;
 using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
@@ -115,7 +110,7 @@ namespace Kubeops.DralaVio.Lib
             }
             Apply apply = new(dralavioModel, Log);
             var harborprojectname = Apply.harborProjectName;
-            dralavioModel = new KubeOpsLib(LoggingLevel.INFORMATION).setDefaults(dralavioModel);
+            dralavioModel = new KubeOpsLib(LoggingLevel.Info).setDefaults(dralavioModel);
 
             ISerializer serializer = new SerializerBuilder()
                 .Build();
@@ -135,11 +130,11 @@ namespace Kubeops.DralaVio.Lib
             IDictionary<string, int> logLevel = new Dictionary<string, int>();
             if (Convert.ToBoolean(dralavioModel.Debug))
             {
-                logLevel.Add(logChannel, (int)LoggingLevel.DEBUG);
+                logLevel.Add(logChannel, (int)LoggingLevel.Debug3);
             }
             else
             {
-                logLevel.Add(logChannel, (int)LoggingLevel.INFORMATION);
+                logLevel.Add(logChannel, (int)LoggingLevel.Info);
             }
 
 

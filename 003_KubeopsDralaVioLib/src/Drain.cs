@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using KubeOps.Commons.Interface.Logging;
 using Kubeops.DralaVio.Lib.Models.Dralavio.AlphaV5;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Schema;
 using YamlDotNet.Serialization;
 using Kubeops.DralaVio.Lib;
 

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Resources;
+using System.Reflection;
 using System.Collections;
 using Kubeops.DralaVio.Lib;
 using KubeOps.Kosi.KosiLib;
@@ -42,6 +43,15 @@ namespace Kubeops.DralaVio.Lib
 
 
     public int serial { get; set; }
+
+    public KubeOpsLib(LoggingLevel loglevel)
+    {
+      this.Log = LoggingManager.Instance;
+      this.myLogLevel = loglevel;
+      (this.kubeopsroot, this.limaroot) = SetKubeOpsRoot.SetKubeopsroot();
+      this.nodeList = new List<string>();
+      this.DralaVioVersion = typeof(KubeOpsLib).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion;
+    }
 
     /// <summary>
     /// A null or empty level leaves the current level unchanged. The name is matched
@@ -122,6 +132,8 @@ namespace Kubeops.DralaVio.Lib
 
     public int Version()
     {
+      this.SetLogging();
+      this.Log.Info("console", "KubeOps DralaVio " + this.DralaVioVersion, false);
       return 0;
     }
 

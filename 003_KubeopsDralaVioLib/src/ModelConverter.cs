@@ -63,11 +63,9 @@ public static class ModelConverter
             cfg.CreateMap<AlphaV4.Jobservice, model.AlphaV5.Jobservice>();
             cfg.CreateMap<AlphaV4.JobLog, model.AlphaV5.JobLog>();
             cfg.CreateMap<AlphaV4.ScanDataExports, model.AlphaV5.ScanDataExports>();
-            cfg.CreateMap<AlphaV4.JobLog, model.AlphaV5.JobLog>();
             cfg.CreateMap<AlphaV4.Database, model.AlphaV5.Database>();
             cfg.CreateMap<AlphaV4.Redis, model.AlphaV5.Redis>();
             cfg.CreateMap<AlphaV4.Trivy, model.AlphaV5.Trivy>();
-            cfg.CreateMap<AlphaV4.JobLog, model.AlphaV5.JobLog>();
             cfg.CreateMap<AlphaV4.Postgres, model.AlphaV5.Postgres>();
             cfg.CreateMap<AlphaV4.OpenSearchValuesResources, model.AlphaV5.OpenSearchValuesResources>();
             cfg.CreateMap<AlphaV4.Persistence, model.AlphaV5.Persistence>();
@@ -100,9 +98,6 @@ public static class ModelConverter
             cfg.CreateMap<AlphaV4.VeleroValues, model.AlphaV5.VeleroValues>()
             .ForMember(dest => dest.AdvancedParameters, opt => opt.Ignore());
 
-            // This setting lets the repeated CreateMap calls for the same JobLog pair register
-            // without a duplicate-map error when the configuration is built.
-            cfg.AllowAdditiveTypeMapCreation = true;
         });
 
         // AssertConfigurationIsValid throws if any V5 destination member has no matching source
@@ -172,12 +167,10 @@ public static class ModelConverter
             cfg.CreateMap<AlphaV3.Jobservice, model.AlphaV4.Jobservice>();
             cfg.CreateMap<AlphaV3.JobLog, model.AlphaV4.JobLog>();
             cfg.CreateMap<AlphaV3.ScanDataExports, model.AlphaV4.ScanDataExports>();
-            cfg.CreateMap<AlphaV3.JobLog, model.AlphaV4.JobLog>();
             cfg.CreateMap<AlphaV3.Database, model.AlphaV4.Database>();
             cfg.CreateMap<AlphaV3.Redis, model.AlphaV4.Redis>();
             cfg.CreateMap<AlphaV3.Trivy, model.AlphaV4.Trivy>();
             cfg.CreateMap<AlphaV3.FilebeatValues, model.AlphaV4.FilebeatValues>();
-            cfg.CreateMap<AlphaV3.JobLog, model.AlphaV4.JobLog>();
             cfg.CreateMap<AlphaV3.LogtashValues, model.AlphaV4.LogtashValues>();
             cfg.CreateMap<AlphaV3.OpenSearchDashboardValues, model.AlphaV4.OpenSearchDashboardValues>();
             cfg.CreateMap<AlphaV3.OpenSearchValues, model.AlphaV4.OpenSearchValues>();
@@ -207,8 +200,6 @@ public static class ModelConverter
             cfg.CreateMap<AlphaV3.VeleroValues, model.AlphaV4.VeleroValues>()
                 .ForMember(dest => dest.VeleroBackupLocationConfig, opt => opt.Ignore());
             
-            // This setting lets the repeated JobLog map registrations above pass configuration.
-            cfg.AllowAdditiveTypeMapCreation = true;
         });
 
         // This validation throws if any V4 member lacks a source. It is the reason for the
@@ -283,12 +274,10 @@ public static class ModelConverter
             cfg.CreateMap<AlphaV2.Jobservice, model.AlphaV3.Jobservice>();
             cfg.CreateMap<AlphaV2.JobLog, model.AlphaV3.JobLog>();
             cfg.CreateMap<AlphaV2.ScanDataExports, model.AlphaV3.ScanDataExports>();
-            cfg.CreateMap<AlphaV2.JobLog, model.AlphaV3.JobLog>();
             cfg.CreateMap<AlphaV2.Database, model.AlphaV3.Database>();
             cfg.CreateMap<AlphaV2.Redis, model.AlphaV3.Redis>();
             cfg.CreateMap<AlphaV2.Trivy, model.AlphaV3.Trivy>();
             cfg.CreateMap<AlphaV2.FilebeatValues, model.AlphaV3.FilebeatValues>();
-            cfg.CreateMap<AlphaV2.JobLog, model.AlphaV3.JobLog>();
             cfg.CreateMap<AlphaV2.LogtashValues, model.AlphaV3.LogtashValues>();
             cfg.CreateMap<AlphaV2.OpenSearchDashboardValues, model.AlphaV3.OpenSearchDashboardValues>();
             cfg.CreateMap<AlphaV2.OpenSearchValues, model.AlphaV3.OpenSearchValues>();
@@ -307,8 +296,6 @@ public static class ModelConverter
             cfg.CreateMap<AlphaV2.IngressValues, model.AlphaV3.IngressValues>();
             cfg.CreateMap<AlphaV2.Postgres, model.AlphaV3.Postgres>();
 
-            // This setting lets the repeated JobLog map registrations above pass configuration.
-            cfg.AllowAdditiveTypeMapCreation = true;
         });
 
         // This validation throws if any V3 member lacks a source. New top-level fields and
@@ -376,12 +363,10 @@ public static class ModelConverter
             cfg.CreateMap<AlphaV1.Jobservice, model.AlphaV2.Jobservice>();
             cfg.CreateMap<AlphaV1.JobLog, model.AlphaV2.JobLog>();
             cfg.CreateMap<AlphaV1.ScanDataExports, model.AlphaV2.ScanDataExports>();
-            cfg.CreateMap<AlphaV1.JobLog, model.AlphaV2.JobLog>();
             cfg.CreateMap<AlphaV1.Database, model.AlphaV2.Database>();
             cfg.CreateMap<AlphaV1.Redis, model.AlphaV2.Redis>();
             cfg.CreateMap<AlphaV1.Trivy, model.AlphaV2.Trivy>();
             cfg.CreateMap<AlphaV1.FilebeatValues, model.AlphaV2.FilebeatValues>();
-            cfg.CreateMap<AlphaV1.JobLog, model.AlphaV2.JobLog>();
             cfg.CreateMap<AlphaV1.LogtashValues, model.AlphaV2.LogtashValues>();
             cfg.CreateMap<AlphaV1.OpenSearchDashboardValues, model.AlphaV2.OpenSearchDashboardValues>();
             cfg.CreateMap<AlphaV1.OpenSearchValues, model.AlphaV2.OpenSearchValues>();
@@ -398,8 +383,6 @@ public static class ModelConverter
             cfg.CreateMap<AlphaV1.CertmanValues, model.AlphaV2.CertmanValues>();
             cfg.CreateMap<AlphaV1.IngressValues, model.AlphaV2.IngressValues>();
 
-            // This setting lets the repeated JobLog map registrations above pass configuration.
-            cfg.AllowAdditiveTypeMapCreation = true;
         });
 
         // Validation passes here with plain maps only because V2 members all match V1 members by

@@ -136,7 +136,7 @@ namespace Kubeops.DralaVio.Lib
             DralavioModel emptyModel = new DralavioModel();
             (string KubeOpsRoot, string limaRoot) = SetKubeOpsRoot.SetKubeopsroot();
             Apply apply = new Apply(emptyModel, Log);
-            KubeOpsLib mylib = new KubeOpsLib(LoggingLevel.NormalLogging);
+            KubeOpsLib mylib = new KubeOpsLib(LoggingLevel.Info);
             string dralavioYamlPath = mylib.CheckForDralavioYaml(KubeOpsRoot);
             StringBuilder sb = new StringBuilder();
             if (dralavioYamlPath != null)

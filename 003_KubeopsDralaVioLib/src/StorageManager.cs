@@ -57,7 +57,7 @@ public class StorageManager : IStorageManager
     public ITree GetClusterByName(string clusterName)
     {
         string clusterStorage = Path.Combine(limaroot, clusterName, "clusterStorage.yaml");
-        if (!File.Exists(clusterStorage))
+        if (!System.IO.File.Exists(clusterStorage))
         {
             string err = "File '" + clusterStorage + "' does not exist";
             Log.Error(logChannel, "Programm terminated with Error: " + err);

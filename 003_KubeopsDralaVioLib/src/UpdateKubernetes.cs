@@ -46,7 +46,7 @@ public class UpdateKubernetes
 		string searchName = "kubernetes";
 		string searchVersion = version;
 		string filePath = Path.Combine(limaroot, "packages/remote.yaml");
-		if (File.Exists(filePath))
+		if (System.IO.File.Exists(filePath))
 		{
 			using (StreamReader reader = new StreamReader(filePath))
 			{
