@@ -207,7 +207,7 @@ namespace Kubeops.DralaVio.Lib
                 ClusterStorageModel clusterStorage = new ClusterStorageModel();
                 // Cluster storage settings are copied from the model only when clusterStorage.yaml
                 // already exists for this cluster.
-                if (System.IO.File.Exists(Path.Combine(kubeopsroot, "lima", dralavioModel.ClusterName, "clusterStorage.yaml")))
+                if (System.IO.File.Exists(Path.Combine(limaRoot, dralavioModel.ClusterName, "clusterStorage.yaml")))
                 {
                     clusterStorage = limaManager.getClusterStorageModel(dralavioModel);
 
@@ -268,8 +268,7 @@ namespace Kubeops.DralaVio.Lib
 
             Kubeops.DralaVio.Lib.Change change = new Kubeops.DralaVio.Lib.Change(Log);
 
-            // Value throws if LocalRegistry is null.
-            if (dralavioModel.LocalRegistry.Value)
+            if (dralavioModel.LocalRegistry == true)
             {
                 long nodePort = 0;
              try
@@ -887,7 +886,7 @@ rules:
 
             // Ceph health is checked only when the storage class is rook-cephfs and RookCeph is
             // set.
-            if (rookcheck.HasValue && !String.IsNullOrEmpty(storageName) && storageName == "rook-cephfs" && rookcheck.HasValue)
+            if (rookcheck.HasValue && !String.IsNullOrEmpty(storageName) && storageName == "rook-cephfs" && rookcheck.Value)
             {
                 var checkpod = "kubectl get pod -A -l app=rook-ceph-tools --no-headers 2> /dev/null";
                 var helper = new Helper(Log);
@@ -950,7 +949,7 @@ rules:
             var status = "NotReady";
             var harborCheck = dralavioModel.Harbor;
 
-            if (harborCheck.HasValue && harborCheck.HasValue)
+            if (harborCheck.HasValue && harborCheck.Value)
             {
                 string harborCommand = $"kubectl get deploy -A -l app=harbor -l component=registry --no-headers 2> /dev/null";
                 var harborOutput = DeploymentStatus(harborCommand, harborKey, status);
@@ -1008,7 +1007,7 @@ rules:
 
             // Both web checks run only when the Prometheus deployment is fully Ready. A Grafana
             // status without Prometheus stays NotReady.
-            if (check.HasValue && check.HasValue && DeploymentStatus(commandDeploymentStatus, idenitfyers.First().ToLower(), prometheusStatus) == "Ready")
+            if (check.HasValue && check.Value && DeploymentStatus(commandDeploymentStatus, idenitfyers.First().ToLower(), prometheusStatus) == "Ready")
             {
                 string ip = dralavioModel.MasterIp;
 
@@ -1090,11 +1089,10 @@ rules:
             foreach (var idenitfyer in decision.Keys)
             {
                 var status = "NotReady";
-                // The tool is checked whenever the flag has a value, even when that value is
-                // false.
+                // The tool is checked only when its flag is true.
                 if (decision[idenitfyer].HasValue)
                 {
-                    if (decision[idenitfyer].HasValue)
+                    if (decision[idenitfyer].Value)
                     {
                         if (idenitfyer == "Filebeat")
                         {
@@ -1146,7 +1144,7 @@ rules:
             string status = "NotReady";
             var check = dralavioModel.Keycloak;
 
-            if (check.HasValue && check.HasValue)
+            if (check.HasValue && check.Value)
             {
                 string command = $"kubectl get pod -A -l app=" + key.ToLower() + " --no-headers 2> /dev/null";
                 var helper = new Helper(Log);
@@ -1328,7 +1326,7 @@ rules:
             string status = "NotReady";
             var check = dralavioModel.Certman;
 
-            if (check.HasValue && check.HasValue)
+            if (check.HasValue && check.Value)
             {
                 string command = "kubectl get deployments -A -l app.kubernetes.io/instance=" + statusKey.ToLower() + " --no-headers 2> /dev/null";
                 status = DeploymentStatus(command, statusKey, status);
@@ -1350,7 +1348,7 @@ rules:
             string status = "NotReady";
             var check = dralavioModel.Opa;
 
-            if (check.HasValue && check.HasValue)
+            if (check.HasValue && check.Value)
             {
                 string command = "kubectl get deployments -A -l " + selectNamespaceName + " --no-headers 2> /dev/null";
                 // The text after '=' in the selector, "gatekeeper", is what DeploymentStatus looks
@@ -1373,7 +1371,7 @@ rules:
             string status = "NotReady";
             var check = dralavioModel.Ingress;
 
-            if (check.HasValue && check.HasValue)
+            if (check.HasValue && check.Value)
             {
                 string command = "kubectl get deployments -A -l app.kubernetes.io/name=" + statusKey.ToLower() + " --no-headers 2> /dev/null";
                 status = DeploymentStatus(command, statusKey, status);
@@ -1403,7 +1401,7 @@ rules:
 
                 if (decision[package].HasValue)
                 {
-                    if (decision[package].HasValue)
+                    if (decision[package].Value)
                     {
                         string identity = "app.kubernetes.io/name=" + package.ToLower();
                         if (package == "KubeOps-Dashboard")
@@ -1446,7 +1444,7 @@ rules:
                                 
                                 if (port == 0)
                                 {
-                                    port = GetDefaultNodeport(package);
+                                    port = GetDefaultNodeport(package.ToLower());
                                 }
                                 curlcmd = "curl -ILs " + QuoteShellArgument("http://" + ip + ":" + port + "/app/login") + " 2> /dev/null";
                             }
@@ -1522,7 +1520,7 @@ rules:
             string statusKey = "Velero";
             string status = "NotReady";
             var check = dralavioModel.Velero;
-            if (check.HasValue && check.HasValue)
+            if (check.HasValue && check.Value)
             {
                 string command = "kubectl get deployments -A -l app.kubernetes.io/name=" + statusKey.ToLower() + " --no-headers 2> /dev/null";
                 status = DeploymentStatus(command, statusKey, status);

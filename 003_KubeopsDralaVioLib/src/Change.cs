@@ -831,7 +831,7 @@ namespace Kubeops.DralaVio.Lib
         private bool CheckProjectInHarborRepo(DralavioModel dralavioModel, string harborUser, string harborProjectAdress, string projectName)
         {
             string response = RunProcess("curl", System.IO.Directory.GetCurrentDirectory(), "-u", $"{harborUser}:{dralavioModel.HarborValues!.Harborpass}", harborProjectAdress);
-            if (response != null || response.Contains("Connection refused"))
+            if (response != null && !response.Contains("Connection refused"))
             {
                 var projectresbonse = "\"name\":\"" + projectName + "\"";
                 string pattern = projectresbonse;

@@ -321,6 +321,9 @@ namespace Kubeops.DralaVio.Lib
       }
 
       Apply KubeCtlApply = new Apply(dralavioModelV5, Log);
+      // The progress output reads the newest state file into its own Apply, not into the one at
+      // work.
+      Apply progressApply = new Apply(dralavioModelV5, Log);
 
       Dictionary<string, int> channelsToZero = new Dictionary<string, int>();
 
@@ -352,14 +355,13 @@ namespace Kubeops.DralaVio.Lib
 
         int dotCount = 0;
         var previousDots = 0;
-        // The loop ends only when _configCompleted is set, and that happens only after an apply
-        // that returns 0.
+        // The loop ends when _configCompleted is set, once the apply has returned.
         while (!_configCompleted)
         {
 
           StringBuilder sb = new StringBuilder();
 
-          KubeCtlApply.ApplyOutput(sb);
+          progressApply.ApplyOutput(sb);
           if (dotCount == 10) { dotCount = 0; }
           dotCount++;
 
@@ -394,16 +396,19 @@ namespace Kubeops.DralaVio.Lib
         configCompletedEvent.Set();
         return;
       });
-      // Start the printing thread
+      // Start the printing thread; in the background, so it never keeps the process alive
+      printingThread.IsBackground = true;
       printingThread.Start();
 
       // The flag is set under a lock right after ApplyConfig returns, so the thread sees
       // completion on its next pass.
       lock (resultLock)
       {
-        result = KubeCtlApply.ApplyConfig(dralavioModelV5, channelsToZero);
-
-        if (result == 0)
+        try
+        {
+          result = KubeCtlApply.ApplyConfig(dralavioModelV5, channelsToZero);
+        }
+        finally
         {
           _configCompleted = true;
         }
@@ -961,14 +966,11 @@ namespace Kubeops.DralaVio.Lib
       switch (ressource)
       {
         case "cluster":
-          drain.Cluster(draintarget);
-          break;
+          return drain.Cluster(draintarget);
         case "zone":
-          drain.Zone(draintarget);
-          break;
+          return drain.Zone(draintarget);
         case "node":
-          drain.Node(draintarget);
-          break;
+          return drain.Node(draintarget);
         default:
           this.Log.Error(logChannel, "The given resource '" + ressource + "' is not defined", false);
           break;
@@ -1055,14 +1057,11 @@ namespace Kubeops.DralaVio.Lib
       switch (ressource)
       {
         case "cluster":
-          uncordon.Cluster(uncordontarget);
-          break;
+          return uncordon.Cluster(uncordontarget);
         case "zone":
-          uncordon.Zone(uncordontarget);
-          break;
+          return uncordon.Zone(uncordontarget);
         case "node":
-          uncordon.Node(uncordontarget);
-          break;
+          return uncordon.Node(uncordontarget);
         default:
           this.Log.Error(logChannel, "The given resource '" + ressource + "' is not defined", false);
           break;
@@ -1196,12 +1195,12 @@ namespace Kubeops.DralaVio.Lib
     }
 
     /// <summary>
-    /// Returns the newest dralavio_*.yaml under this.kubeopsroot, or null when there is none.
+    /// Returns the newest dralavio_*.yaml under kubeopsroot, or null when there is none.
     /// </summary>
     public string CheckForDralavioYaml(string kubeopsroot)
     {
 
-      string[] files = Directory.GetFiles(this.kubeopsroot, "dralavio_*.yaml");
+      string[] files = Directory.GetFiles(kubeopsroot, "dralavio_*.yaml");
 
       string inputPath = null;
 

@@ -24,10 +24,8 @@ public static class ModelConverter
         // independent, and building it costs a full validation pass.
         var configV4 = new MapperConfiguration(cfg =>
         {
-            // RookValues exists in V5 but is ignored here, so the converted model never carries
-            // it. The V4 value is not copied even when present.
-            cfg.CreateMap<AlphaV4.DralavioModel, model.AlphaV5.DralavioModel>()
-                .ForMember(dest => dest.RookValues, opt => opt.Ignore());
+            cfg.CreateMap<AlphaV4.DralavioModel, model.AlphaV5.DralavioModel>();
+            cfg.CreateMap<AlphaV4.RookValues, model.AlphaV5.RookValues>();
             // Nested types that are unchanged between V4 and V5 still need a map here so that
             // their parent members pass validation.
             cfg.CreateMap<AlphaV4.Zone, model.AlphaV5.Zone>();
@@ -233,13 +231,12 @@ public static class ModelConverter
         {
             // Fields new in V3 are handled in three ways. createCluster and UpdateRegistry become
             // the string "true". Velero becomes the string "false", so converted configs do not
-            // enable it. KubeOpsRoot, LimaRoot, HeadlampValues and VeleroValues are left unset.
+            // enable it. KubeOpsRoot, LimaRoot and VeleroValues are left unset.
             cfg.CreateMap<AlphaV2.DralavioModel, model.AlphaV3.DralavioModel>()
                 .ForMember(dest => dest.createCluster, opt => opt.MapFrom(src => "true"))
                 .ForMember(dest => dest.UpdateRegistry, opt => opt.MapFrom(src => "true"))
                 .ForMember(dest => dest.KubeOpsRoot, opt => opt.Ignore())
                 .ForMember(dest => dest.LimaRoot, opt => opt.Ignore())
-                .ForMember(dest => dest.HeadlampValues, opt => opt.Ignore())
                 .ForMember(dest => dest.Velero, opt => opt.MapFrom(src => "false"))
                 .ForMember(dest => dest.VeleroValues, opt => opt.Ignore());
             // Unchanged nested types still need a map here so that their parent members pass
@@ -290,6 +287,7 @@ public static class ModelConverter
             cfg.CreateMap<AlphaV2.PrometheusResources, model.AlphaV3.PrometheusResources>();
             cfg.CreateMap<AlphaV2.OpaValues, model.AlphaV3.OpaValues>();
             cfg.CreateMap<AlphaV2.Service, model.AlphaV3.Service>();
+            cfg.CreateMap<AlphaV2.HeadlampValues, model.AlphaV3.HeadlampValues>();
             // secretName is new in V3 and has no V2 source, so it stays unset.
             cfg.CreateMap<AlphaV2.CertmanValues, model.AlphaV3.CertmanValues>()
             .ForMember(dest => dest.secretName,opt => opt.Ignore());
@@ -398,6 +396,7 @@ public static class ModelConverter
         // destination member has a source; these two lines then overwrite them with the V1
         // top-level Postgrespass and Redispass values. Removing either line leaves the constant in
         // the result.
+        dralavioModelV2.HarborValues ??= new model.AlphaV2.HarborValues();
         dralavioModelV2.HarborValues.databasePassword = dralavioModelV1.Postgrespass;
         dralavioModelV2.HarborValues.redisPassword = dralavioModelV1.Redispass;
         // The V2 version string is stamped after mapping so the copied V1 string does not survive.

@@ -8,7 +8,7 @@ namespace Kubeops.DralaVio.Lib
         /// <summary>
         /// Returns the root folder and the lima folder. When KUBEOPSROOT is unset, both variables
         /// are set for this process to /var/kubeops and /var/kubeops/lima. When KUBEOPSROOT is set,
-        /// LIMAROOT is read as is and may be null.
+        /// LIMAROOT is read, and is KUBEOPSROOT/lima when unset.
         /// </summary>
         public static (string kubeopsroot, string limaroot) SetKubeopsroot()
         {
@@ -24,7 +24,7 @@ namespace Kubeops.DralaVio.Lib
                 Environment.SetEnvironmentVariable("LIMAROOT", LimaRoot);
             }
             else {
-                LimaRoot = Environment.GetEnvironmentVariable("LIMAROOT");
+                LimaRoot = Environment.GetEnvironmentVariable("LIMAROOT") ?? Path.Combine(KubeOpsRoot, "lima");
             }
             return (KubeOpsRoot, LimaRoot);
         }

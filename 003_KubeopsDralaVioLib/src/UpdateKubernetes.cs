@@ -114,6 +114,7 @@ public class UpdateKubernetes
 			// step. The lookup throws if the node name is absent, and the outer catch handles
 			// that.
 			string currentVersion = versions[clusterMaster];
+			string clusterMasterName = clusterMaster;
 			string desiredVersion = dralavioModel.KubernetesVersion;
             if (!CheckK8sVersion(desiredVersion))
             {
@@ -231,16 +232,16 @@ public class UpdateKubernetes
 				fioFile = new DralaVio.Lib.Helper(Log)
 					.ModelToFioFile<ClusterStorageModel>(clusterMasterModel);
 				fioFile.Writer.Write(fullPath, fioFile.Tree, "yaml");
-				// currentVersion and desiredVersion still hold whatever the check loop last read.
-				// With two zones that both list masters, that is the last node checked before the
-				// loop stopped, not necessarily the cluster master.
+				// The cluster master goes from its own version to its own desired one.
+				currentVersion = versions[clusterMasterName];
+				desiredVersion = desiredMasters.FirstOrDefault(master => master.Name == clusterMasterName)?.Kubeversion ?? currentVersion;
 				bool result = ApplyKubernetesVersion(clusterName, currentVersion, desiredVersion);
 			    Directory.Delete(dir, true);
 				// A failed cluster-master upgrade only logs a warning, and the per-node upgrades
 				// below still run.
 				if (!result)
 				{
-					Log.Warning(logChannel, "Upgrade of " + clusterMaster + " failed.", false);
+					Log.Warning(logChannel, "Upgrade of " + clusterMasterName + " failed.", false);
 				}
 
 				//Upgrade of all other nodes
@@ -307,8 +308,7 @@ public class UpdateKubernetes
 								return -1;
 							}
 							// desiredMasters holds masters from every zone, so each worker zone
-							// re-checks all masters first. desiredVersion here is the value left
-							// from the last node handled, not the version of each master.
+							// re-checks all masters first, each against its own version.
 							foreach (Master master in desiredMasters)
 							{
 								clusterMaster = master.Name;
@@ -316,6 +316,7 @@ public class UpdateKubernetes
 								// refreshed list. The ContainsKey check below comes too late to
 								// prevent that.
 								currentVersion = versions[clusterMaster];
+								desiredVersion = master.Kubeversion;
 								Log.Info(logChannel, "current version: " + currentVersion, false);
 								Log.Info(logChannel, "desired version: " + desiredVersion, false);
 

@@ -655,7 +655,7 @@ public class Verify
                 }
               }
             },
-            ""logtashValues"": {
+            ""logstashValues"": {
               ""type"": ""object"",
               ""properties"": {
                 ""namespace"": {
@@ -945,7 +945,7 @@ public class Verify
             ""redispass"",
             ""redis"",
             ""harborValues"",
-            ""logtashValues"",
+            ""logstashValues"",
             ""prometheusValues"",
             ""headlampValues""
           ]
@@ -1061,7 +1061,7 @@ public class Verify
                                 ""name"": {
                                   ""type"": ""string""
                                 },
-                                ""ipAddress"": {
+                                ""ipAdress"": {
                                   ""type"": ""string""
                                 },
                                 ""user"": {
@@ -1767,7 +1767,7 @@ public class Verify
                 }
               }
             },
-            ""logtashValues"": {
+            ""logstashValues"": {
               ""type"": ""object"",
               ""properties"": {
                 ""namespace"": {
@@ -2058,7 +2058,7 @@ public class Verify
             ""redispass"",
             ""redis"",
             ""harborValues"",
-            ""logtashValues"",
+            ""logstashValues"",
             ""prometheusValues"",
             ""headlampValues""
           ]
