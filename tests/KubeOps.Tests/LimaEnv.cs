@@ -75,7 +75,8 @@ internal class LimaEnv
             // ContainerManager needs podman's run folder of a user other than root.
             Directory.CreateDirectory($"/tmp/podman-run-{Environment.GetEnvironmentVariable("UID") ?? RunId()}/containers");
         }
-        var plugins = EngineTests.PluginFolder(TestDir.Built(Path.Combine("stubs", "Cmd"), "cmd.dll"));
+        var plugins = Path.Combine(Root, "plugins");
+        Directory.Move(EngineTests.PluginFolder(TestDir.Built(Path.Combine("stubs", "Cmd"), "cmd.dll")), plugins);
         Directory.CreateDirectory(Path.Combine(Root, "kosi"));
         System.IO.File.WriteAllText(Path.Combine(Root, "kosi", "config.yaml"),
             $"apiversion: kubeops/kosi/config/v1\nspec:\n  hub: {Hub}\n  plugins: {plugins}\n  workspace: /tmp\n  logging: info\n  housekeeping: true\n  proxy: 'false'\n");
@@ -103,6 +104,12 @@ internal class LimaEnv
     public void Package(string owner, string name, string version, string install, string update, params (string name, string text)[] files)
     {
         var dir = TestDir.With([("package.yaml", $"name: {name}\nversion: {version}\ninstall:\n  tasks: {install}\nupdate:\n  tasks: {update}\n"), .. files]);
+        PackageFolder(owner, name, version, dir);
+    }
+
+    /// <summary>Puts the files of a folder into the hub as owner/name:version.</summary>
+    public void PackageFolder(string owner, string name, string version, string dir)
+    {
         Directory.CreateDirectory(Path.Combine(Hub, owner));
         new KubeOps.Commons.Archive.Archive().Compress(
             Directory.GetFiles(dir).ToDictionary(Path.GetFileName, f => f), Path.Combine(Hub, owner, $"{name}_{version}.kosi"));
