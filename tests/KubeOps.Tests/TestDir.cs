@@ -56,6 +56,8 @@ internal class LogRecorder : IChannelObserver
     /// <summary>The messages logged since the last call.</summary>
     public List<string> Take()
     {
+        // The libraries set the shared default channel's level when they start.
+        LoggingManager.Instance.SetLogLevel(ILogging.channelDefault, LoggingLevel.Debug3);
         lock (messages)
         {
             var taken = messages.ToList();
