@@ -202,6 +202,7 @@ public class DralavioTests
     public void FillsDefaultsAndFindsFilesAndObjects()
     {
         var env = new DralavioEnv();
+        Environment.SetEnvironmentVariable("LIMAROOT", null);
         var lib = new KubeOpsLib(LoggingLevel.Info);
         var model = new YamlDotNet.Serialization.DeserializerBuilder().Build().Deserialize<DralavioModel>(DralavioEnv.State);
 

@@ -51,4 +51,14 @@ public class KosiTests
         var ex = Assert.Throws<Exception>(() => kosi.Pull("demo/nothere:1.0.0", target, null, null));
         Assert.StartsWith("Package demo/nothere:1.0.0 not found in hub", ex.Message);
     }
+
+    [Fact]
+    public void WritesADefaultConfigWhenThereIsNone()
+    {
+        var (env, _) = Hub();
+        System.IO.File.Delete(Path.Combine(env.Root, "kosi", "config.yaml"));
+
+        new Kubeops.Lima.Lib.KosiManager(LoggingManager.Instance);
+        Assert.Contains("housekeeping: true", System.IO.File.ReadAllText(Path.Combine(env.Root, "kosi", "config.yaml")));
+    }
 }

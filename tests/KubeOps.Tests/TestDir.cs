@@ -36,6 +36,10 @@ internal static class TestDir
 internal class LogRecorder : IChannelObserver
 {
     public static readonly LogRecorder Default = Attach();
+
+    /// <summary>The program joins an observer to "default" before it logs; so do the tests.</summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void AttachDefault() => Default.Take();
     private readonly List<string> messages = new();
 
     private static LogRecorder Attach()
