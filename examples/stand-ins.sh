@@ -4,7 +4,7 @@
 # built if plugin.
 set -euo pipefail
 repo=$(cd "$(dirname "${BASH_SOURCE[0]}")/.." && pwd)
-dotnet build "$repo/KubeOps.sln" -v q -nologo >/dev/null
+build=$(dotnet build "$repo/KubeOps.sln" -v q -nologo 2>&1) || { echo "$build"; exit 1; }
 export PATH=$repo/stubs/bin:$PATH
 export KUBEOPSROOT=$(mktemp -d) KUBECTL_STATE=$(mktemp -d) PODMAN_STATE=$(mktemp -d)
 export LIMAROOT=$KUBEOPSROOT/lima HELM_RECORD=$KUBEOPSROOT/helm-calls.txt

@@ -291,8 +291,7 @@ internal class Change
 
     /// <summary>
     /// Returns 0 after Ansible succeeds. On platforms other than Linux, Ansible is skipped and 0 is
-    /// still returned once the files are written. Unlike Auditlog, it never saves the new runtime
-    /// to storage.
+    /// still returned once the files are written.
     /// </summary>
     public int Runtime(string clusterName, string containerRuntime, int parallel)
     {
@@ -385,6 +384,8 @@ internal class Change
                 return 1;
             }
 
+        cluster.SetElement("config.containerRuntime", containerRuntime);
+        storageManager.SetClusterByName(clusterName, cluster);
         return returnCode;
     }
 
@@ -485,7 +486,7 @@ internal class Change
                 Inventorymodel.all.children.runtimeMasters = new Dictionary<string, Dictionary<string, HostsModel>>();
                 var masters = new Dictionary<string, HostsModel>();
                 foreach (var mastersIterator in ClusterStorage.nodes.masters)
-                    if (!mastersIterator.Key.Contains(clustermaster))
+                    if (mastersIterator.Key != clustermaster)
                     {
                         //init
                         var h1 = new HostsModel();

@@ -88,8 +88,9 @@ public class Helper
 
     /// <summary>
     /// Runs a program, through bash -c when useShell is set, else as the command's first word with
-    /// the rest as its arguments (quotes reach the program as written). Returns true when it exits
-    /// with 0; on failure stderr is added to stdout. With wait off it returns true at once.
+    /// the rest split into arguments as a command line is (double quotes group words and are
+    /// removed). Returns true when it exits with 0; on failure stderr is added to stdout. With wait
+    /// off it returns true at once.
     /// </summary>
     public bool RunCommand(string command, string workingDirectory, out string stdout, bool useShell, bool wait)
     {

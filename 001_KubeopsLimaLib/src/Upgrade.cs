@@ -122,7 +122,7 @@ public class Upgrade
             // The version must match exactly, but the name is only tested for containing
             // "ubernetes", so any package whose name contains that text and has the same version
             // counts as local files for the target.
-            if (pckg.name.Contains("ubernetes") && kubernetesVersion == pckgVersion)
+            if (pckg.name.Contains("ubernetes") && kubernetesVersion == pckgVersion && pckg.status != PackageStatus.remote)
             {
                 containsRightVersion = true;
             }
@@ -628,9 +628,8 @@ public class Upgrade
                 foreach (var master in mastersDictionary)
                 {
                     // The cluster master is excluded from upgradeMasters because it is upgraded in
-                    // its own group. This is a substring test, so a master whose key is contained
-                    // in the clusterMaster name, such as "m1" inside "m10", is also skipped.
-                    if (!clusterMaster.Contains(master.Key))
+                    // its own group.
+                    if (master.Key != clusterMaster)
                     {
                         HostsModel hostsModel = new HostsModel();
                         hostsModel.ansible_user = master.Value.user;

@@ -1578,6 +1578,7 @@ rules:
                 }
                 i++;
             }
+            var log = new KubeOpsLib(LoggingLevel.Debug1);
             var buffer2 = new StringBuilder();
 
             if (files.Length > 0)

@@ -70,7 +70,7 @@ public class FioTests
         IFile file = new File();
         Assert.Throws<Exception>(() => file.Reader.Read("x.xml", "xml"));
         Assert.Throws<Exception>(() => file.Writer.Serialize("xml"));
-                file.Tree.SetElement("a", "b");
+        file.Tree.SetElement("a", "b");
         Assert.Throws<InvalidOperationException>(() => file.Tree.GetList("missing"));
         Assert.Throws<KeyNotFoundException>(() => file.Tree.GetSubTreeList("zzz"));
     }
@@ -152,7 +152,9 @@ public class ArchiveAndWorkspaceTests
         Assert.Equal(2, workspace.Cleanup().Count);
         Assert.False(Directory.Exists(first.Path));
 
-        var kept = new Workspace(dir, cleanup: false).Create("kept");
+        var keeping = new Workspace(dir, cleanup: false);
+        var kept = keeping.Create("kept");
+        Assert.Single(keeping.Cleanup());
         Assert.True(Directory.Exists(kept.Path));
     }
 }

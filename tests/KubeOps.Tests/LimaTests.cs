@@ -4,18 +4,22 @@ namespace KubeOps.Tests;
 
 public class LimaTests
 {
-    private const string NodeConfig = """
-        apiVersion: lima/nodeconfig/v1alpha1
-        clusterName: example
-        spec:
-          masters:
-            - {host: 127.0.0.11, user: USER, password: secret}
-          workers:
-            - {host: 127.0.0.12, user: USER, password: secret}
+    /// <summary>A node config of cluster "example" with these masters and workers.</summary>
+    private static string NodeConfig(string[] masters, params string[] workers) =>
+        "apiVersion: lima/nodeconfig/v1alpha1\nclusterName: example\nspec:\n  masters:\n" + Entries(masters) + "  workers:\n" + Entries(workers);
 
-        """;
+    private static string Entries(string[] hosts) => string.Concat(hosts.Select(host => $"    - {{host: {host}, user: USER, password: secret}}\n"));
+
+    /// <summary>Two masters whose addresses contain, or are contained in, the cluster master's, and a worker.</summary>
+    private static readonly string Masters = NodeConfig(["127.0.0.1", "127.0.0.100"], "127.0.0.2");
 
     private static string Inventory(LimaEnv env) => System.IO.File.ReadAllText(Path.Combine(env.LimaRoot, "ansibleRun", "inventory.yaml"));
+
+    private static IEnumerable<object> Hosts(LimaEnv env, string group)
+    {
+        dynamic inventory = new YamlDotNet.Serialization.Deserializer().Deserialize<dynamic>(Inventory(env));
+        return ((IDictionary<object, object>)inventory["all"]["children"][group]["hosts"]).Keys;
+    }
 
     [Fact]
     public void CreatesAClusterAndItsNodesAndDeletesOne()
@@ -26,7 +30,7 @@ public class LimaTests
         Assert.Contains("127.0.0.10:", env.Storage());
 
         Environment.SetEnvironmentVariable("PODMAN_FAIL_HOSTS", "127.0.0.12");
-        Assert.Equal(0, lima.CreateNodes(env.File("nodes.yaml", NodeConfig)));
+        Assert.Equal(0, lima.CreateNodes(env.File("nodes.yaml", NodeConfig(["127.0.0.11"], "127.0.0.12"))));
         Assert.Contains("Node joined successfully: 127.0.0.11", env.Log());
         Assert.Contains("Node failed to join: 127.0.0.12", env.Log());
         Assert.Contains("127.0.0.11:", env.Storage());
@@ -38,6 +42,11 @@ public class LimaTests
         Assert.Equal(0, lima.Delete("example", "127.0.0.11"));
         Assert.Contains("deleteNode:", Inventory(env));
         Assert.DoesNotContain("127.0.0.11", env.Storage());
+
+        // An address whose last label is one character.
+        var other = LimaEnv.ClusterConfig.Replace("clusterName: example", "clusterName: other").Replace("127.0.0.10", "127.0.0.1");
+        Assert.Equal(0, lima.CreateCluster(env.File("other.yaml", other)));
+        Assert.Contains("apiEndpointIP: 127.0.0.1\n", env.Storage("other"));
     }
 
     [Fact]
@@ -54,10 +63,14 @@ public class LimaTests
         Assert.Contains("auditLog: true", env.Storage());
         Assert.Equal(1, lima.ChangeAuditlog("example", true));
 
+        Assert.Equal(0, lima.CreateNodes(env.File("masters.yaml", Masters)));
         Assert.Equal(0, lima.ChangeRuntime("example", "crio", 2));
         Assert.Contains("runtimeClustermaster:", Inventory(env));
+        Assert.Equal(["127.0.0.1", "127.0.0.100"], Hosts(env, "runtimeMasters"));
         Assert.Contains("newContainerRuntime: crio", System.IO.File.ReadAllText(Path.Combine(env.LimaRoot, "ansible", "vars.yaml")));
-        Assert.Equal(1, lima.ChangeRuntime("example", "containerd", 1));
+        Assert.Contains("containerRuntime: crio", env.Storage());
+        Assert.Equal(1, lima.ChangeRuntime("example", "crio", 1));
+        Assert.Equal(0, lima.ChangeRuntime("example", "containerd", 1));
     }
 
     [Fact]
@@ -72,6 +85,8 @@ public class LimaTests
         Assert.Contains("| mytools", env.Log());
         Assert.Equal(0, lima.GetOverlay());
 
+        Assert.Equal(-1, lima.UpgradeApply("example", "1.30.2", 1));
+        Assert.Contains("Failed to find local files of desired version.", env.Log());
         Assert.Equal(0, lima.PullMaintenance(["kubeops/kubernetes:1.30.2"]));
         Assert.True(System.IO.File.Exists(Path.Combine(env.LimaRoot, "packages", "kubernetes-1.30.2", "imagelist.yaml")));
         Assert.Equal(-1, lima.PullMaintenance(["kubeops/nothere:1.0.0"]));
@@ -90,8 +105,10 @@ public class LimaTests
         Assert.Contains("1.30.2", plan.ToString());
         Assert.DoesNotContain("1.30.1", plan.ToString());
 
+        Assert.Equal(0, lima.CreateNodes(env.File("masters.yaml", Masters)));
         Assert.Equal(0, lima.UpgradeApply("example", "1.30.2", 1));
         Assert.Contains("upgradeClustermaster:", Inventory(env));
+        Assert.Equal(["127.0.0.1", "127.0.0.100"], Hosts(env, "upgradeMasters"));
         Assert.Contains("kubernetesVersion: 1.30.2", env.Storage());
     }
 

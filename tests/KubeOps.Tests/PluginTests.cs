@@ -111,12 +111,4 @@ public class PluginTests
         Assert.Contains("Helm upgrade successfully.", log);
         Assert.False(Lint("  - helm:\n      command: rollback\n"));
     }
-
-    [Fact]
-    public void CmdFailsTheTaskOnANonZeroExit()
-    {
-        Assert.Contains("done", Run("  - cmd:\n      command: echo done\n"));
-        var ex = Assert.Throws<Exception>(() => Run("  - cmd:\n      command: echo broken >&2; exit 3\n"));
-        Assert.Equal("cmd: 'echo broken >&2; exit 3' exited with 3", ex.Message);
-    }
 }

@@ -259,7 +259,7 @@ namespace Kubeops.Lima.Lib.Verify
                 },
                 ""registry"": {
                     ""type"": ""string"",
-                    ""pattern"": ""^(?:[a-z0-9](?:[a-z0-9-]{0,61}[a-z0-9])?\\.)*[a-z0-9][a-z0-9-]{0,61}[a-z0-9](\\/.*)?$""
+                    ""pattern"": ""^(?:[a-z0-9](?:[a-z0-9-]{0,61}[a-z0-9])?\\.)*[a-z0-9](?:[a-z0-9-]{0,61}[a-z0-9])?(\\/.*)?$""
                 },
                 ""useInsecureRegistry"": {
                     ""type"": [ ""string"", ""boolean"" ],
@@ -275,7 +275,7 @@ namespace Kubeops.Lima.Lib.Verify
                 },
                 ""apiEndpoint"": {
                     ""type"": ""string"",
-                    ""pattern"": ""^(?:[a-z0-9](?:[a-z0-9-]{0,61}[a-z0-9])?\\.)*[a-z0-9][a-z0-9-]{0,61}[a-z0-9](?::\\d+)?$""
+                    ""pattern"": ""^(?:[a-z0-9](?:[a-z0-9-]{0,61}[a-z0-9])?\\.)*[a-z0-9](?:[a-z0-9-]{0,61}[a-z0-9])?(?::\\d+)?$""
                 },
                 ""serviceSubnet"": {
                     ""type"": ""string"",
