@@ -13,9 +13,7 @@ public class FioTests
     [Fact]
     public void ReadsYamlAndJsonAndWritesBothFormats()
     {
-        var dir = TestDir.New();
-        System.IO.File.WriteAllText(Path.Combine(dir, "a.yaml"), "name: demo\nspec:\n  replicas: 2\n  tags: [x, y]\n");
-        System.IO.File.WriteAllText(Path.Combine(dir, "b.json"), "{\"spec\": {\"replicas\": 3, \"extra\": true}\n}");
+        var dir = TestDir.With(("a.yaml", "name: demo\nspec:\n  replicas: 2\n  tags: [x, y]\n"), ("b.json", "{\"spec\": {\"replicas\": 3, \"extra\": true}\n}"));
 
         IFile yaml = new File();
         yaml.Reader.Read(Path.Combine(dir, "a.yaml"));
@@ -119,9 +117,7 @@ public class ArchiveAndWorkspaceTests
     [Fact]
     public void CompressesAndExtractsTarGz()
     {
-        var dir = TestDir.New();
-        System.IO.File.WriteAllText(Path.Combine(dir, "one.txt"), "first");
-        System.IO.File.WriteAllText(Path.Combine(dir, "two.txt"), "second");
+        var dir = TestDir.With(("one.txt", "first"), ("two.txt", "second"));
         var archive = new KubeOps.Commons.Archive.Archive();
         var target = Path.Combine(dir, "a.tar.gz");
 
