@@ -66,8 +66,8 @@ public class Archive : IArchive
     /// <inheritdoc cref="IArchive" />
     public void Extract(string archiveFilepath, string destinationFolder)
     {
-        // This stream is not disposed here; the stream overload closes it.
-        Stream fileStream = File.OpenRead(archiveFilepath);
+        // Disposed here too, for when the stream overload throws before closing it.
+        using Stream fileStream = File.OpenRead(archiveFilepath);
         Extract(fileStream, destinationFolder);
     }
 }

@@ -99,6 +99,7 @@ namespace Helm
             catch (Exception)
             {
                 sandbox.GetLoggingManager().Error("plugin-helm","Failed to get flags from package.kosi");
+                return false;
             }
             // valuesParams
             string valuesParams = string.Empty;
