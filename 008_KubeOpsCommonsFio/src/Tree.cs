@@ -99,14 +99,14 @@ namespace KubeOps.Commons.Fio
         {
             try
             {
-                // A missing key gives null from SelectToken and a NullReferenceException here,
-                // which is not turned into InvalidOperationException.
+                // A missing key gives null from SelectToken and a NullReferenceException here, which
+                // is turned into InvalidOperationException below.
                 return new Tree(((JToken)Map).SelectToken(key).ToObject<IDictionary<string, object>>());
             }
-            catch (InvalidOperationException e)
+            catch (Exception e)
             {
                 // A non-object token, such as a list or scalar, cannot convert to a dictionary and
-                // lands here.
+                // lands here too.
                 throw new InvalidOperationException("Cannot find dictionary type in file and key: " + key + " \n" + e.Message);
             }
         }
@@ -120,9 +120,8 @@ namespace KubeOps.Commons.Fio
         public Dictionary<int, ITree> GetSubTreeList(string key)
         {
             Dictionary<int, ITree> dictionary = new Dictionary<int, ITree>();
-            // This is a substring match on all flattened keys, so "a" passes if any key contains
-            // that letter.
-            if (!GetAllKeys().Any(rootKey => rootKey.Contains(key)))
+            // The key must be a flattened key or the start of one, ending at a dot.
+            if (!GetAllKeys().Any(rootKey => rootKey == key || rootKey.StartsWith(key + ".")))
             {
                 throw new KeyNotFoundException();
             }
@@ -139,7 +138,8 @@ namespace KubeOps.Commons.Fio
                     // "items[1].spec".
                     parts[0] = baseKey + "[" + index + "]";
                     var joined = string.Join(".", parts.ToArray());
-                    var subTree = GetSubTree(joined);
+                    // An element without the key is skipped.
+                    var subTree = ((JToken)Map).SelectToken(joined) != null ? GetSubTree(joined) : null;
                     if (subTree != null)
                     {
                         dictionary.Add(index, subTree);
@@ -210,12 +210,11 @@ namespace KubeOps.Commons.Fio
 
             if (jToken is JArray ja)
             {
-                // The index may be given as "2" or "[2]". The list is appended to unless the index
-                // is below the last position, so index 2 of a three item list appends rather than
-                // replacing.
-                if (((JArray)jToken).ToArray().Length - 1 > int.Parse(key.Trim(new char[] { '[', ']' })))
+                // The index may be given as "2" or "[2]". An existing index is replaced, and any
+                // other index appends.
+                if (((JArray)jToken).ToArray().Length > int.Parse(key.Trim(new char[] { '[', ']' })))
                 {
-                    jToken.SelectToken(key).Replace(value);
+                    ja[int.Parse(key.Trim(new char[] { '[', ']' }))].Replace(value);
                 }
                 else
                 {
@@ -263,10 +262,10 @@ namespace KubeOps.Commons.Fio
             }
             catch (Exception)
             {
-                // The list index rule is the same as in SetElement: an index below the last
-                // position replaces, and any other index appends.
-                if (((JArray)((JToken)Map).SelectToken(keys)).ToArray().Length - 1 > int.Parse(key.Trim(new char[] { '[', ']' })))
-                    ((JToken)Map).SelectToken(keys).SelectToken(key).Replace(value.Map);
+                // The list index rule is the same as in SetElement: an existing index replaces, and
+                // any other index appends.
+                if (((JArray)((JToken)Map).SelectToken(keys)).ToArray().Length > int.Parse(key.Trim(new char[] { '[', ']' })))
+                    ((JArray)((JToken)Map).SelectToken(keys))[int.Parse(key.Trim(new char[] { '[', ']' }))].Replace(value.Map);
                 else
                     ((JArray)((JToken)Map).SelectToken(keys)).Add(JObject.FromObject(value.Map));
             }
@@ -350,8 +349,8 @@ namespace KubeOps.Commons.Fio
             }
             catch (Exception)
             {
-                if (((JArray)((JToken)Map).SelectToken(keys)).ToArray().Length - 1 > int.Parse(key.Trim(new char[] { '[', ']' })))
-                    ((JToken)Map).SelectToken(keys).SelectToken(key).Replace(JArray.FromObject(value));
+                if (((JArray)((JToken)Map).SelectToken(keys)).ToArray().Length > int.Parse(key.Trim(new char[] { '[', ']' })))
+                    ((JArray)((JToken)Map).SelectToken(keys))[int.Parse(key.Trim(new char[] { '[', ']' }))].Replace(JArray.FromObject(value));
                 else
                     ((JArray)((JToken)Map).SelectToken(keys)).Add(JArray.FromObject(value));
             }
@@ -366,9 +365,8 @@ namespace KubeOps.Commons.Fio
             {
                 IList<string> keyList = new List<string>();
                 var dictionary = new Dictionary<string, string>();
-                // JObject.FromObject is used on Map, so a tree whose root is a JArray cannot be
-                // listed.
-                ParseJson(JObject.FromObject(Map), dictionary);
+                // A tree whose root is a JArray lists the keys of its elements.
+                ParseJson(Map, dictionary);
                 keyList = dictionary.Keys.ToList();
                 for (var index = 0; index < keyList.Count; index++)
                 {

@@ -41,7 +41,7 @@ namespace KubeOps.Commons.Fio
 
                 try
                 {
-                    deserializedObject = JsonConvert.DeserializeObject<ExpandoObject>(jsonString, converter);
+                    deserializedObject = JsonConvert.DeserializeObject<ExpandoObject>(jsonString, new JsonSerializerSettings { Converters = { converter }, DateParseHandling = DateParseHandling.None });
                 }
                 catch (Exception ex) when (ex is JsonSerializationException or InvalidCastException)
                 {
@@ -119,7 +119,7 @@ namespace KubeOps.Commons.Fio
         {
             using var stringReader = new StringReader(json);
             using var stringWriter = new StringWriter();
-            var jsonReader = new JsonTextReader(stringReader);
+            var jsonReader = new JsonTextReader(stringReader) { DateParseHandling = DateParseHandling.None };
             var jsonWriter = new JsonTextWriter(stringWriter) { Formatting = Newtonsoft.Json.Formatting.Indented };
             jsonWriter.WriteToken(jsonReader);
             return stringWriter.ToString();

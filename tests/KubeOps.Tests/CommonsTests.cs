@@ -63,6 +63,30 @@ public class FioTests
     }
 
     [Fact]
+    public void ReplacesListElementsByIndexAndKeepsDateStrings()
+    {
+        IFile file = new File();
+        file.Reader.Read(System.Text.Encoding.UTF8.GetBytes("tags: [x, y]\nitems:\n  - spec: {a: 1}\n  - other: 2\nlists: [[1], [2]]\n"));
+        var tree = file.Tree;
+
+        tree.SetElement("tags.1", "z");
+        Assert.Equal(["x", "z"], tree.GetList("tags").Select(t => t.ToString()));
+        Assert.Equal([0], tree.GetSubTreeList("items.spec").Keys);
+        tree.SetSubTree("items", "[1]", new Tree(new Dictionary<string, object> { ["b"] = 3 }));
+        tree.SetList("lists", "1", new List<object> { 3 });
+        Assert.Equal(3, (int)tree.GetElement("items[1].b"));
+        Assert.Equal(3, (int)tree.GetElement("lists[1][0]"));
+        Assert.Equal([2, 2], new[] { tree.GetList("items").Count, tree.GetList("lists").Count });
+        Assert.Equal(["a"], new Tree(new List<object> { new Dictionary<string, object> { ["a"] = 1 } }).GetAllKeys());
+
+        tree.SetElement("at", "2024-01-01T10:00:00+02:00");
+        foreach (var format in new[] { "json", "yaml" })
+        {
+            Assert.Contains("2024-01-01T10:00:00+02:00", System.Text.Encoding.UTF8.GetString(file.Writer.Serialize(format)));
+        }
+    }
+
+    [Fact]
     public void RefusesUnsupportedFormatsAndMissingLists()
     {
         IFile file = new File();
