@@ -119,7 +119,7 @@ public class V1 : IPlugin {
     string varname = m.Value.Replace('$', ' ').Trim();
     // The prefix "values" is rewritten, so "$values.a.b$" is looked up under
     // "config.mergedFioFiles.a" with element "b".
-    varname = varname.Replace("values", "config.mergedFioFiles");
+    varname = Regex.Replace(varname, "^values", "config.mergedFioFiles");
     sandbox!.GetLoggingManager().Debug3("default", "splittedvarname: " + varname);
     try {
       string[] splittedVarname = varname.Split(".");

@@ -32,7 +32,7 @@ public class V2 : IPlugin {
   private string replaceVar(Match m) {
     string replacement;
     string varname = m.Value.Replace('$', ' ').Trim();
-    varname = varname.Replace("values", "config.mergedFioFiles");
+    varname = Regex.Replace(varname, "^values", "config.mergedFioFiles");
     sandbox!.GetLoggingManager().Debug3("default", "splittedvarname: " + varname);
     try {
       string[] splittedVarname = varname.Split(".");
@@ -79,8 +79,8 @@ public class V2 : IPlugin {
   }
   
     /// <summary>
-    /// Lints each task's parameters with the plugin named by its key. The return code is always 0;
-    /// failing child lints are not counted.
+    /// Lints each task's parameters with the plugin named by its key. The return code is 1 when a
+    /// child lint fails.
     /// </summary>
     private int LintChildPlugins(ISandbox sandbox, ITree parameter) {
     var tasks = parameter.GetList("tasks");
@@ -98,7 +98,9 @@ public class V2 : IPlugin {
       // Wraps the subtree in a fresh file object before handing its tree to the child lint.
       IFile subTaskparamfio = sandbox.NewFio(subTaskparam);
       sandbox.GetLoggingManager().Debug1("default", GetName() + " try run " + pluginname);
-      sandbox.LintPlugin(pluginname, subTaskparamfio.Tree);
+      if (sandbox.LintPlugin(pluginname, subTaskparamfio.Tree) != 0) {
+        returncode = 1;
+      }
     }
     return returncode;
   }
@@ -278,7 +280,7 @@ ITree IPlugin.Lint(ISandbox sandbox, ITree parameter) {
         return retvalTree.Tree;
       }
     }
-    int retval = LintChildPlugins(sandbox, parameter);
+    int retval = LintChildPlugins(sandbox, parameter.GetSubTree("then"));
     if(retval == 0){
       retvalTree.Tree.SetElement("return", 0);
     }else{

@@ -70,9 +70,11 @@ public class PluginTests
     }
 
     [Fact]
-    public void IfLintRefusesAParameterWithoutThen()
+    public void IfLintRefusesAParameterWithoutThenAndAFaultyTask()
     {
-        Assert.True(Lint(If + Else));
+        const string then = "  - if:\n      condition: 'true'\n      then:\n        tasks:\n          - helm:\n              command: {0}\n";
+        Assert.True(Lint(string.Format(then, "delete")));
+        Assert.False(Lint(string.Format(then, "rollback")));
         Assert.False(Lint("  - if:\n      condition: 'true'\n" + Else));
     }
 
