@@ -87,8 +87,8 @@ public class EngineTests
     [Fact]
     public void RunsV2Batch()
     {
-        var dir = TestDir.With(("batch.yaml", V2 + PrintTwice.Replace("files: []", "files:\n    greeting: data/greeting.yaml")),
-            ("data/greeting.yaml", "text: hi\n"));
+        var dir = TestDir.With(("batch.yaml", V2 + PrintTwice.Replace("files: []", "files:\n    greeting: data/greeting.yaml\n    local: local.yaml")),
+            ("data/greeting.yaml", "text: hi\n"), ("local.yaml", "text: here\n"));
 
         var log = RunBatch(dir, "batch.yaml");
 
@@ -108,7 +108,9 @@ public class EngineTests
         IFile bad = new KubeOps.Commons.Fio.File();
         bad.Reader.Read(System.Text.Encoding.UTF8.GetBytes("run:\n  - nothere:\n      a: b\n"));
 
+        var current = Directory.GetCurrentDirectory();
         Assert.True(action.Lint(good.Tree));
+        Assert.Equal(current, Directory.GetCurrentDirectory());
         Assert.False(action.Lint(bad.Tree));
 
         var dir = TestDir.With(("batch.yaml", V1 + "run:\n  - nothere:\n      a: b\n"));
@@ -145,11 +147,13 @@ public class EngineTests
         var engine = new PluginEngine(PluginFolder(), TestDir.New(), (Tree)config.Tree);
         IFile tasks = new KubeOps.Commons.Fio.File();
         tasks.Reader.Read(System.Text.Encoding.UTF8.GetBytes(
-            "tasks:\n  - tasklist:\n      tasks:\n        - print:\n            message: '{{ values.greeting }} from {{ package.name }}'\n"));
+            "tasks:\n  - tasklist:\n      tasks:\n        - print:\n            message: '{{ values.greeting }} from {{ package.name }}'\n        - print:\n            message: 'tag \"[INFO]\" shown'\n"));
 
         LogRecorder.Default.Take();
         engine.Run(tasks.Tree);
-        Assert.Contains("hello from pkg", LogRecorder.Default.Take());
+        var log = LogRecorder.Default.Take();
+        Assert.Contains("hello from pkg", log);
+        Assert.Contains("tag \"[INFO]\" shown", log);
 
         IFile faulty = new KubeOps.Commons.Fio.File();
         faulty.Reader.Read(System.Text.Encoding.UTF8.GetBytes("tasks:\n  - nothere: {}\n"));

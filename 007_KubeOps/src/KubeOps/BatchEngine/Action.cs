@@ -72,7 +72,7 @@ public class Action
 
 		// Build does not check that the file exists, so a missing file throws here unlike Lint and
 		// Run.
-		FileStream fs = File.OpenRead(batchyaml);
+		using FileStream fs = File.OpenRead(batchyaml);
 		IFile file = ValidateHasAPIVersion(fs);
 		fs.Close();
 		
@@ -108,7 +108,7 @@ public class Action
 			return;
 		}
 		
-		FileStream fs = File.OpenRead(batchyaml);
+		using FileStream fs = File.OpenRead(batchyaml);
 		IFile file = ValidateHasAPIVersion(fs);
 		fs.Close();
 		

@@ -15,7 +15,7 @@ public class Assistance
     
     /// <summary>
     /// src is relative to the current directory; the copy lands in the current directory under its
-    /// last "/"-separated segment, replacing any file there.
+    /// last "/"-separated segment, replacing any file there; a file already in place is left.
     /// </summary>
     public void CopyFile(string src)
     {
@@ -32,6 +32,9 @@ public class Assistance
         Log.Debug1(LoggingManager.STANDARDREALM, "filePath BE: " + filePath);
         Log.Debug1(LoggingManager.STANDARDREALM, "destPath BE: " + destPath);
         
-        System.IO.File.Copy(filePath, destPath, true);
+        if (filePath != destPath)
+        {
+            System.IO.File.Copy(filePath, destPath, true);
+        }
     }
 }

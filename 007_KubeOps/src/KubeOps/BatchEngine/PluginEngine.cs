@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using System.Dynamic;
 using Newtonsoft.Json;
@@ -193,10 +194,10 @@ public class PluginEngine
     
     string renderString = template.Render(render_context);
     // A list rendered inside quotes comes out as "[...]", so the quotes are removed to let YAML
-    // read it as a sequence. A quote next to a bracket in plain text is removed as well.
+    // read it as a sequence. An escaped quote before a bracket, as in text, stays.
     if (renderString.Contains("\"[") || renderString.Contains("]\""))
     {
-      string processedStr = renderString.Replace("\"[", "[").Replace("]\"", "]");
+      string processedStr = Regex.Replace(renderString, @"(?<!\\)""\[", "[").Replace("]\"", "]");
       Log.Debug3(ILogging.channelDefault,"templated processedStr task Tree "+processedStr);
       return new File().Reader.Read(Encoding.UTF8.GetBytes(processedStr), "yaml");
     }

@@ -45,13 +45,13 @@ namespace KubeOps.BatchEngine.Commands
             // rethrown, so the command still returns normally.
             Command.Handler = CommandHandler.Create((string batch, string[] files) =>
             {
+                List<FileStream> fileStreams = [];
                 try
                 {
                     batchEngine.Log.Debug1("default", string.Join(" ", "Start BatchEngine Run."));
                     batchEngine.Log.Debug1("default", string.Join(" ", "Read batchfile ", batch));
 
                     Action action = new Action(batchEngine.config.PluginPath, batchEngine.config.WorkspacePath, new Commons.Fio.Tree());
-                    List<FileStream> fileStreams = [];
                     // Without -f, files is empty or null and the action runs with an empty stream
                     // list.
                     if (files != null && files.Length > 0)
@@ -70,6 +70,10 @@ namespace KubeOps.BatchEngine.Commands
                 catch (Exception exp)
                 {
                     batchEngine.Log.Error("default", string.Join(" ", "Error: ", exp.Message));
+                }
+                finally
+                {
+                    fileStreams.ForEach(stream => stream.Dispose());
                 }
             });
         }

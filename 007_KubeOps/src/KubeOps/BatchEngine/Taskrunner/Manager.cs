@@ -72,7 +72,7 @@ public class Manager
         
         ITree configVar = (ITree) sandbox.GetVariable("config");
         // The config must contain a "runDir" element. The process directory is changed to it for
-        // the plugin run and is not restored afterwards.
+        // the plugin run and restored afterwards.
         string runDir = (string) configVar.GetElement("runDir");
         Log.Debug3(ILogging.channelDefault,"Config-Tree: "+configVar.Map);
         Log.Debug1(ILogging.channelDefault,"Current Directory of Plugin: "+runDir);
@@ -81,7 +81,14 @@ public class Manager
         
         Directory.SetCurrentDirectory(runDir);
         
-        return plugin.Run<T>(sandbox, parameter);
+        try
+        {
+            return plugin.Run<T>(sandbox, parameter);
+        }
+        finally
+        {
+            Directory.SetCurrentDirectory(baseDirBefore);
+        }
     }
 
     public void LintPlugin(string name, ITree parameter)
