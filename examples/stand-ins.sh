@@ -8,6 +8,8 @@ build=$(dotnet build "$repo/KubeOps.sln" -v q -nologo 2>&1) || { echo "$build"; 
 export PATH=$repo/stubs/bin:$PATH
 export KUBEOPSROOT=$(mktemp -d) KUBECTL_STATE=$(mktemp -d) PODMAN_STATE=$(mktemp -d)
 export LIMAROOT=$KUBEOPSROOT/lima HELM_RECORD=$KUBEOPSROOT/helm-calls.txt
+# What a login session sets; for root, ContainerManager mounts its containers folder.
+export XDG_RUNTIME_DIR=${XDG_RUNTIME_DIR:-/run/user/$(id -u)}
 mkdir -p "$KUBEOPSROOT/kosi" "$KUBEOPSROOT/plugins" "$KUBEOPSROOT/hub" "/tmp/podman-run-$(id -u)/containers"
 built() { echo "$repo/$1/bin/Debug/net10.0/$2"; }
 cp "$(built 011_Print print.dll)" "$(built stubs/Cmd cmd.dll)" "$(built 005_Helm helm.dll)" "$KUBEOPSROOT/plugins/"

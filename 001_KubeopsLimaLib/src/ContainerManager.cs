@@ -82,10 +82,12 @@ namespace Kubeops.Lima.Lib
             // on to start the container.
             Task.Run(() => { return ReadPipe(ansiblePipePath, cancellationTokenSource.Token); });
 
-            // If creation fails, the reader task stays blocked on the pipe open, because nothing
-            // has opened the write end.
+            // If creation fails, the reader is cancelled and the pipe is opened once, so that the
+            // reader's open returns and it sees the cancellation.
             if (!CreateContainer(loglevel, user, registry, out string? containerID))
             {
+                cancellationTokenSource.Cancel();
+                new FileStream(ansiblePipePath, FileMode.Open, FileAccess.ReadWrite).Dispose();
                 return false;
             }
 
@@ -117,8 +119,9 @@ namespace Kubeops.Lima.Lib
                 }
                 else
                 {
-                    // If inspect fails, the loop ends without cancelling the reader task. The code
-                    // still goes on to stop and delete the container.
+                    // If inspect fails, the loop ends and cancels the reader task. The code still goes
+                    // on to stop and delete the container.
+                    cancellationTokenSource.Cancel();
                     break;
                 }
             }
@@ -201,11 +204,10 @@ namespace Kubeops.Lima.Lib
                     // /run/user/0/containers inside the container.
                     if (user == "root")
                     {
-                        // An empty XDG_RUNTIME_DIR still passes the null check below and gives a
-                        // source path of "/containers".
+                        // An empty XDG_RUNTIME_DIR counts as not found.
                         string echoCommand = "echo $XDG_RUNTIME_DIR";
                         helper.RunCommand(echoCommand, Directory.GetCurrentDirectory(), out string containerPreCommand, true, true);
-                        if (containerPreCommand != null)
+                        if (!string.IsNullOrWhiteSpace(containerPreCommand))
                         {
                             string xdgRuntimeDir = containerPreCommand.Trim();
                             Log.Debug3(logChannel, "Podman Auth.json located at " + xdgRuntimeDir + ".");
@@ -409,9 +411,7 @@ namespace Kubeops.Lima.Lib
         public bool DeleteContainer(string containerID)
         {
             Helper helper = new Helper(Log);
-            // The prune removes all unused Podman data, not just this container. The containerID
-            // is only used in the log line.
-            string deletContainer = "podman system prune -f";
+            string deletContainer = "podman rm -f " + containerID;
             Log.Info(logChannel, "command: " + deletContainer);
 
             bool success = helper.RunCommand(deletContainer, currentDirectory, out string commandOut, false, true);

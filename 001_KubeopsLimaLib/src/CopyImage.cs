@@ -92,6 +92,10 @@ namespace Kubeops.Lima.Lib
             // generate ansible inventory
             var ansibleInventory = new InventoryModel();
             ansibleInventory = genInventory(clusterConfig, tmpClusterStorage);
+            if (ansibleInventory.all == null)
+            {
+                return -1;
+            }
             IFile ansibleInventoryFileTree = helper.ModelToFioFile<InventoryModel>(ansibleInventory);
             string ansibleInventoryFile = Path.Combine(storageManagerLib.limaroot, "ansibleRun", "inventory.yaml");
             // The vars file's writer also writes the inventory tree.
@@ -102,7 +106,7 @@ namespace Kubeops.Lima.Lib
             List<string> mastersList = new List<string>();
             bool couldCopyImage = false;
             // The container is only started on Linux. On other platforms couldCopyImage stays
-            // false, and the check below logs an error and returns exitcode, which is still 0.
+            // false, and the check below logs an error and returns 1.
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
             {
                 try
@@ -130,7 +134,7 @@ namespace Kubeops.Lima.Lib
             if (!couldCopyImage)
             {
                 Log.Error(logChannel, "runAnsible was not successful.");
-                return exitcode;
+                return 1;
             }
 
             exitcode = 0;
@@ -343,7 +347,7 @@ namespace Kubeops.Lima.Lib
                 {
                     string sshUser = string.Empty;
                     // A node without a user aborts the whole inventory. An empty InventoryModel is
-                    // returned with no "all" section, and the caller still writes it to disk.
+                    // returned with no "all" section, and the caller stops.
                     if (master.Value.user == null)
                     {
                         Log.Error(logChannel, $"User of node {master.Key}  not found in  clusterConfig.");

@@ -140,7 +140,7 @@ namespace Kubeops.Lima.Lib
             Log.Debug1(logChannel, $"Call KosiManager.Install for: {sourcePath}");
             // The hub argument is reassigned to "kubeops" inline, so every install uses that hub
             // whatever the caller passes.
-            result = kosilib.Install(sourcePath, this.sourceRegistry, valuesFiles, secretFiles, secretFilesPassword,
+            result = kosilib.Install(sourcePath, sourceRegistry ?? this.sourceRegistry, valuesFiles, secretFiles, secretFilesPassword,
                 isLocal, hub = "kubeops", deploymentName: deploymentName, nameSpace: nameSpace);
             // Success is recognised only by this exact message text; any other text, or a missing
             // element, counts as failure.

@@ -274,8 +274,8 @@ namespace Kubeops.Lima.Lib
             Package.PackageManager remote = new Package.PackageManager(Log, this.remoteList);
             KosiManager kosiManager = new KosiManager(Log);
             StorageManager storageManager = new StorageManager(Log);
-            // The remote list is refreshed before each package. A name that cannot be found stops
-            // the loop with -1, while an exception skips only that package.
+            // The remote list is refreshed before each package. A name that cannot be found, a
+            // failed pull or install, or an exception stops the loop with -1.
             foreach (string pkg in packageList)
             {
                 remote.Refresh();
@@ -299,20 +299,27 @@ namespace Kubeops.Lima.Lib
                         {
                             Directory.CreateDirectory(packageDirectory);
                         }
-                        // The result of this pull is ignored, so the success message below is
-                        // logged even when the pull failed.
-                        kosiManager.Pull(
+                        if (!kosiManager.Pull(
                             pkg, Path.Combine(packageDirectory, zipName), null, null, "kubeops",
-                                                   false);
+                                                   false))
+                        {
+                            Log.Error(logChannel, $"Could not pull package '{pkg}' !");
+                            return -1;
+                        }
                         Log.Info(logChannel, $"Pulled '{package.name}' package successfully.");
                         continue;
                     }
                     // Packages other than cni are installed directly, with no values files.
-                    kosiManager.Install(pkg, [], false, "kubeops");
+                    if (!kosiManager.Install(pkg, [], false, "kubeops"))
+                    {
+                        Log.Error(logChannel, $"Could not install package '{pkg}' !");
+                        return -1;
+                    }
                 }
                 catch (Exception ex)
                 {
                     Log.Error(logChannel, $"The package '{pkg}' has the following error: {ex.Message}");
+                    return -1;
                 }
             }
             return 0;

@@ -149,6 +149,10 @@ public class Update
 
         InventoryModel updateInventory = new InventoryModel();
         updateInventory = this.generateUpdateInventory(clusterTree, loadBalancer, registry, clusterstorage);
+        if (updateInventory.all == null)
+        {
+            return ret;
+        }
 
         IFile clusterInventoryFile = helper.ModelToFioFile<InventoryModel>(updateInventory);
         string inventoryOutputpath = Path.Combine(ansibleUpdateRunDirectoryPath, "inventory.yaml");
@@ -157,6 +161,10 @@ public class Update
 
         VarsModel updateVars = new VarsModel();
         updateVars = this.generateUpdateVars(clusterstorage, parallel);
+        if (updateVars.clusterMaster == null)
+        {
+            return ret;
+        }
 
         // Vars go to KUBEOPSROOT/lima/ansible, while the inventory goes to limaroot/ansibleRun.
         // KUBEOPSROOT must be set, or Path.Combine throws on null.
@@ -209,7 +217,10 @@ public class Update
             }
         }
 
-        this.printNodeStatusUpdate(successfulNodes, nodeList, updateVars, clusterstorage, clusterName);
+        if (!this.printNodeStatusUpdate(successfulNodes, nodeList, updateVars, clusterstorage, clusterName))
+        {
+            return ret;
+        }
         this.Log.Info(logChannel, "Successfully updated the cluster " + clusterName + ".");
 
         return 0;
@@ -434,6 +445,11 @@ public class Update
             hostsModelMaster.ansible_user = user;
             hostsModelMaster.ansible_password = password;
             Dictionary<string, HostsModel> hosts = new Dictionary<string, HostsModel>();
+            if (clusterMaster == null)
+            {
+                this.Log.Error(logChannel, "No clusterMaster found in clusterStorage.yaml");
+                return new InventoryModel();
+            }
             hosts.Add(clusterMaster, hostsModelMaster);
             updateInventory.all.children.updateClustermaster.Add("hosts", hosts);
 
@@ -768,10 +784,10 @@ public class Update
         {
             this.Log.Info(logChannel, "All nodes updated successfully.");
             // The settings are saved only when every node updated. After a partial failure the
-            // stored settings stay as they were, and true is still returned.
+            // stored settings stay as they were, and false is returned.
             this.writeClusterStorage(varsModel , clusterStorage , cluster_name);
         }
-        return true;
+        return unsuccessfulNodes.Count == 0;
     }
 
     public bool writeClusterStorage(VarsModel varsModel ,ClusterStorageModel clusterStorage , string cluster_name )

@@ -178,14 +178,16 @@ public class Upgrade
         var help = new Helper(Log);
         VarsModel varsModel = new VarsModel();
         // The vars must be written before the image list is built, because createUpgradeImageList
-        // reads the target version back from this model. The return code of createUpgradeImageList
-        // is not checked, so a missing imagelist.yaml does not stop the run.
+        // reads the target version back from this model. A missing imagelist.yaml stops the run.
         varsModel = generateUpgradeVars(clusterStorageTree, kubernetesVersion, parallel, clusterStor);
         IFile varsFile = help.ModelToFioFile(varsModel);
         string varsPath = Path.Combine(storage.limaroot, "ansible", "vars.yaml");
         varsFile.Writer.Write(varsPath, varsFile.Tree);
 
-        createUpgradeImageList(varsModel, storage);
+        if (createUpgradeImageList(varsModel, storage) != 0)
+        {
+            return retVal;
+        }
 
         //updating the remote var in lima-vars
         Update updater = new Update(Log, remoteList);
@@ -193,8 +195,12 @@ public class Upgrade
 
         InventoryModel inventoryModel = new InventoryModel();
         // generateUpgradeInventory returns an empty InventoryModel when a node or the master user
-        // has no user set, and that empty model is still written and used below.
+        // has no user set, and that ends the run.
         inventoryModel = generateUpgradeInventory(clusterStor, clusterStorageTree);
+        if (inventoryModel.all == null)
+        {
+            return retVal;
+        }
 
         IFile inventoryFile = help.ModelToFioFile<InventoryModel>(inventoryModel);
         string inventoryPath = Path.Combine(storage.limaroot,"ansibleRun", "inventory.yaml");
@@ -260,9 +266,7 @@ public class Upgrade
                 nodeList.Add(item.Key.ToString());
             }
         }
-        printNodeStatusUpgrade(successfulNodes, nodeList, inventoryModel, clusterStor, kubernetesVersion, clusterStoragePath);
-
-        retVal = 0;
+        retVal = printNodeStatusUpgrade(successfulNodes, nodeList, inventoryModel, clusterStor, kubernetesVersion, clusterStoragePath) ? 0 : 1;
         return retVal;
     }
 
@@ -280,7 +284,7 @@ public class Upgrade
     {
         // The stored kubernetesVersion is only updated when every node in nodeList appears in
         // successfulNodes. If even one node fails, clusterStorage.yaml keeps the old version, so a
-        // later run still sees the old version as current. The method returns true in both cases.
+        // later run still sees the old version as current. The method returns false then.
         if (successfulNodes.Count() > 0)
         {
             Log.Info(logChannel, "Nodes that successfully upgraded: ");
@@ -311,7 +315,7 @@ public class Upgrade
             Log.Info(logChannel, "All nodes upgraded successfully.");
             addVersionIntoStorage(inventoryModel, successfulNodes, clusterStorageModel, kubernetesVersion, clusterStoragePath);
         }
-        return true;
+        return failedNodes.Count == 0;
     }
     /// <summary>
     /// Generates the vars used for the ansible setup.

@@ -75,6 +75,11 @@ internal class LimaEnv
             // ContainerManager needs podman's run folder of a user other than root.
             Directory.CreateDirectory($"/tmp/podman-run-{Environment.GetEnvironmentVariable("UID") ?? RunId()}/containers");
         }
+        else if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("XDG_RUNTIME_DIR")))
+        {
+            // What a login session of root sets; ContainerManager mounts its containers folder.
+            Environment.SetEnvironmentVariable("XDG_RUNTIME_DIR", "/run/user/0");
+        }
         var plugins = Path.Combine(Root, "plugins");
         Directory.Move(EngineTests.PluginFolder(TestDir.Built(Path.Combine("stubs", "Cmd"), "cmd.dll")), plugins);
         Directory.CreateDirectory(Path.Combine(Root, "kosi"));

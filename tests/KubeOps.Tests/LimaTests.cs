@@ -13,6 +13,15 @@ public class LimaTests
     /// <summary>Two masters whose addresses contain, or are contained in, the cluster master's, and a worker.</summary>
     private static readonly string Masters = NodeConfig(["127.0.0.1", "127.0.0.100"], "127.0.0.2");
 
+    /// <summary>Drops the user of the stored node 127.0.0.2 and returns the storage as it was.</summary>
+    private static string WithoutWorkerUser(LimaEnv env)
+    {
+        var path = Path.Combine(env.LimaRoot, "example", "clusterStorage.yaml");
+        var storage = env.Storage();
+        System.IO.File.WriteAllText(path, storage.Replace($"127.0.0.2:\n      user: {LimaEnv.User}\n", "127.0.0.2:\n"));
+        return storage;
+    }
+
     private static string Inventory(LimaEnv env) => System.IO.File.ReadAllText(Path.Combine(env.LimaRoot, "ansibleRun", "inventory.yaml"));
 
     private static IEnumerable<object> Hosts(LimaEnv env, string group)
@@ -25,8 +34,11 @@ public class LimaTests
     public void CreatesAClusterAndItsNodesAndDeletesOne()
     {
         var env = new LimaEnv();
+        System.IO.File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("PODMAN_STATE")!, "other"), "exited\n");
         var lima = env.WithCluster();
         Assert.Contains("Successfully created the cluster example", env.Log());
+        // Only the run's own container is removed.
+        Assert.True(System.IO.File.Exists(Path.Combine(Environment.GetEnvironmentVariable("PODMAN_STATE")!, "other")));
         Assert.Contains("127.0.0.10:", env.Storage());
 
         Environment.SetEnvironmentVariable("PODMAN_FAIL_HOSTS", "127.0.0.12");
@@ -79,9 +91,12 @@ public class LimaTests
         var env = new LimaEnv();
         var lima = env.WithCluster();
         Directory.CreateDirectory(Path.Combine(env.LimaRoot, "packages", "mytools"));
+        Directory.CreateDirectory(Path.Combine(env.LimaRoot, "packages", "calico-0.0.5"));
 
         Assert.Equal(0, lima.GetPackages());
         Assert.Matches(@"\| kubernetes +\| 1\.30\.1 +\| local", env.Log());
+        Assert.Matches(@"\| calicomultus +\| 0\.0\.5 +\| remote", env.Log());
+        Assert.Matches(@"\| calico +\| +\| onlylocal", env.Log());
         Assert.Contains("| mytools", env.Log());
         Assert.Equal(0, lima.GetOverlay());
 
@@ -106,6 +121,13 @@ public class LimaTests
         Assert.DoesNotContain("1.30.1", plan.ToString());
 
         Assert.Equal(0, lima.CreateNodes(env.File("masters.yaml", Masters)));
+        var storage = WithoutWorkerUser(env);
+        Assert.Equal(-1, lima.UpgradeApply("example", "1.30.2", 1));
+        System.IO.File.WriteAllText(Path.Combine(env.LimaRoot, "example", "clusterStorage.yaml"), storage);
+        Environment.SetEnvironmentVariable("PODMAN_FAIL_HOSTS", "127.0.0.100");
+        Assert.Equal(1, lima.UpgradeApply("example", "1.30.2", 1));
+        Assert.Contains("kubernetesVersion: 1.30.1", env.Storage());
+        Environment.SetEnvironmentVariable("PODMAN_FAIL_HOSTS", null);
         Assert.Equal(0, lima.UpgradeApply("example", "1.30.2", 1));
         Assert.Contains("upgradeClustermaster:", Inventory(env));
         Assert.Equal(["127.0.0.1", "127.0.0.100"], Hosts(env, "upgradeMasters"));
@@ -138,6 +160,9 @@ public class LimaTests
         Assert.Equal(0, lima.Update("example", "", false, true, 1));
         Assert.Contains("updatestaticRegistry:", Inventory(env));
         Assert.Contains("All nodes updated successfully.", env.Log());
+        Environment.SetEnvironmentVariable("PODMAN_FAIL_HOSTS", "127.0.0.10");
+        Assert.Equal(-1, lima.Update("example", "", false, false, 1));
+        Environment.SetEnvironmentVariable("PODMAN_FAIL_HOSTS", null);
 
         Assert.Equal(0, lima.RenewCerts("example"));
         Assert.Contains("renewCertClusterMaster:", Inventory(env));
@@ -146,6 +171,10 @@ public class LimaTests
         Assert.Equal(0, lima.disableLB("example", 1));
         Assert.Contains("disableLB:", Inventory(env));
         Assert.DoesNotContain("copyLBImage:", Inventory(env));
+
+        Assert.Equal(0, lima.CreateNodes(env.File("masters.yaml", Masters)));
+        WithoutWorkerUser(env);
+        Assert.Equal(-1, lima.copyImages("example", 1));
     }
 
     [Fact]
@@ -178,6 +207,13 @@ public class LimaTests
         Assert.Equal(1, lima.CreateCluster(env.File("bad.yaml", LimaEnv.ClusterConfig.Replace("nftables", "ufw"))));
         Assert.Contains("- /spec/firewall", env.Log());
         Assert.False(Directory.Exists(Path.Combine(env.LimaRoot, "example")));
+
+        if (LimaEnv.User == "root")
+        {
+            Environment.SetEnvironmentVariable("XDG_RUNTIME_DIR", null);
+            Assert.NotEqual(0, lima.CreateCluster(env.File("cluster.yaml", LimaEnv.ClusterConfig)));
+            Assert.Contains("The Podman auth.json file location could not be found...", env.Log());
+        }
 
         Environment.SetEnvironmentVariable("KUBEOPSROOT", null);
         var ex = Assert.Throws<Exception>(() => new LimaLib());

@@ -10,8 +10,14 @@ public class ClusterConfigModel
     /// Reads the schema from an embedded resource each time the property is read; the resource path
     /// must match the embedded file name.
     /// </summary>
-    public static string GetSchema =>
-        new StreamReader(((IEmbeddedResourceQuery)new EmbeddedResourceQuery()).Read<EmbeddedResourceQuery>(@"Models.Lima.ClusterConfig.V1Alpha2.schema.json")).ReadToEnd();
+    public static string GetSchema
+    {
+        get
+        {
+            using var reader = new StreamReader(((IEmbeddedResourceQuery)new EmbeddedResourceQuery()).Read<EmbeddedResourceQuery>(@"Models.Lima.ClusterConfig.V1Alpha2.schema.json"));
+            return reader.ReadToEnd();
+        }
+    }
 
     public string? apiVersion { get; set; }
 

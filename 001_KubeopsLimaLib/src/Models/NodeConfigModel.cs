@@ -7,8 +7,14 @@ public class NodeConfigModel
     /// <summary>
     /// Reads the embedded schema on every access, so cache the text if it is used in a loop.
     /// </summary>
-    public static string GetSchema =>
-        new StreamReader(((IEmbeddedResourceQuery)new EmbeddedResourceQuery()).Read<EmbeddedResourceQuery>(@"Models.Lima.NodeConfig.V1Alpha1.schema.json")).ReadToEnd();
+    public static string GetSchema
+    {
+        get
+        {
+            using var reader = new StreamReader(((IEmbeddedResourceQuery)new EmbeddedResourceQuery()).Read<EmbeddedResourceQuery>(@"Models.Lima.NodeConfig.V1Alpha1.schema.json"));
+            return reader.ReadToEnd();
+        }
+    }
 
     public string? apiVersion { get; set; }
     public string? clusterName { get; set; }

@@ -100,9 +100,8 @@ public class PackageManager
 				for(int j=0; j<packages.Count;j++)
 				{
 					Package p = packages[j];
-					// Matching uses Contains rather than equality, so a folder can mark a remote
-					// package whose name or version only contains its own.
-					if(p.name.Contains(name) && p.version.Contains(version))
+					// A folder marks only the remote package of its own name and version.
+					if(p.name == name && p.version == version)
 					{
 						p.status = PackageStatus.local;
 						isAlreadyAdded = true;

@@ -95,15 +95,15 @@ namespace Kubeops.Lima.Lib.Verify
                     ((uint)(Convert.ToUInt32(splitAddressB[3])));
             
 
-                // A prefix of 0 makes the shift 32; C# masks a 32-bit shift count to its low five
-                // bits, so the mask stays all ones instead of becoming zero.
+                // The shift is done in 64 bits, so a prefix of 0 shifts all 32 bits out and gives a
+                // mask of zero.
                 int maskbitsA = Convert.ToInt32(splitAddressA[4]);
                 uint maskA = UInt32.MaxValue;
-                maskA <<= (32 - maskbitsA);
+                maskA = (uint)((ulong)maskA << (32 - maskbitsA));
 
                 int maskbitsB = Convert.ToInt32(splitAddressB[4]);
                 uint maskB = UInt32.MaxValue;
-                maskB <<= (32 - maskbitsB);
+                maskB = (uint)((ulong)maskB << (32 - maskbitsB));
             
                 bool isInRange = false;
                 uint smallestA, largestA, smallestB, largestB;
