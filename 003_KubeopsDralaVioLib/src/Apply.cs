@@ -1205,6 +1205,7 @@ rules:
             var helper = new Helper(Log);
 
             helper.RunCommand(command, Directory.GetCurrentDirectory(), out string outputCommand, true, true);
+            string incomingStatus = status;
             try
             {
                 // The package name is lowercased before the match, so callers can pass display
@@ -1235,7 +1236,7 @@ rules:
                         }
                         else
                         {
-                            return status;
+                            return incomingStatus;
                         }
                     }
                 }
@@ -1281,11 +1282,11 @@ rules:
                         if (outlines.Length > 10)
                         {
                             // Column 10 of the wide output is the image list. For calico or multus
-                            // the version is the second-to-last ':' segment, cut before any '@'.
+                            // the version is the last ':' segment before any '@'.
                             // Example: a:v3.26@sha256:abc gives v3.26.
-                            packegetags = outlines[10].Split(":");
+                            packegetags = outlines[10].Split("@").First().Split(":");
                             // Sonderzeichen entfernen
-                            cniPackageVersion = packegetags[packegetags.Length - 2].Split("@").First();
+                            cniPackageVersion = packegetags.Last();
                         }
                         else
                         {

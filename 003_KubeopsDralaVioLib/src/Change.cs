@@ -817,8 +817,14 @@ namespace Kubeops.DralaVio.Lib
                 start.ArgumentList.Add("-d");
                 start.ArgumentList.Add("@harborproject.json");
                 start.ArgumentList.Add(harborProjectAdress);
-                Process process = new Process { StartInfo = start };
+                using Process process = new Process { StartInfo = start };
                 process.Start();
+                process.WaitForExit();
+                if (process.ExitCode != 0)
+                {
+                    Log.Error(logChannel, "Creating project " + projectName + " failed");
+                    return 1;
+                }
             }
             else
             {

@@ -60,7 +60,7 @@ public class Helper : Kubeops.Lima.Lib.Helper
             startInfo.ArgumentList.Add(arg);
         }
 
-        var proc = new Process()
+        using var proc = new Process()
         {
             StartInfo = startInfo,
         };
@@ -139,7 +139,7 @@ public class Helper : Kubeops.Lima.Lib.Helper
                 stdout += errors;
                 // These messages count as expected results, so they are logged at debug level and
                 // do not set the error flag.
-                if (stdout.Contains("kubectl: command not found") || stdout.Contains("No resources found") || stdout.Contains("connection refused"))
+                if (errors.Contains("kubectl: command not found") || errors.Contains("No resources found") || errors.Contains("connection refused"))
                 {
                     Log.Debug3(logchannel, errors);
                 }

@@ -115,10 +115,10 @@ public class KosiManager
     {
 
         Log.Debug1(logChannel, "Calling KosiManager.Install for the " + deploymentName + " package");
-        // The sourceRegistry parameter is shadowed, so the field, which is always empty, is what
-        // gets passed. The return value is always true; failures surface only as exceptions.
+        // Without a sourceRegistry argument the field, which is always empty, is passed. The return
+        // value is always true; failures surface only as exceptions.
         result = kosilib.Install(sourcePath,
-                                 this.sourceRegistry,
+                                 sourceRegistry ?? this.sourceRegistry,
                                  valuesFiles,
                                  secretFiles,
                                  secretFilesPassword,
@@ -135,11 +135,11 @@ public class KosiManager
                        string? deploymentName = null, string? nameSpace = null, string? sourceRegistry = null,
                        string[]? secretFiles = null, string secretFilesPassword = "")
     {
-        // As with Install, the instance field is passed rather than the sourceRegistry argument,
+        // As with Install, the instance field is passed when there is no sourceRegistry argument,
         // and the result is only logged.
         Log.Debug1(logChannel, "Calling KosiManager.Update for the " + sourcePath + " package");
         result = kosilib.Update(sourcePath, 
-                                this.sourceRegistry, 
+                                sourceRegistry ?? this.sourceRegistry, 
                                 valuesFiles, 
                                 secretFiles, 
                                 secretFilesPassword, 

@@ -43,10 +43,11 @@ public class KubernetesManager
                 process.StartInfo = startInfo;
                 process.Start();
 
-                // Stdout is read fully before stderr; a child that fills the stderr pipe first can
-                // block while stdout is still being awaited.
+                // Stderr is read in the background while stdout is read to its end, so neither pipe
+                // can fill up and stall the child.
+                var errorTask = process.StandardError.ReadToEndAsync();
                 string output = process.StandardOutput.ReadToEnd();
-                string error = process.StandardError.ReadToEnd();
+                string error = errorTask.Result;
                 process.WaitForExit();
 
                 // A non-empty stderr is only logged; the output is still returned, so callers
@@ -112,9 +113,8 @@ public class KubernetesManager
         
         Dictionary <string, string> NodeNameVersion = new Dictionary<string, string>();
         // Skip(1) drops the NAME/VERSION header and SkipLast(1) drops the empty string left after
-        // the trailing newline. Splitting on Environment.NewLine assumes kubectl line endings
-        // match the host.
-        foreach(String item in output.Split(new[] { Environment.NewLine }, StringSplitOptions.None).Skip(1).ToArray().SkipLast(1).ToArray())
+        // the trailing newline.
+        foreach(String item in output.Split('\n').Skip(1).ToArray().SkipLast(1).ToArray())
         {
             // Columns are space padded, so empty entries are removed; a line with fewer than two
             // columns throws IndexOutOfRangeException, which is not caught here.
@@ -140,7 +140,7 @@ public class KubernetesManager
         
         // The header line is scanned too; the first row whose last space-separated token equals ip
         // wins. Only the first address of each node is compared, which may not be the internal IP.
-        foreach(String item in output.Split(new[] { Environment.NewLine }, StringSplitOptions.None))
+        foreach(String item in output.Split('\n'))
         {
             var split = item.Split(" ").ToList();
             if(split.Last().Equals(ip)) return split.First();
@@ -166,16 +166,10 @@ public class KubernetesManager
             return null;
         }
         
-        var outputLines = output.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-        // The loop always returns on its first pass, so only the header line is examined: the list
-        // holds the remaining space-separated tokens of that line, not the node names below it.
-        for (int i = 0; i < outputLines.Length; i++)
-        {
-            var split = outputLines[i].Split(" ").ToList();
-            split.RemoveAt(0);
-            return split;
-        }
-        return null;
+        // The first line is the NAME header; the node names follow, one per line.
+        var split = output.Split('\n', StringSplitOptions.RemoveEmptyEntries).ToList();
+        split.RemoveAt(0);
+        return split;
     }
     public List<string> NodeNamesFromCluster(string name)
     {
@@ -194,19 +188,13 @@ public class KubernetesManager
             return null;
         }
         
-        var outputLines = output.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-        for (int i = 0; i < outputLines.Length; i++)
-        {
-            var split = outputLines[i].Split(" ").ToList();
-            split.RemoveAt(0);
-            return split;
-        }
-        return null;
+        var split = output.Split('\n', StringSplitOptions.RemoveEmptyEntries).ToList();
+        split.RemoveAt(0);
+        return split;
     }
 
     /// <summary>
-    /// Splits on '\n' and drops empty lines, unlike the methods above, but likewise returns after
-    /// the first line.
+    /// Splits on '\n' and drops empty lines; the name follows the header line.
     /// </summary>
     public List<string> NodeNameFromName(string name)
     {
@@ -225,15 +213,9 @@ public class KubernetesManager
             return null;
         }
 
-        var outputLines = output.Split('\n', StringSplitOptions.RemoveEmptyEntries); 
-        for (int i = 0; i < outputLines.Length; i++)
-        {
-            var split = outputLines[i].Split(" ").ToList();
-            split.RemoveAt(0);
-            return split;
-        }
-
-        return null;
+        var split = output.Split('\n', StringSplitOptions.RemoveEmptyEntries).ToList();
+        split.RemoveAt(0);
+        return split;
     }
 
     /// <summary>

@@ -116,6 +116,7 @@ public class UpdateKubernetes
 			string currentVersion = versions[clusterMaster];
 			string clusterMasterName = clusterMaster;
 			string desiredVersion = dralavioModel.KubernetesVersion;
+			string clusterMasterDesiredVersion = desiredVersion;
             if (!CheckK8sVersion(desiredVersion))
             {
 				Log.Error(logChannel, "Kubernetes version '"+ desiredVersion + "' not found or not supported!", false);
@@ -234,7 +235,7 @@ public class UpdateKubernetes
 				fioFile.Writer.Write(fullPath, fioFile.Tree, "yaml");
 				// The cluster master goes from its own version to its own desired one.
 				currentVersion = versions[clusterMasterName];
-				desiredVersion = desiredMasters.FirstOrDefault(master => master.Name == clusterMasterName)?.Kubeversion ?? currentVersion;
+				desiredVersion = clusterMasterDesiredVersion;
 				bool result = ApplyKubernetesVersion(clusterName, currentVersion, desiredVersion);
 			    Directory.Delete(dir, true);
 				// A failed cluster-master upgrade only logs a warning, and the per-node upgrades
@@ -564,10 +565,9 @@ public class UpdateKubernetes
 		{
 			foreach (Zone zone in dralavioModel.Zones)
 			{
-				// Unlike ApplyUpdate, this does not null-check Master or Worker, so a zone missing
-				// either list throws here. A duplicate IP across zones throws ArgumentException
-				// from Dictionary.Add.
-				foreach (Master master in zone.Nodes.Master)
+				// A zone missing either list adds no nodes of that kind. A duplicate IP across zones
+				// throws ArgumentException from Dictionary.Add.
+				foreach (Master master in zone.Nodes.Master ?? [])
 				{
 					Masters masters = new Masters();
 					masters.user = master.User;
@@ -576,7 +576,7 @@ public class UpdateKubernetes
 					clusterStorageModel.nodes.masters.Add(master.IpAdress, masters);
 					clusterStorageModel.config.masterIPs.Add(master.IpAdress);
 				}
-				foreach (Worker worker in zone.Nodes.Worker)
+				foreach (Worker worker in zone.Nodes.Worker ?? [])
 				{
 					Workers workers = new Workers();
 					workers.user = worker.User;
@@ -606,7 +606,7 @@ public class UpdateKubernetes
 		{
 			foreach (Zone zone in dralavioModel.Zones)
 			{
-				foreach (Master master in zone.Nodes.Master)
+				foreach (Master master in zone.Nodes.Master ?? [])
 				{
 					Masters masters = new Masters();
 					masters.user = master.User;

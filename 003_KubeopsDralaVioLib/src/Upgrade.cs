@@ -113,6 +113,11 @@ public class Upgrade
         // Starts at -1. If no zone matches the name, nothing is applied, -1 is returned and
         // "upgrade complete" is still logged.
         var zoneResult = result;
+        if (dralavioModel.Zones == null)
+        {
+            Log.Error(channelName, "zones missing! please add zones");
+            return -1;
+        }
         foreach (var zone in dralavioModel.Zones!)
         {
             // Every zone with this name is handled, and each one gets its own ApplyConfig call.
@@ -167,6 +172,11 @@ public class Upgrade
     {
         // Any worker or master with this name in any zone is marked. If no node matches,
         // ApplyConfig still runs with the model unchanged.
+        if (dralavioModel.Zones == null)
+        {
+            Log.Error(channelName, "zones missing! please add zones");
+            return -1;
+        }
         foreach (var zone in dralavioModel.Zones!)
         {
             if (zone.Nodes.Worker != null)

@@ -64,10 +64,10 @@ internal class DralavioEnv : LimaEnv
             "\n    - helm:\n        command: install\n        tgz: rook-ceph-1.15.0.tgz\n        deploymentName: rook-ceph\n        namespace: rook-ceph");
     }
 
-    /// <summary>Writes the state file that an apply of State leaves.</summary>
-    public void StateFile()
+    /// <summary>Writes the state file that an apply of State, or of the given description, leaves.</summary>
+    public void StateFile(string state = State)
     {
-        var model = new YamlDotNet.Serialization.DeserializerBuilder().Build().Deserialize<DralavioModel>(State.Replace("USER", User));
+        var model = new YamlDotNet.Serialization.DeserializerBuilder().Build().Deserialize<DralavioModel>(state.Replace("USER", User));
         var filled = new KubeOpsLib(LoggingLevel.Info).setDefaults(model);
         File("dralavio_2026_01_01_00_00_00.yaml", new YamlDotNet.Serialization.SerializerBuilder().Build().Serialize(filled));
     }
@@ -119,8 +119,9 @@ public class DralavioTests
         Assert.Equal(0, lib.Apply(env.File("v1.yaml", v1)));
         Assert.Contains("nodePort: 30007", env.NewestState());
         Thread.Sleep(1000);
-        Assert.Equal(0, lib.Apply(env.File("v3.yaml", DralavioEnv.State.Replace("alpha/v5", "alpha/v3"))));
+        Assert.Equal(0, lib.Apply(env.File("v3.yaml", DralavioEnv.State.Replace("alpha/v5", "alpha/v3") + "certmanValues:\n  secretName: tls-secret\n")));
         Assert.Contains("dataDirHostPath: /var/lib/rook", env.NewestState());
+        Assert.Contains("secretName: tls-secret", env.NewestState());
     }
 
     [Fact]
@@ -180,6 +181,12 @@ public class DralavioTests
         Assert.Equal(0, lib.Upgrade("cluster/example", "1.30.2"));
         Assert.DoesNotContain("kubeversion: 1.30.1", env.NewestState());
         Assert.Equal(1, lib.Upgrade("node/nothere", "1.30.2"));
+
+        // A zone of masters only.
+        env = new DralavioEnv();
+        env.StateFile(DralavioEnv.State[..DralavioEnv.State.IndexOf("      worker:")] + "rook-ceph: true\nharbor: false\n");
+        Assert.Equal(0, new KubeOpsLib(LoggingLevel.Info).Upgrade("cluster/example", "1.30.2"));
+        Assert.DoesNotContain("kubeversion: 1.30.1", env.NewestState());
     }
 
     [Fact]
@@ -240,6 +247,11 @@ public class DralavioTests
         file.Tree.SetElement("harbor", "yes");
         Assert.False(verify.VerifyYaml(file.Tree, log));
         Assert.Contains(errors.Take(), e => e.Contains("clusterName"));
+
+        // The zoned layout lists its nodes under zones only.
+        file.Reader.Read(System.Text.Encoding.UTF8.GetBytes("apiVersion: kubeops/dralavio/alpha/v1\n" + UserValues.Replace("controlPlaneList: [127.0.0.1]\nworkerList: [127.0.0.2]\n",
+            "zones:\n  - name: zone1\n    nodes:\n      master:\n        - {name: master1, ipAdress: 127.0.0.1, kubeversion: 1.30.1, status: active}\n      worker:\n        - {name: worker1, ipAdress: 127.0.0.2, kubeversion: 1.30.1, status: active}\n")));
+        Assert.True(verify.VerifyYaml(file.Tree, log), string.Join("\n", errors.Take()));
     }
 
     [Fact]

@@ -2039,8 +2039,6 @@ public class Verify
             ""firewall"",
             ""pluginNetwork"",
             ""containerRuntime"",
-            ""controlPlaneList"",
-            ""workerList"",
             ""rook-ceph"",
             ""harbor"",
             ""opensearch"",

@@ -40,5 +40,5 @@ public class CertmanValues
     /// The name of the secret.
     /// </value>
 	[YamlMember(Alias = "secretName")]
-	public long secretName { get; set; }
+	public string? secretName { get; set; }
 }

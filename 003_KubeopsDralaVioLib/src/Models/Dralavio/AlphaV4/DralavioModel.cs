@@ -233,10 +233,7 @@ public class CertmanValues
 
     [YamlMember(Alias = "logLevel")] public long? LogLevel { get; set; }
 
-    /// <summary>
-    /// Typed as long. A YAML value for this key that is not an integer cannot be read into it.
-    /// </summary>
-    [YamlMember(Alias = "secretName")] public long? secretName { get; set; }
+    [YamlMember(Alias = "secretName")] public string? secretName { get; set; }
 }
 
 public class OpaValues

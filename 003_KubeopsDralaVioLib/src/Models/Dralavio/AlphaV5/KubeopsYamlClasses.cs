@@ -63,11 +63,8 @@ public class CertmanValues
     [YamlDotNet.Serialization.YamlMember(Alias = "logLevel")]
     public long? LogLevel { get; set; }
 
-    /// <summary>
-    /// Typed as a number. A YAML value that is not an integer cannot be read into it.
-    /// </summary>
     [YamlDotNet.Serialization.YamlMember(Alias = "secretName")]
-    public long? secretName { get; set; }
+    public string? secretName { get; set; }
 
     /// <summary>
     /// A catch-all map passed through untouched. Nested YAML mappings and lists arrive as the
