@@ -233,7 +233,7 @@ public class UpdateKubernetes
 				fioFile = new DralaVio.Lib.Helper(Log)
 					.ModelToFioFile<ClusterStorageModel>(clusterMasterModel);
 				fioFile.Writer.Write(fullPath, fioFile.Tree, "yaml");
-				// The cluster master goes from its own version to its own desired one.
+				// The cluster master goes from its own version to the target read from the model above.
 				currentVersion = versions[clusterMasterName];
 				desiredVersion = clusterMasterDesiredVersion;
 				bool result = ApplyKubernetesVersion(clusterName, currentVersion, desiredVersion);
