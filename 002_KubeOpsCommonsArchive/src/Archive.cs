@@ -23,9 +23,9 @@ public class Archive : IArchive
 
         using Stream outStream = File.Open(archiveFilePath, FileMode.CreateNew);
 
-        var gzoStream = new GZipOutputStream(outStream);
-        gzoStream.SetLevel(5);
-        var tarStream = new TarOutputStream(gzoStream, Encoding.UTF8);
+        var gzipStream = new GZipOutputStream(outStream);
+        gzipStream.SetLevel(5);
+        var tarStream = new TarOutputStream(gzipStream, Encoding.UTF8);
 
         TarArchive tarOutputArchive = TarArchive.CreateOutputTarArchive(tarStream);
 
