@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq.Expressions;
 using KubeOps.Commons.Interface.Fio;
 using KubeOps.Commons.Interface.Logging;
 
@@ -14,7 +13,7 @@ public class Channel
     /// <summary>
     /// Observers are kept in insertion order and are triggered in that order.
     /// </summary>
-    private List<IChannelObserver> observer;
+    private List<IChannelObserver> observers;
     private string name;
     private LoggingLevel level;
 
@@ -25,7 +24,7 @@ public class Channel
     {
         this.name = name;
         this.level = level;
-        observer = new List<IChannelObserver>();
+        observers = new List<IChannelObserver>();
     }
 
     ////<summary>
@@ -43,14 +42,14 @@ public class Channel
     {
         // This check runs before the level filter, so a channel with no observers throws even for
         // a message its threshold would drop.
-        if (observer.Count is 0)
+        if (observers.Count is 0)
         {
             throw new Exception($"there is no observer active in channel {name}");
         }
         // A message passes when its level value is at or below the channel's threshold.
         if (level <= this.level)
         {
-            foreach (IChannelObserver o in observer)
+            foreach (IChannelObserver o in observers)
             {
                 // Every observer gets the same tree instance, so fields one observer adds are seen
                 // by the later ones.
@@ -66,14 +65,14 @@ public class Channel
     {
         // The name is the identity here: a second observer with a name already registered is
         // ignored.
-        foreach (IChannelObserver o in observer)
+        foreach (IChannelObserver o in observers)
         {
             if (o.GetName() == handler.GetName())
             {
                 return;
             }
         }
-        observer.Add(handler);
+        observers.Add(handler);
     }
 
     ////<summary>
@@ -81,11 +80,11 @@ public class Channel
     ///<summary>
     public void RemoveHandler(IChannelObserver handler)
     {
-        foreach (IChannelObserver o in observer)
+        foreach (IChannelObserver o in observers)
         {
             if (o.GetName() == handler.GetName())
             {
-                _ = observer.Remove(o);
+                observers.Remove(o);
                 // Returning right after Remove stops the foreach from going on over the changed
                 // list, which would throw.
                 return;

@@ -14,12 +14,12 @@ public class DefaultObserverStderr : IChannelObserver
 
         // The timestamp is 19 characters, wider than its 15-column field, so it gets no padding;
         // "Warning:" is padded to 10.
-        string obj = string.Format("{0, -15} {1, -10} {2}",
+        string line = string.Format("{0, -15} {1, -10} {2}",
             DateTime.Now.ToString("yyyy-MM-dd HH':'mm':'ss"),
             $"{level}:",
             message.GetElement("message"));
 
-        Console.Error.WriteLine(obj);
+        Console.Error.WriteLine(line);
     }
 
     public string GetName()

@@ -13,12 +13,12 @@ public class DefaultObserverStdout : IChannelObserver
     {
         // The layout is the same as the stderr observer's. Columns line up only because the
         // timestamp always has the same length.
-        string obj = string.Format("{0, -15} {1, -10} {2}",
+        string line = string.Format("{0, -15} {1, -10} {2}",
             DateTime.Now.ToString("yyyy-MM-dd HH':'mm':'ss"),
             $"{level}:",
             message.GetElement("message"));
 
-        Console.Out.WriteLine(obj);
+        Console.Out.WriteLine(line);
     }
 
     public string GetName()

@@ -1,7 +1,6 @@
 using System;
 using KubeOps.Commons.Interface.Fio;
 using KubeOps.Commons.Interface.Logging;
-using KubeOps.Commons.Logging;
 
 namespace KubeOps.Commons.Logging;
 
@@ -13,9 +12,8 @@ public class DefaultObserverUserOutput : IChannelObserver
     public void Trigger(ITree message, LoggingLevel level)
     {
         string output = string.Empty;
-        // For an enum, GetHashCode yields its underlying value, so this compares levels
-        // numerically. Debug1 and above get a timestamp and level prefix.
-        if (level.GetHashCode() >= LoggingLevel.Debug1.GetHashCode())
+        // Levels compare by their values: Debug1 and above get a timestamp and level prefix.
+        if (level >= LoggingLevel.Debug1)
         {
             // Width 20 gives the 19-character timestamp one extra padding space.
             output = string.Format("{0, -20} {1, -10} {2}",

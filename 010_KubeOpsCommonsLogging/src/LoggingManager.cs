@@ -14,7 +14,7 @@ public class LoggingManager : ILogging
 {
     public static readonly string STANDARDREALM = ILogging.channelDefault;
 
-    private Dictionary<string, Channel> channel;
+    private Dictionary<string, Channel> channels;
     /// <summary>
     /// Lazy creates its value thread-safely by default, so Instance builds exactly one manager. The
     /// public constructor can still make separate ones.
@@ -26,7 +26,7 @@ public class LoggingManager : ILogging
 
     public LoggingManager()
     {
-        channel = new Dictionary<string, Channel>();
+        channels = new Dictionary<string, Channel>();
         // GetChannel's fallback ends only if the default channel exists. It starts at Info with no
         // observers, so logging to it throws until an observer is added.
         AddChannel(ILogging.channelDefault);
@@ -35,17 +35,17 @@ public class LoggingManager : ILogging
     public void AddChannel(string channelName)
     {
         // An existing channel is left as it is; this call does not change its level.
-        if (!channel.ContainsKey(channelName))
+        if (!channels.ContainsKey(channelName))
         {
-            channel.Add(channelName, new Channel(channelName, LoggingLevel.Info));
+            channels.Add(channelName, new Channel(channelName, LoggingLevel.Info));
         }
     }
 
     public void AddChannel(string channelName, LoggingLevel loglevel)
     {
-        if (!channel.ContainsKey(channelName))
+        if (!channels.ContainsKey(channelName))
         {
-            channel.Add(channelName, new Channel(channelName, loglevel));
+            channels.Add(channelName, new Channel(channelName, loglevel));
         }
     }
 
@@ -230,7 +230,7 @@ public class LoggingManager : ILogging
     /// </summary>
     private Channel GetChannel(string channelName)
     {
-        channel.TryGetValue(channelName, out var log);
+        channels.TryGetValue(channelName, out var log);
         // Unknown names fall back to the default channel without any error. The recursion ends
         // because the constructor always adds that channel and nothing removes it.
         return log ?? GetChannel(ILogging.channelDefault);
