@@ -36,8 +36,7 @@ namespace Print {
     public class V1 : PluginV1.IPlugin {
         public string GetName()
         {
-            string name =  typeof(V1).Assembly.GetName().Name!;
-            return name;
+            return typeof(V1).Assembly.GetName().Name!;
         }
 
         public string GetVersion()
