@@ -27,7 +27,7 @@ public class EngineTests
     internal static string PluginFolder(params string[] extra)
     {
         var dir = TestDir.New();
-        System.IO.File.Copy(TestDir.Built("011_Print", "print.dll"), Path.Combine(dir, "print.dll"));
+        System.IO.File.Copy(TestDir.Built("Print", "print.dll"), Path.Combine(dir, "print.dll"));
         foreach (var file in extra)
         {
             System.IO.File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));

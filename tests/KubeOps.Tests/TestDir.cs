@@ -16,7 +16,7 @@ internal static class TestDir
     /// <summary>The build configuration the tests run in, e.g. Debug.</summary>
     public static readonly string Configuration = new DirectoryInfo(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)).Parent!.Name;
 
-    /// <summary>A project's built file, e.g. Built("011_Print", "print.dll").</summary>
+    /// <summary>A project's built file, e.g. Built("Print", "print.dll").</summary>
     public static string Built(string project, string file) => Path.Combine(Repo, project, "bin", Configuration, "net10.0", file);
 
     /// <summary>Writes files given as name and text into a new folder.</summary>
