@@ -22,7 +22,7 @@ namespace Helm
         {
             string absworkingpath = string.Empty;
 
-            // 读取 values 和 flags 参数
+            // Read the config variable
             
             sandbox.GetLoggingManager().Debug1("plugin-helm", "Read variable config.");
             var config = (ITree)sandbox.GetVariable("config");
@@ -30,7 +30,7 @@ namespace Helm
             absworkingpath = config.GetElement("runDir")!;
             sandbox.GetLoggingManager().Debug1("plugin-helm","read variable absworkingpath "+absworkingpath);
 
-            // 读取图表路径
+            // Read the chart path
             string chartPath = string.Empty;
             try
             {
@@ -47,7 +47,7 @@ namespace Helm
                 sandbox.GetLoggingManager().Error("plugin-helm", "No chart tgz found.");
                 return false;
             }
-            // 读取 Kubernetes 命名空间
+            // Read the Kubernetes namespace
             string kubernetesNamespace = string.Empty;
             try
             {
@@ -70,7 +70,7 @@ namespace Helm
             {
                 sandbox.GetLoggingManager().Debug1("plugin-helm","Will use default namespace");
             }
-            // 读取 部署名称
+            // Read the deployment name
             string deploymentname = string.Empty;
             try
             {

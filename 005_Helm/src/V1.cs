@@ -10,14 +10,12 @@ public class V1 : IPlugin
 {
     public string GetName()
     {
-        var name = typeof(V1).Assembly.GetName().Name!;
-        return name;
+        return typeof(V1).Assembly.GetName().Name!;
     }
 
     public string GetVersion()
     {
-        var version = typeof(V1).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()!.InformationalVersion;
-        return version;
+        return typeof(V1).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()!.InformationalVersion;
     }
 
     public void Lint(ISandbox sandbox, ITree runConfiguration)
@@ -66,11 +64,9 @@ public class V1 : IPlugin
         var result = fio.Validator.ValidateOutput("schema");
         foreach (var output in result)
         {
-            var valuekey = output.Key;
-            var valuevalue = output.Value;
-            if (!valuevalue)
+            if (!output.Value)
             {
-                foreach (var item in valuekey)
+                foreach (var item in output.Key)
                 {
                     sandbox.GetLoggingManager().Error("default", item);
                 }
@@ -94,8 +90,8 @@ public class V1 : IPlugin
         switch (command)
         {
             case "install":
-                var help = new Install();
-                var succeed = help.Execute(sandbox, parameter);
+                var install = new Install();
+                var succeed = install.Execute(sandbox, parameter);
                 if (succeed)
                 {
                     sandbox.GetLoggingManager().Info("default", "Helm install successfully.");
@@ -118,8 +114,8 @@ public class V1 : IPlugin
                 }
                 break;
             case "delete":
-                var deletehelper = new Delete();
-                if (deletehelper.Execute(sandbox, parameter))
+                var delete = new Delete();
+                if (delete.Execute(sandbox, parameter))
                 {
                     sandbox.GetLoggingManager().Info("default", "Helm delete successfully.");
                 }
