@@ -12,7 +12,7 @@ export LIMAROOT=$KUBEOPSROOT/lima HELM_RECORD=$KUBEOPSROOT/helm-calls.txt
 export XDG_RUNTIME_DIR=${XDG_RUNTIME_DIR:-/run/user/$(id -u)}
 mkdir -p "$KUBEOPSROOT/kosi" "$KUBEOPSROOT/plugins" "$KUBEOPSROOT/hub" "/tmp/podman-run-$(id -u)/containers"
 built() { echo "$repo/$1/bin/Debug/net10.0/$2"; }
-cp "$(built Print print.dll)" "$(built stubs/Cmd cmd.dll)" "$(built 005_Helm helm.dll)" "$KUBEOPSROOT/plugins/"
+cp "$(built Print print.dll)" "$(built stubs/Cmd cmd.dll)" "$(built Helm helm.dll)" "$KUBEOPSROOT/plugins/"
 # The plugin package that an apply puts into the plugin folder.
 mkdir -p "$KUBEOPSROOT/hub/kosi"
 (cd "$(dirname "$(built 006_PluginIf PluginIf.dll)")" && tar czf "$KUBEOPSROOT/hub/kosi/enterprise-plugins_1.7.1.kosi" PluginIf.dll)

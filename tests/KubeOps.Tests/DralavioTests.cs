@@ -53,7 +53,7 @@ internal class DralavioEnv : LimaEnv
         System.IO.File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("KUBECTL_STATE")!, "nodes"),
             "master1 127.0.0.1 v1.30.1 true -\nworker1 127.0.0.2 v1.30.1 true -\n");
 
-        System.IO.File.Copy(TestDir.Built("005_Helm", "helm.dll"), Path.Combine(Root, "plugins", "helm.dll"));
+        System.IO.File.Copy(TestDir.Built("Helm", "helm.dll"), Path.Combine(Root, "plugins", "helm.dll"));
         var plugins = TestDir.New();
         System.IO.File.Copy(TestDir.Built("006_PluginIf", "PluginIf.dll"), Path.Combine(plugins, "PluginIf.dll"));
         PackageFolder("kosi", "enterprise-plugins", "1.7.1", plugins);
