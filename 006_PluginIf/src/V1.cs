@@ -16,15 +16,14 @@ public class V1 : IPlugin {
   }
 
   public string? GetVersion() {
-    var version = GetType().Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion;
-    return version;
+    return GetType().Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion;
   }
 
   /// <summary>
   /// Only checks the parameter shape; unlike V2, tasks inside then/else are not linted here.
   /// </summary>
   public void Lint(ISandbox sandbox, ITree parameter) {
-    var schema1 = JsonSchema.FromText(@"{
+    var schema = JsonSchema.FromText(@"{
               ""$schema"": ""http://json-schema.org/draft-07/schema#"",
               ""type"": ""object"",
               ""properties"": {
@@ -66,7 +65,7 @@ public class V1 : IPlugin {
             }
             ");
     IDictionary<string, JsonSchema> schemata = new Dictionary<string, JsonSchema> {
-        { "schema", schema1 }
+        { "schema", schema }
     };
     File file = new File();
     file.Validator = new Validator(parameter);

@@ -20,8 +20,7 @@ public class V2 : IPlugin {
   }
 
   public string? GetVersion() {
-    var version = GetType().Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion;
-    return version;
+    return GetType().Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion;
   }
 
 
@@ -109,8 +108,8 @@ public class V2 : IPlugin {
 /// Result tree holds "return" 1 until a branch has run; a false condition with no "else" returns 1.
 /// </summary>
 ITree IPlugin.Run(ISandbox sandbox, ITree parameter) {
-  IFile retvalTree = sandbox.NewFio();
-  retvalTree.Tree.SetElement("return", 1);
+  IFile result = sandbox.NewFio();
+  result.Tree.SetElement("return", 1);
   this.sandbox = sandbox;
   string condition = parameter.GetElement("condition");
 
@@ -119,20 +118,20 @@ ITree IPlugin.Run(ISandbox sandbox, ITree parameter) {
     sandbox.GetLoggingManager().Debug1(channel, "then-tree: "+ thenParam.Map);
     RunChildPlugins(sandbox, thenParam);
     // Set only after the child task list returns, so an exception from it leaves no 0 result.
-    retvalTree.Tree.SetElement("return", 0);
-    return retvalTree.Tree;
+    result.Tree.SetElement("return", 0);
+    return result.Tree;
   } else {
     ITree elseParam;
     try {
       elseParam = parameter.GetSubTree("else");
     } catch (Exception) {
       //no else section
-      return retvalTree.Tree;
+      return result.Tree;
     }
     sandbox.GetLoggingManager().Debug1(channel, "else-tree: "+ elseParam.Map);
     RunChildPlugins(sandbox, elseParam);
-    retvalTree.Tree.SetElement("return", 0);
-    return retvalTree.Tree;
+    result.Tree.SetElement("return", 0);
+    return result.Tree;
   }
 }
 
@@ -141,9 +140,9 @@ ITree IPlugin.Run(ISandbox sandbox, ITree parameter) {
 /// without linting tasks.
 /// </summary>
 ITree IPlugin.Lint(ISandbox sandbox, ITree parameter) {
-  IFile retvalTree = sandbox.NewFio();
-  retvalTree.Tree.SetElement("return", 1);
-  var schema1 = JsonSchema.FromText(@"{
+  IFile result = sandbox.NewFio();
+  result.Tree.SetElement("return", 1);
+  var schema = JsonSchema.FromText(@"{
               ""$schema"": ""http://json-schema.org/draft-07/schema#"",
               ""type"": ""object"",
               ""properties"": {
@@ -185,7 +184,7 @@ ITree IPlugin.Lint(ISandbox sandbox, ITree parameter) {
             }
             ");
   IDictionary<string, JsonSchema> schemata = new Dictionary<string, JsonSchema> {
-      { "schema", schema1 }
+      { "schema", schema }
   };
   File file = new File();
   file.Validator = new Validator(parameter);
@@ -199,29 +198,29 @@ ITree IPlugin.Lint(ISandbox sandbox, ITree parameter) {
         // Logs the messages of the first failing result and stops; later results are not examined.
         sandbox.GetLoggingManager().Error("default", error);
       }
-      retvalTree.Tree.SetElement("return", 1);
-      return retvalTree.Tree;
+      result.Tree.SetElement("return", 1);
+      return result.Tree;
     }
   }
   // Only the "then" tasks are linted here.
   int retval = LintChildPlugins(sandbox, parameter.GetSubTree("then"));
   if(retval == 0){
-    retvalTree.Tree.SetElement("return", 0);
+    result.Tree.SetElement("return", 0);
   }else{
-    retvalTree.Tree.SetElement("return", 1);
+    result.Tree.SetElement("return", 1);
   }
-  return retvalTree.Tree;
+  return result.Tree;
 }
   /// <summary>
   /// Depends on a sandbox set by an earlier Run; called before that, the null-forgiving access
   /// throws.
   /// </summary>
   public ITree LintPlugin(string name, ITree parameter) {
-    IFile retvalTree = sandbox!.NewFio();
-    retvalTree.Tree.SetElement("return", 1);
+    IFile result = sandbox!.NewFio();
+    result.Tree.SetElement("return", 1);
     // This schema uses single quotes and trailing commas, so it depends on the parser accepting
     // that lenient form.
-    var schema1 = JsonSchema.FromText(@"{
+    var schema = JsonSchema.FromText(@"{
                 'type': 'object',
                 'properties': {
                     'condition': {
@@ -262,7 +261,7 @@ ITree IPlugin.Lint(ISandbox sandbox, ITree parameter) {
                 ]
             }");
     IDictionary<string, JsonSchema> schemata = new Dictionary<string, JsonSchema> {
-        { "schema", schema1 }
+        { "schema", schema }
     };
     File file = new File();
     file.Validator = new Validator(parameter);
@@ -276,16 +275,16 @@ ITree IPlugin.Lint(ISandbox sandbox, ITree parameter) {
           sandbox.GetLoggingManager().Error("default", error);
         }
         sandbox.GetLoggingManager().Error("default", "Validation for Plugin if failed");
-        retvalTree.Tree.SetElement("return", 1);
-        return retvalTree.Tree;
+        result.Tree.SetElement("return", 1);
+        return result.Tree;
       }
     }
     int retval = LintChildPlugins(sandbox, parameter.GetSubTree("then"));
     if(retval == 0){
-      retvalTree.Tree.SetElement("return", 0);
+      result.Tree.SetElement("return", 0);
     }else{
-      retvalTree.Tree.SetElement("return", 1);
+      result.Tree.SetElement("return", 1);
     }
-    return retvalTree.Tree;
+    return result.Tree;
   }
 }
