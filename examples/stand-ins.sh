@@ -15,7 +15,7 @@ built() { echo "$repo/$1/bin/Debug/net10.0/$2"; }
 cp "$(built Print print.dll)" "$(built stubs/Cmd cmd.dll)" "$(built Helm helm.dll)" "$KUBEOPSROOT/plugins/"
 # The plugin package that an apply puts into the plugin folder.
 mkdir -p "$KUBEOPSROOT/hub/kosi"
-(cd "$(dirname "$(built 006_PluginIf PluginIf.dll)")" && tar czf "$KUBEOPSROOT/hub/kosi/enterprise-plugins_1.7.1.kosi" PluginIf.dll)
+(cd "$(dirname "$(built PluginIf PluginIf.dll)")" && tar czf "$KUBEOPSROOT/hub/kosi/enterprise-plugins_1.7.1.kosi" PluginIf.dll)
 for package in "$repo"/examples/hub/*/*/; do
   owner=$(basename "$(dirname "$package")")
   mkdir -p "$KUBEOPSROOT/hub/$owner"

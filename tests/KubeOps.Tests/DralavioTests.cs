@@ -55,7 +55,7 @@ internal class DralavioEnv : LimaEnv
 
         System.IO.File.Copy(TestDir.Built("Helm", "helm.dll"), Path.Combine(Root, "plugins", "helm.dll"));
         var plugins = TestDir.New();
-        System.IO.File.Copy(TestDir.Built("006_PluginIf", "PluginIf.dll"), Path.Combine(plugins, "PluginIf.dll"));
+        System.IO.File.Copy(TestDir.Built("PluginIf", "PluginIf.dll"), Path.Combine(plugins, "PluginIf.dll"));
         PackageFolder("kosi", "enterprise-plugins", "1.7.1", plugins);
         const string print = "\n    - tasklist:\n        tasks:\n          - print:\n              message: '{0} {{{{ values.clusterName }}}}'";
         Package("kubeops", "setup", "1.7.9_RC0", string.Format(print, "setting up"));

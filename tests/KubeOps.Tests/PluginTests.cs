@@ -8,7 +8,7 @@ public class PluginTests
 {
     private static readonly string[] Plugins =
     [
-        TestDir.Built("006_PluginIf", "PluginIf.dll"), TestDir.Built("Helm", "helm.dll"), TestDir.Built(Path.Combine("stubs", "Cmd"), "cmd.dll")
+        TestDir.Built("PluginIf", "PluginIf.dll"), TestDir.Built("Helm", "helm.dll"), TestDir.Built(Path.Combine("stubs", "Cmd"), "cmd.dll")
     ];
 
     private static Action NewAction(string config = "")
