@@ -38,16 +38,7 @@ namespace KubeOps.Commons.Fio
         /// <exception cref="YamlException"></exception>
         public ITree Read(string source)
         {
-            byte[] bytes;
-
-            try
-            {
-                bytes = System.IO.File.ReadAllBytes(source);
-            }
-            catch (Exception)
-            {
-                throw;
-            }
+            byte[] bytes = System.IO.File.ReadAllBytes(source);
             // The byte order mark is stripped before placeholder quoting so the text starts with
             // the first real character.
             var processedBytes = ProcessTemplateValue(CheckAndRemoveByteOrderMark(bytes));
@@ -79,18 +70,10 @@ namespace KubeOps.Commons.Fio
             var deserializer = new DeserializerBuilder()
                 .WithAttemptingUnquotedStringTypeDeserialization()
                 .Build();
-            dynamic deserializedYaml;
-            try
-            {
-                // With unquoted string type deserialization, a plain scalar such as 5 or true
-                // becomes a number or bool rather than a string.
-                deserializedYaml = deserializer.Deserialize<dynamic>(
-                    System.Text.Encoding.UTF8.GetString(bytes));
-            }
-            catch (YamlException)
-            {
-                throw;
-            }
+            // With unquoted string type deserialization, a plain scalar such as 5 or true
+            // becomes a number or bool rather than a string.
+            dynamic deserializedYaml = deserializer.Deserialize<dynamic>(
+                System.Text.Encoding.UTF8.GetString(bytes));
 
             //Take object and convert back to JSON string, now in JSON format
             var serializer = new SerializerBuilder().JsonCompatible().Build();
@@ -99,7 +82,7 @@ namespace KubeOps.Commons.Fio
             var result = stringWriter.ToString();
 
             //Now try to convert JSON string into object
-            output = TryRead(System.Text.UTF8Encoding.UTF8.GetBytes(result));
+            output = TryRead(System.Text.Encoding.UTF8.GetBytes(result));
 
             if (output != null)
             {
@@ -153,21 +136,19 @@ namespace KubeOps.Commons.Fio
         /// <returns>A byte array</returns>
         private static byte[] ProcessTemplateValue(byte[] byteInput)
         {
-            var myString = System.Text.Encoding.UTF8.GetString(byteInput);
+            var text = System.Text.Encoding.UTF8.GetString(byteInput);
             // If any placeholder is already quoted, the whole file is left as it is, so mixed
             // quoted and unquoted placeholders are not quoted at all.
-            if (myString.Contains("\"{{") ||
-                myString.Contains("}}\"") ||
-                myString.Contains("'{{") ||
-                myString.Contains("}}'"))
+            if (text.Contains("\"{{") ||
+                text.Contains("}}\"") ||
+                text.Contains("'{{") ||
+                text.Contains("}}'"))
             {
-                return System.Text.Encoding.UTF8.GetBytes(myString);
+                return System.Text.Encoding.UTF8.GetBytes(text);
             }
             // Every {{ and }} gets a quote, for example a: {{ x }} becomes a: "{{ x }}", so the
             // value parses as a string.
-            var result =
-                (myString.Replace("{{", "\"{{"))
-                .Replace("}}", "}}\"");
+            var result = text.Replace("{{", "\"{{").Replace("}}", "}}\"");
 
             return System.Text.Encoding.UTF8.GetBytes(result);
         }
@@ -196,15 +177,13 @@ namespace KubeOps.Commons.Fio
 
         private ITree TryRead(byte[] bytes)
         {
-            JObject holder = null;
 
             try
             {
                 // This decodes with the platform default encoding, while the YAML path and the
                 // file read use UTF-8.
-                holder = JsonConvert.DeserializeObject<JObject>(System.Text.Encoding.Default.GetString(bytes));
                 // Map is replaced on the shared tree even before the caller knows the read worked.
-                tree.Map = holder;
+                tree.Map = JsonConvert.DeserializeObject<JObject>(System.Text.Encoding.Default.GetString(bytes));
             }
             catch (Exception ex) when (ex is InvalidCastException || ex is JsonReaderException)
             {
@@ -213,8 +192,7 @@ namespace KubeOps.Commons.Fio
                 {
                     // A top-level array throws when read as a JObject, so it is retried here as a
                     // JArray.
-                    var holder2 = JsonConvert.DeserializeObject<JArray>(System.Text.Encoding.Default.GetString(bytes));
-                    tree.Map = holder2;
+                    tree.Map = JsonConvert.DeserializeObject<JArray>(System.Text.Encoding.Default.GetString(bytes));
                     return tree;
                 }
                 catch (Exception)

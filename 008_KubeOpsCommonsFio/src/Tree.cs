@@ -76,7 +76,7 @@ namespace KubeOps.Commons.Fio
         {
             // The key is a JSON path; SelectToken gives null for a missing key rather than
             // throwing.
-            return ((JToken)Map).SelectToken(keys);
+            return Map.SelectToken(keys);
         }
 
         /// <summary>
@@ -101,7 +101,7 @@ namespace KubeOps.Commons.Fio
             {
                 // A missing key gives null from SelectToken and a NullReferenceException here, which
                 // is turned into InvalidOperationException below.
-                return new Tree(((JToken)Map).SelectToken(key).ToObject<IDictionary<string, object>>());
+                return new Tree(Map.SelectToken(key).ToObject<IDictionary<string, object>>());
             }
             catch (Exception e)
             {
@@ -139,7 +139,7 @@ namespace KubeOps.Commons.Fio
                     parts[0] = baseKey + "[" + index + "]";
                     var joined = string.Join(".", parts.ToArray());
                     // An element without the key is skipped.
-                    var subTree = ((JToken)Map).SelectToken(joined) != null ? GetSubTree(joined) : null;
+                    var subTree = Map.SelectToken(joined) != null ? GetSubTree(joined) : null;
                     if (subTree != null)
                     {
                         dictionary.Add(index, subTree);
@@ -182,11 +182,11 @@ namespace KubeOps.Commons.Fio
         {
             // A parent path of empty string selects the root, so a one-part key sets a root
             // property.
-            JToken jToken = ((JToken)Map).SelectToken(keys);
+            JToken jToken = Map.SelectToken(keys);
 
-            if (jToken is JObject)
+            if (jToken is JObject jObject)
             {
-                if (((JObject)jToken).ContainsKey(key))
+                if (jObject.ContainsKey(key))
                 {
                     // Logging levels are stored as their number, not their name, but only when
                     // they replace an existing key.
@@ -204,7 +204,7 @@ namespace KubeOps.Commons.Fio
                 }
                 else
                 {
-                    ((JObject)jToken).Add(key, new JValue(value));
+                    jObject.Add(key, new JValue(value));
                 }
             }
 
@@ -212,7 +212,7 @@ namespace KubeOps.Commons.Fio
             {
                 // The index may be given as "2" or "[2]". An existing index is replaced, and any
                 // other index appends.
-                if (((JArray)jToken).ToArray().Length > int.Parse(key.Trim(new char[] { '[', ']' })))
+                if (ja.ToArray().Length > int.Parse(key.Trim(new char[] { '[', ']' })))
                 {
                     ja[int.Parse(key.Trim(new char[] { '[', ']' }))].Replace(value);
                 }
@@ -255,19 +255,19 @@ namespace KubeOps.Commons.Fio
             {
                 // The object path is tried first; a cast failure when the parent is a list falls
                 // through to the list path.
-                if (((JObject)((JToken)Map).SelectToken(keys)).ContainsKey(key))
-                    ((JToken)Map).SelectToken(keys).SelectToken(key).Replace(value.Map);
+                if (((JObject)Map.SelectToken(keys)).ContainsKey(key))
+                    Map.SelectToken(keys).SelectToken(key).Replace(value.Map);
                 else
-                    ((JObject)((JToken)Map).SelectToken(keys)).Add(key, JObject.FromObject(value.Map));
+                    ((JObject)Map.SelectToken(keys)).Add(key, JObject.FromObject(value.Map));
             }
             catch (Exception)
             {
                 // The list index rule is the same as in SetElement: an existing index replaces, and
                 // any other index appends.
-                if (((JArray)((JToken)Map).SelectToken(keys)).ToArray().Length > int.Parse(key.Trim(new char[] { '[', ']' })))
-                    ((JArray)((JToken)Map).SelectToken(keys))[int.Parse(key.Trim(new char[] { '[', ']' }))].Replace(value.Map);
+                if (((JArray)Map.SelectToken(keys)).ToArray().Length > int.Parse(key.Trim(new char[] { '[', ']' })))
+                    ((JArray)Map.SelectToken(keys))[int.Parse(key.Trim(new char[] { '[', ']' }))].Replace(value.Map);
                 else
-                    ((JArray)((JToken)Map).SelectToken(keys)).Add(JObject.FromObject(value.Map));
+                    ((JArray)Map.SelectToken(keys)).Add(JObject.FromObject(value.Map));
             }
         }
 
@@ -296,7 +296,7 @@ namespace KubeOps.Commons.Fio
             {
                 // A scalar here has no children and gives an error that becomes
                 // InvalidOperationException.
-                return ((JToken)Map).SelectToken(keys).ToList<object>();
+                return Map.SelectToken(keys).ToList<object>();
             }
             catch (Exception)
             {
@@ -342,17 +342,17 @@ namespace KubeOps.Commons.Fio
             {
                 // Object and list parents are handled as in SetSubTree, but with the value
                 // converted to a JArray.
-                if (((JObject)((JToken)Map).SelectToken(keys)).ContainsKey(key))
-                    ((JToken)Map).SelectToken(keys).SelectToken(key).Replace(JArray.FromObject(value));
+                if (((JObject)Map.SelectToken(keys)).ContainsKey(key))
+                    Map.SelectToken(keys).SelectToken(key).Replace(JArray.FromObject(value));
                 else
-                    ((JObject)((JToken)Map).SelectToken(keys)).Add(key, JArray.FromObject(value));
+                    ((JObject)Map.SelectToken(keys)).Add(key, JArray.FromObject(value));
             }
             catch (Exception)
             {
-                if (((JArray)((JToken)Map).SelectToken(keys)).ToArray().Length > int.Parse(key.Trim(new char[] { '[', ']' })))
-                    ((JArray)((JToken)Map).SelectToken(keys))[int.Parse(key.Trim(new char[] { '[', ']' }))].Replace(JArray.FromObject(value));
+                if (((JArray)Map.SelectToken(keys)).ToArray().Length > int.Parse(key.Trim(new char[] { '[', ']' })))
+                    ((JArray)Map.SelectToken(keys))[int.Parse(key.Trim(new char[] { '[', ']' }))].Replace(JArray.FromObject(value));
                 else
-                    ((JArray)((JToken)Map).SelectToken(keys)).Add(JArray.FromObject(value));
+                    ((JArray)Map.SelectToken(keys)).Add(JArray.FromObject(value));
             }
         }
 
@@ -362,24 +362,21 @@ namespace KubeOps.Commons.Fio
         /// </summary>
         public IList<string> GetAllKeys()
         {
+            var dictionary = new Dictionary<string, string>();
+            // A tree whose root is a JArray lists the keys of its elements.
+            ParseJson(Map, dictionary);
+            IList<string> keyList = dictionary.Keys.ToList();
+            for (var index = 0; index < keyList.Count; index++)
             {
-                IList<string> keyList = new List<string>();
-                var dictionary = new Dictionary<string, string>();
-                // A tree whose root is a JArray lists the keys of its elements.
-                ParseJson(Map, dictionary);
-                keyList = dictionary.Keys.ToList();
-                for (var index = 0; index < keyList.Count; index++)
+                if (keyList[index].Length > 0)
                 {
-                    if (keyList[index].Length > 0)
-                    {
-                        // Each stored path ends with a dot, which is cut here; a root scalar gives
-                        // an empty path, and empty paths are dropped below.
-                        keyList[index] = keyList[index].Remove(keyList[index].Length - 1);
-                    }
+                    // Each stored path ends with a dot, which is cut here; a root scalar gives
+                    // an empty path, and empty paths are dropped below.
+                    keyList[index] = keyList[index].Remove(keyList[index].Length - 1);
                 }
-                keyList = keyList.Where(s => !string.IsNullOrWhiteSpace(s)).Distinct().ToList();
-                return keyList;
             }
+            keyList = keyList.Where(s => !string.IsNullOrWhiteSpace(s)).Distinct().ToList();
+            return keyList;
         }
 
         /// <summary>

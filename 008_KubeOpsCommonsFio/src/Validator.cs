@@ -7,35 +7,35 @@ namespace KubeOps.Commons.Fio
 {
     public class Validator : IValidator
     {
-        private ITree valMap;
-        private IDictionary<string, JsonSchema> schema;
+        private ITree tree;
+        private IDictionary<string, JsonSchema> schemata;
 
         public string SchemaKey { get; set; }
 
         public Validator(ITree tree)
         {
-            valMap = tree;
+            this.tree = tree;
         }
 
         public void SetSchemata(IDictionary<string, JsonSchema> schemata)
         {
-            schema = schemata;
+            this.schemata = schemata;
         }
 
-        public bool Validate(string schemaJson)
+        public bool Validate(string schemaName)
         {
             // The schema is looked up before the tree is checked, so an unknown name throws
             // KeyNotFoundException even when the tree has no map.
-            JsonSchema s = schema[schemaJson];
+            JsonSchema s = schemata[schemaName];
 
-            if (valMap.Map == null)
+            if (tree.Map == null)
             {
                 return false;
             }
 
             // The map is round-tripped through its string form into System.Text.Json, because
             // JsonSchema.Net evaluates JsonNode values, not the tree's own type.
-            JsonElement jsonElement = JsonDocument.Parse(valMap.Map.ToString()).RootElement;
+            JsonElement jsonElement = JsonDocument.Parse(tree.Map.ToString()).RootElement;
 
             JsonNode? jsonNode = JsonNode.Parse(jsonElement.GetRawText());
 
@@ -51,30 +51,30 @@ namespace KubeOps.Commons.Fio
         /// Returns a single-entry dictionary whose key is the list of error lines and whose value
         /// is the overall pass/fail result.
         /// </summary>
-        public IDictionary<IList<string>, bool> ValidateOutput(string schemaJson)
+        public IDictionary<IList<string>, bool> ValidateOutput(string schemaName)
         {
             IDictionary<IList<string>, bool> dict = new Dictionary<IList<string>, bool>();
-            IList<string> summery = new List<string>();
-            JsonSchema s = schema[schemaJson];
+            IList<string> summary = new List<string>();
+            JsonSchema s = schemata[schemaName];
 
-            if (valMap.Map == null)
+            if (tree.Map == null)
             {
-                summery.Add("No JsonElement for validation.");
+                summary.Add("No JsonElement for validation.");
 
-                dict.Add(summery, false);
+                dict.Add(summary, false);
 
                 return dict;
             }
 
-            JsonElement jsonElement = JsonDocument.Parse(valMap.Map.ToString()).RootElement;
+            JsonElement jsonElement = JsonDocument.Parse(tree.Map.ToString()).RootElement;
 
             JsonNode? jsonNode = JsonNode.Parse(jsonElement.GetRawText());
 
             if (jsonNode == null)
             {
-                summery.Add("No JsonNode for validation.");
+                summary.Add("No JsonNode for validation.");
 
-                dict.Add(summery, false);
+                dict.Add(summary, false);
 
                 return dict;
             }
@@ -97,14 +97,14 @@ namespace KubeOps.Commons.Fio
                         {
                             // Each line reads like "- /spec/replicas: Value is not an integer",
                             // one per error message at that location.
-                            summery.Add($"- {error.InstanceLocation}: {message.Value}");
+                            summary.Add($"- {error.InstanceLocation}: {message.Value}");
                         }
                     }
                 }
             }
 
             // A passing tree yields an empty list with true.
-            dict.Add(summery, result.IsValid);
+            dict.Add(summary, result.IsValid);
 
             return dict;
         }
@@ -115,16 +115,7 @@ namespace KubeOps.Commons.Fio
         /// </summary>
         public bool Validate()
         {
-            string schemaName;
-            try
-            {
-                schemaName = valMap.GetElement(SchemaKey).ToString();
-            }
-            catch (Exception)
-            {
-                throw;
-            }
-            return Validate(schemaName);
+            return Validate(tree.GetElement(SchemaKey).ToString());
         }
     }
 }

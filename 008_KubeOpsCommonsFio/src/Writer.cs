@@ -90,9 +90,9 @@ namespace KubeOps.Commons.Fio
 
         public void Write(string target, ITree tree, string format)
         {
-            byte[] map = Serialize(tree, format);
+            byte[] bytes = Serialize(tree, format);
             // Overwrites any existing file at the target path.
-            System.IO.File.WriteAllBytes(target, map);
+            System.IO.File.WriteAllBytes(target, bytes);
         }
 
         public void Write(string target, string format)
