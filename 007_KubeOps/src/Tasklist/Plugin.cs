@@ -37,7 +37,7 @@ public class V1 : KubeOps.Commons.Interface.Plugin.V1.IPlugin
 {
     public void Lint(ISandbox sandbox, ITree parameter)
     {
-        //falls benötigt
+        // if needed
     }
     
     public void Run(ISandbox sandbox, ITree parameter)

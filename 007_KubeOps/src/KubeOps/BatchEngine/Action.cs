@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection.Emit;
-using System.Runtime.Loader;
 using KubeOps.BatchEngine.Data;
 using KubeOps.BatchEngine.Formats;
 using KubeOps.BatchEngine.Observable;
@@ -140,8 +138,6 @@ public class Action
 	}
 	public void Run(string batchyaml, List<System.IO.FileStream> list)
 	{
-		Definition definition = new Definition();
-		
 		string currentdir = Directory.GetCurrentDirectory();
 		
 		Log.Debug1(LoggingManager.STANDARDREALM, "BatchEngine Run process start");
@@ -192,8 +188,6 @@ public class Action
 			case ("mivavia/kubeops/batchengine/batch/v2"):
 
 				userimports = file.Tree.GetSubTree("import.files");
-
-				var userkeys = userimports.GetAllKeys();
 				break;
 			
 			default:
@@ -203,42 +197,41 @@ public class Action
 		}
 		// merge fio files from list
 		
-		var flist = new List<ITree>();
+		var valuesTrees = new List<ITree>();
 		
 		// Value files are merged in the order given, read by their path names rather than the open
 		// streams.
-		foreach (var _fio in list) 
+		foreach (var valuesStream in list) 
 		{
-			var _fiotree = ((IFile) new Commons.Fio.File()).Reader.Read(_fio.Name); 
-			flist.Add(_fiotree);
+			valuesTrees.Add(new Commons.Fio.File().Reader.Read(valuesStream.Name));
 		}
 		
-		IFile mdata = new Commons.Fio.File();
-		mdata.Tree.MergeTrees(flist);
+		IFile mergedValues = new Commons.Fio.File();
+		mergedValues.Tree.MergeTrees(valuesTrees);
 		
 		// The merged file is written beside the batch file and overwrites any earlier one with
 		// this name.
 		var destination = workingpath + Path.DirectorySeparatorChar + "mergedUserValues.yaml";
 		// Marks the merged values as produced by the batch engine.
-		mdata.Tree.SetElement("_operator", "batchengine");
-		mdata.Writer.Write(destination);
+		mergedValues.Tree.SetElement("_operator", "batchengine");
+		mergedValues.Writer.Write(destination);
 		
-		ITree conf = (Tree)taskrunner.GetVariable("config");
+		ITree config = (Tree)taskrunner.GetVariable("config");
 		
 		// Plugins find the merged values through the shared config, both as a file path and as a
 		// tree.
-		conf.SetElement("mergeduserfile" ,destination);
+		config.SetElement("mergeduserfile" ,destination);
 		
-		conf.SetSubTree("mergedFioFiles",mdata.Tree);	
+		config.SetSubTree("mergedFioFiles",mergedValues.Tree);	
 		
 		Log.Debug1(LoggingManager.STANDARDREALM, "current-workspace: " + workspace);
-		conf.SetElement("runDir" ,  this.workspace);
+		config.SetElement("runDir" ,  this.workspace);
 		// Holds the batch file path as passed, relative or absolute.
-		conf.SetElement("absworkingpath", batchyaml); 
+		config.SetElement("absworkingpath", batchyaml); 
 		
-		Log.Debug3(LoggingManager.STANDARDREALM, "taskrunner-config: " + conf.Map);
+		Log.Debug3(LoggingManager.STANDARDREALM, "taskrunner-config: " + config.Map);
 
-		taskrunner.SetVariable("config", conf);
+		taskrunner.SetVariable("config", config);
 		
 		var data = new RunData(apiversion, file, taskrunner);
 
@@ -257,7 +250,7 @@ public class Action
 	{
 		var file = new Commons.Fio.File();
 		
-		((IFile)file).Reader.Read(fs.Name);
+		file.Reader.Read(fs.Name);
 		
 		// Every batch file must carry an apiversion; the file is rejected before any plugin runs.
 		if (!Validator.HasApiversion(file))

@@ -24,19 +24,19 @@ public class BatchEngine
 		switch (config.loglevel)
 		{
 			case("info"):
-				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.Info);
+				Log.SetLogLevel(LoggingManager.STANDARDREALM,LoggingLevel.Info);
 				break;
 			case("debug1"):
-				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.Debug1);
+				Log.SetLogLevel(LoggingManager.STANDARDREALM,LoggingLevel.Debug1);
 				break;
 			case("debug2"):
-				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.Debug2);
+				Log.SetLogLevel(LoggingManager.STANDARDREALM,LoggingLevel.Debug2);
 				break;
 			case("debug3"):
-				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.Debug3);
+				Log.SetLogLevel(LoggingManager.STANDARDREALM,LoggingLevel.Debug3);
 				break;
 			default:
-				Log.SetLogLevel(LoggingManager.STANDARDREALM,Commons.Interface.Logging.LoggingLevel.Info);
+				Log.SetLogLevel(LoggingManager.STANDARDREALM,LoggingLevel.Info);
 				break;
 		}
 		

@@ -83,15 +83,14 @@ public class PluginEngine
     ITree varParameter = new Tree();
     varParameter.SetList("run",taskTree.GetList("tasks"));
     ITree lintres = taskrunner.RunPlugin<ITree>("batchlint",varParameter);
-    int ret_digit;
     // The lint plugin must put a "return" element holding an integer string into its result; any
     // other value throws.
-    if (!int.TryParse((string)lintres.GetElement("return"),out ret_digit))
+    if (!int.TryParse((string)lintres.GetElement("return"),out int ret_digit))
     {
       throw new Exception("Cannot parse return value.");
     }
     // Only a return code of 0 counts as passing; any other number fails the lint.
-    return Convert.ToBoolean(ret_digit == 0); // has to exists and has to be true
+    return ret_digit == 0; // has to exists and has to be true
   }
   
   
@@ -110,7 +109,7 @@ public class PluginEngine
     
     // Each top-level task is rendered and run on its own, so the templating cannot reach the
     // subtask trees nested inside the whole list.
-    var foreachlist_raw = ((Newtonsoft.Json.Linq.JToken)taskTree.Map).SelectToken("tasks").ToList();
+    var foreachlist_raw = taskTree.Map.SelectToken("tasks").ToList();
     
     foreach (var foreachtask in foreachlist_raw)
     {
@@ -119,7 +118,7 @@ public class PluginEngine
       // make this as list
       taskTree_jarray.Add(foreachtask);
       // we have easy to encode this now as list
-      var taskTree_jarray_list = ((Newtonsoft.Json.Linq.JToken)taskTree_jarray).ToObject<List<Object>>();
+      var taskTree_jarray_list = taskTree_jarray.ToObject<List<Object>>();
       // This tree holds only the rendered task under "run", which is the shape the run plugin
       // expects.
       ITree tree_toponly = new Tree();
@@ -173,8 +172,8 @@ public class PluginEngine
 
     // The JSON is turned into an ExpandoObject so its nested objects can be changed into
     // ScriptObjects.
-    dynamic start_picture = JsonConvert.DeserializeObject<ExpandoObject>(json);
-    ScriptObject arbitraryObject =  BuildScriptObject(start_picture);
+    dynamic inputObject = JsonConvert.DeserializeObject<ExpandoObject>(json);
+    ScriptObject inputScriptObject = BuildScriptObject(inputObject);
 
     Log.Debug3(ILogging.channelDefault,"config-tree:"+config.Map);
     Log.Debug3("kosi","input-tree:"+this.input.Tree.Map);
@@ -190,7 +189,7 @@ public class PluginEngine
     render_context.EnableRelaxedIndexerAccess=true;
     render_context.EnableRelaxedMemberAccess=true;
     render_context.EnableRelaxedTargetAccess=true;
-    render_context.CurrentGlobal.Import(arbitraryObject);
+    render_context.CurrentGlobal.Import(inputScriptObject);
     
     string renderString = template.Render(render_context);
     // A list rendered inside quotes comes out as "[...]", so the quotes are removed to let YAML
@@ -218,13 +217,13 @@ public class PluginEngine
   private string getPluginName(ITree runtree)
   {
     string function_name = String.Empty;
-    var run_count = ((IList<Object>)runtree.GetList("run")).Count;
+    var run_count = runtree.GetList("run").Count;
     for( int i = 0; i < run_count ;i++)
     {
-      JObject itemAsObject = JObject.FromObject(((ITree)runtree.GetSubTree("run["+i.ToString()+"]")).Map);
-      foreach (var tmp_function in itemAsObject)
+      JObject itemAsObject = JObject.FromObject(runtree.GetSubTree("run["+i.ToString()+"]").Map);
+      foreach (var function in itemAsObject)
       {
-        function_name = tmp_function.Key;
+        function_name = function.Key;
       }
     }
     return function_name;

@@ -16,7 +16,7 @@ namespace KubeOps.BatchEngine.Observer;
 /// </summary>
 internal class V1 : IObserver<BuildData>, IObserver<LintData>, IObserver<RunData>
 {
-    private Assistance asc = new Assistance();
+    private Assistance assistance = new Assistance();
     public ILogging Log = LoggingManager.Instance;
 
     protected virtual string Version => "mivavia/kubeops/batchengine/batch/v1";
@@ -57,22 +57,22 @@ internal class V1 : IObserver<BuildData>, IObserver<LintData>, IObserver<RunData
             {
                 // Every value in each files entry is treated as a path relative to the current
                 // directory.
-                foreach (var lines in includes.GetSubTreeList("files"))
-                foreach (var s in lines.Value.GetAllKeys())
+                foreach (var entry in includes.GetSubTreeList("files"))
+                foreach (var s in entry.Value.GetAllKeys())
                 {
-                    var f = (string)lines.Value.GetElement(s);
-                    if (!System.IO.File.Exists(Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + f))
+                    var includeFile = (string)entry.Value.GetElement(s);
+                    if (!System.IO.File.Exists(Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + includeFile))
                     {
-                        Log.Error("default", "File: " + f + " is missing.");
+                        Log.Error("default", "File: " + includeFile + " is missing.");
                         // Returns without calling Finish or writing the archive, so one missing
                         // include stops the build.
                         return;
                     }
 
-                    Log.Debug1("default", "add IncludeFiles " + f);
-                    var ff = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + f;
+                    Log.Debug1("default", "add IncludeFiles " + includeFile);
+                    var includePath = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + includeFile;
                     // A duplicate include path makes Dictionary.Add throw ArgumentException.
-                    fileDict.Add(f, ff);
+                    fileDict.Add(includeFile, includePath);
                 }
             }
         }
@@ -84,7 +84,7 @@ internal class V1 : IObserver<BuildData>, IObserver<LintData>, IObserver<RunData
         fileDict.Add("batch.yaml", batchfile);
         Log.Debug1("default", "Compress to .batch file");
         var fileName = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + name + ".batch";
-        ((IArchive)new Archive()).Compress(fileDict, fileName);
+        new Archive().Compress(fileDict, fileName);
         value.Finish();
     }
 
@@ -110,24 +110,24 @@ internal class V1 : IObserver<BuildData>, IObserver<LintData>, IObserver<RunData
             // here are only logged and do not stop linting.
             if (includes.GetAllKeys().FirstOrDefault(s => s.Contains("includes.files")) != null)
             {
-                foreach (var lines in includes.GetSubTreeList("files"))
-                foreach (var s in lines.Value.GetAllKeys())
+                foreach (var entry in includes.GetSubTreeList("files"))
+                foreach (var s in entry.Value.GetAllKeys())
                 {
-                    var f = (string)lines.Value.GetElement(s);
-                    if (!System.IO.File.Exists(Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + f))
+                    var includeFile = (string)entry.Value.GetElement(s);
+                    if (!System.IO.File.Exists(Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar + includeFile))
                     {
-                        Log.Error("default", "File: " + f + " is missing.");
+                        Log.Error("default", "File: " + includeFile + " is missing.");
                     }
                 }
             }
         }
 
         Log.Debug1(ILogging.channelDefault, "Calling the taskrunner");
-        var t = new Tree();
+        var runTree = new Tree();
         // Only the run list is handed to the batchlint plugin; the other parts of the definition
         // are not linted here.
-        t.SetList("run", value.FIOFile.Tree.GetList("run"));
-        value.BatchEngine.RunPlugin<ITree>("batchlint", t);
+        runTree.SetList("run", value.FIOFile.Tree.GetList("run"));
+        value.BatchEngine.RunPlugin<ITree>("batchlint", runTree);
         value.Finish();
     }
 
@@ -149,48 +149,46 @@ internal class V1 : IObserver<BuildData>, IObserver<LintData>, IObserver<RunData
         IFile fioFile = new Commons.Fio.File();
         // Builds the template settings that the task handlers read later from config._template.
         fioFile.Tree.SetElement("apiversion", "mivavia/kubeops/batchengine/plugin/template/v1");
-        ITree _includes = new Tree();
+        ITree includes = new Tree();
         if (value.FIOFile.Tree.GetAllKeys().FirstOrDefault(s => s.Contains("includes")) != null)
         {
-            _includes = value.FIOFile.Tree.GetSubTree("includes");
-            fioFile.Tree.SetSubTree("includes", _includes);
+            includes = value.FIOFile.Tree.GetSubTree("includes");
+            fioFile.Tree.SetSubTree("includes", includes);
         }
 
         if (value.FIOFile.Tree.GetAllKeys().FirstOrDefault(s => s.Contains("import")) != null)
         {
             var import = value.FIOFile.Tree.GetSubTree("import");
-            var includes2 = new Tree();
+            var importIncludes = new Tree();
             if (import.GetAllKeys().FirstOrDefault(s => s.Contains("files")) != null)
             {
-                IList<object> l = new List<object>();
+                IList<object> files = new List<object>();
                 foreach (var entry in ImportFiles(import))
                 {
-                    ITree t = new Tree();
+                    ITree file = new Tree();
                     // Only the last key of each import entry is used; its value is the source
                     // path.
-                    var keyV1 = entry.GetAllKeys().Last();
-                    string k = entry.GetElement(keyV1);
+                    var key = entry.GetAllKeys().Last();
+                    string sourcePath = entry.GetElement(key);
                     // The template keeps only the file name. Example: "dir/a/x.yaml" becomes
                     // "x.yaml", matching where CopyFile is expected to place the copy.
-                    t.SetElement(keyV1, k.Split("/").Last());
-                    asc.CopyFile(k);
-                    l.Add(t.Map);
+                    file.SetElement(key, sourcePath.Split("/").Last());
+                    assistance.CopyFile(sourcePath);
+                    files.Add(file.Map);
                 }
 
-                new Tree();
-                includes2.SetList("files", l);
+                importIncludes.SetList("files", files);
             }
 
             if (import.GetAllKeys().FirstOrDefault(s => s.Contains("containers")) != null)
             {
-                var tree = import.GetSubTree("containers");
-                new Tree();
+                var containers = import.GetSubTree("containers");
 
-                includes2.SetSubTree("containers", tree);
+                importIncludes.SetSubTree("containers", containers);
             }
             // When an import section exists, it replaces the includes set above, so the includes
             // block is not kept in the template.
-            fioFile.Tree.SetSubTree("includes", includes2);
+            fioFile.Tree.SetSubTree("includes", importIncludes);
             
             Log.Debug1(Commons.Interface.Logging.ILogging.channelDefault, "templatev1 " + fioFile.Tree.Map);
         }
@@ -202,12 +200,12 @@ internal class V1 : IObserver<BuildData>, IObserver<LintData>, IObserver<RunData
         config.SetSubTree("_template", fioFile.Tree);
         value.BatchEngine.SetVariable("config", config);
         Log.Debug1(ILogging.channelDefault, "Calling the taskrunner");
-        var t2 = new Tree();
-        t2.SetList("run", value.FIOFile.Tree.GetList("run"));
+        var runTree = new Tree();
+        runTree.SetList("run", value.FIOFile.Tree.GetList("run"));
         // Lint runs before batchrun with the same run list so a faulty definition is caught before
         // any step executes.
-        value.BatchEngine.RunPlugin<ITree>("batchlint", t2);
-        value.BatchEngine.RunPlugin<ITree>("batchrun", t2);
+        value.BatchEngine.RunPlugin<ITree>("batchlint", runTree);
+        value.BatchEngine.RunPlugin<ITree>("batchrun", runTree);
         value.Finish();
     }
 

@@ -24,12 +24,12 @@ public class FileRetriever : IPluginRetriever
         IList<IPluginWrapper> wrapperPlugins = new List<IPluginWrapper>();
 
         // Create an instance of plugin types
-        var soFileLibs = Directory.GetFiles(pluginDirectory, "*.dll");
-        foreach (var absSoPath in soFileLibs)
+        var dllFiles = Directory.GetFiles(pluginDirectory, "*.dll");
+        foreach (var absDllPath in dllFiles)
         {
             // Each DLL gets its own load context, so a plugin's dependencies are resolved from its
             // own folder.
-            Assembly pluginAssembly = LoadPlugin(absSoPath);
+            Assembly pluginAssembly = LoadPlugin(absDllPath);
             IPluginInfo pluginInfo =  CreatePlugin(pluginAssembly);
             
             IList<int> versionInfo = new List<int>();
@@ -56,16 +56,16 @@ public class FileRetriever : IPluginRetriever
     }
     
    
-    private Assembly LoadPlugin(string absSoPaths)
+    private Assembly LoadPlugin(string absDllPath)
     {
         // An observer is added to the "kosi" channel on every load.
         this.Log.AddChannelObserver("kosi", new DefaultObserverStdout());
-        this.Log.Debug3(ILogging.channelDefault, "Load Plugin from: \"" + absSoPaths + "\"");
+        this.Log.Debug3(ILogging.channelDefault, "Load Plugin from: \"" + absDllPath + "\"");
         
-        PluginLoadContext loadContext = new PluginLoadContext(absSoPaths);
+        PluginLoadContext loadContext = new PluginLoadContext(absDllPath);
         // The assembly name is taken from the file name, so a DLL must be named after the assembly
         // it contains.
-        return loadContext.LoadFromAssemblyName(new AssemblyName(Path.GetFileNameWithoutExtension(absSoPaths)));
+        return loadContext.LoadFromAssemblyName(new AssemblyName(Path.GetFileNameWithoutExtension(absDllPath)));
     }
     
     /// <summary>
@@ -74,15 +74,12 @@ public class FileRetriever : IPluginRetriever
     /// </summary>
     private IPluginInfo CreatePlugin(Assembly assembly)
     {
-        int count = 0;
-        
         foreach (Type type in assembly.GetTypes())
         {
             if (typeof(IPluginInfo).IsAssignableFrom(type))
             {
                 if (Activator.CreateInstance(type) is IPluginInfo result)
                 {
-                    count++;
                     return result;
                 }
             }

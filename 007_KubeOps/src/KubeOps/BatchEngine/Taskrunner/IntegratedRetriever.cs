@@ -22,13 +22,13 @@ public class IntegratedRetriever : IPluginRetriever
     /// <returns>return a list of plugins</returns>
     public IList<IPluginWrapper> Load()
     {
-        IList<IPluginWrapper> myplugins = new List<IPluginWrapper>();
+        IList<IPluginWrapper> plugins = new List<IPluginWrapper>();
         
         // The built-in plugins are added in this order: batchlint, batchrun, then tasklist.
         return 
             LoadPlugin(
                 LoadPlugin(
-                    LoadPlugin(myplugins, new BatchLint.Info()), 
+                    LoadPlugin(plugins, new BatchLint.Info()), 
                     new BatchRun.Info()
                     ),
                 new Tasklist.Info()

@@ -115,19 +115,19 @@ public class Manager
     /// </summary>
     private void LoadPlugins(ref IList<IPluginWrapper> wrapperPlugins)
     {
-        foreach (IPluginWrapper pluginV1Wrapper in wrapperPlugins)
+        foreach (IPluginWrapper pluginWrapper in wrapperPlugins)
         {
-            string name = pluginV1Wrapper.GetName();
+            string name = pluginWrapper.GetName();
             // A duplicate name requires the wrapper to implement IPluginSupportInternal so the
             // wrapped type can be logged.
             if (plugins.ContainsKey(name))
             {
-                Type tmptype = ((IPluginSupportInternal)pluginV1Wrapper).GetWrappedType();
-                Log.Error(ILogging.channelDefault, "Plugin Fullname with Error : "+ tmptype.FullName);
+                Type wrappedType = ((IPluginSupportInternal)pluginWrapper).GetWrappedType();
+                Log.Error(ILogging.channelDefault, "Plugin Fullname with Error : "+ wrappedType.FullName);
                 throw new Exception("doublicate plugin found with name [ " + name + " ]");
             }
 
-            plugins.Add(name, pluginV1Wrapper);
+            plugins.Add(name, pluginWrapper);
         }
     }
 

@@ -33,8 +33,8 @@ public class PluginV2Wrapper : IPluginWrapper, IPluginSupportInternal
     /// </summary>
     public T Run<T>(Sandbox sandbox, ITree parameter)
     {
-        var s = new SandboxV2Wrapper(sandbox);
-        return (T)(object)this.plugin.Run(s, parameter);
+        var sandboxV2Wrapper = new SandboxV2Wrapper(sandbox);
+        return (T)(object)this.plugin.Run(sandboxV2Wrapper, parameter);
     }
 
     public Type GetWrappedType()
@@ -44,9 +44,9 @@ public class PluginV2Wrapper : IPluginWrapper, IPluginSupportInternal
 
     public void Lint(Sandbox sandbox, ITree parameter)
     {
-        var s = new SandboxV2Wrapper(sandbox);
+        var sandboxV2Wrapper = new SandboxV2Wrapper(sandbox);
         // A V2 plugin reports its lint in the result's "return"; a failure throws, as a V1 lint does.
-        if (this.plugin.Lint(s, parameter).GetElement("return")?.ToString() != "0")
+        if (this.plugin.Lint(sandboxV2Wrapper, parameter).GetElement("return")?.ToString() != "0")
         {
             throw new Exception("Validation for Plugin " + GetName() + " failed");
         }

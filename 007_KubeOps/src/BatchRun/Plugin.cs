@@ -33,7 +33,7 @@ public class V2 : KubeOps.Commons.Interface.Plugin.V2.IPlugin
     
     public void Lint(ISandbox sandbox, ITree parameter)
     {
-        //falls benötigt
+        // if needed
     }
 
     public string GetVersion()
