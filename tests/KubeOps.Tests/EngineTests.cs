@@ -53,7 +53,7 @@ public class EngineTests
         System.IO.File.WriteAllText(Path.Combine(home, ".batchengine", "config.yaml"),
             $"apiversion: mivavia/batchengine/config/v1\nspec:\n  pluginpath: {plugins}\n  workspacepath: {home}/ws\n  logging: info\n");
         var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, WorkingDirectory = Path.Combine(TestDir.Repo, "examples", "batch") };
-        foreach (var arg in new[] { TestDir.Built("007_KubeOps", "BatchEngine.dll"), "run", "-b", "batch.yaml", "-f", "values.yaml" })
+        foreach (var arg in new[] { TestDir.Built("KubeOps.BatchEngine", "BatchEngine.dll"), "run", "-b", "batch.yaml", "-f", "values.yaml" })
         {
             start.ArgumentList.Add(arg);
         }
