@@ -40,8 +40,8 @@ internal class Change
 
         // The generic storage object is what gets saved at the end. The typed ClusterStorageModel
         // read below is only used to build the vars and inventory files.
-        var obj = storageManager.GetClusterByName(clusterName);
-        if (obj == null)
+        var clusterTree = storageManager.GetClusterByName(clusterName);
+        if (clusterTree == null)
         {
             Log.Error(logChannel, "Cluster " + clusterName + " was not found.");
             return 1;
@@ -64,7 +64,7 @@ internal class Change
         }
 
         //change AuditLog
-        if (!bool.TryParse((string)obj.GetElement("config.auditLog"), out var auditLogArgBool))
+        if (!bool.TryParse((string)clusterTree.GetElement("config.auditLog"), out var auditLogArgBool))
         {
             Log.Error(logChannel, "Can't get auditLog from clusterStorage.yaml.");
             return 1;
@@ -78,7 +78,7 @@ internal class Change
 
         // This only changes the in-memory object. It is persisted further down, and only after
         // Ansible succeeds, so a failed run keeps the old flag on disk.
-        obj.SetElement("config.auditLog", auditLog);
+        clusterTree.SetElement("config.auditLog", auditLog);
         //generate vars.yaml
         if (!generateAuditLogVars(clusterStorage, storageManager, auditLog))
         {
@@ -90,20 +90,20 @@ internal class Change
         var inventoryModel = genInventoryYamlForAuditLog(clusterStorage, storageManager, auditLog);
         var helper = new Helper(Log);
         var file = helper.ModelToFioFile(inventoryModel);
-        var path2 = Path.Combine(pathToAnsibleRunfolder, "inventory.yaml");
+        var inventoryPath = Path.Combine(pathToAnsibleRunfolder, "inventory.yaml");
         // The inventory goes into ansibleRun while vars.yaml goes into ansible. The container run
         // is expected to read both locations.
-        file.Writer.Write(path2, file.Tree);
-        Log.Info(logChannel, "inventory.yaml written to " + path2);
+        file.Writer.Write(inventoryPath, file.Tree);
+        Log.Info(logChannel, "inventory.yaml written to " + inventoryPath);
 
         //run ansible
         var containerManager = new ContainerManager(Log);
-        string clustermaster = obj.GetElement("config.masterUser");
-        string registry = obj.GetElement("config.registry");
-        string logLevel = obj.GetElement("config.logLevel");
+        string masterUser = clusterTree.GetElement("config.masterUser");
+        string registry = clusterTree.GetElement("config.registry");
+        string logLevel = clusterTree.GetElement("config.logLevel");
         try
         {
-            if (!containerManager.RunAnsible(logLevel, clustermaster, registry))
+            if (!containerManager.RunAnsible(logLevel, masterUser, registry))
             {
                 Log.Error(logChannel, "Error running ansible.");
                 return 1;
@@ -117,7 +117,7 @@ internal class Change
 
         // Saving happens only on success, so a retry after a failure still sees the old value and
         // does not stop at the "already set" warning.
-        storageManager.SetClusterByName(clusterName, obj);
+        storageManager.SetClusterByName(clusterName, clusterTree);
         return 0;
     }
 
@@ -130,21 +130,21 @@ internal class Change
         var returncode = 1;
         var storageManager = new StorageManager(Log);
 
-        var obj = storageManager.GetClusterByName(clusterName);
-        if (obj == null)
+        var clusterTree = storageManager.GetClusterByName(clusterName);
+        if (clusterTree == null)
         {
             Log.Error(logChannel, "Cluster " + clusterName + " was not found.");
             return returncode;
         }
 
         var configKey = "config." + key;
-        if (obj.GetAllKeys().Contains(configKey))
+        if (clusterTree.GetAllKeys().Contains(configKey))
         {
             // The stored value is cast to string, so the comparison is by text. The new value is
             // stored as the given string.
-            if ((string)obj.GetElement(configKey) != value)
+            if ((string)clusterTree.GetElement(configKey) != value)
             {
-                obj.SetElement(configKey, value);
+                clusterTree.SetElement(configKey, value);
                 Log.Info(logChannel, $"Changing config parameter {key}={value}.");
                 returncode = 0;
             }
@@ -156,14 +156,14 @@ internal class Change
         }
         else
         {
-            obj.SetElement(configKey, value);
+            clusterTree.SetElement(configKey, value);
             Log.Info(logChannel, $"Change config parameter {key}={value}.");
             returncode = 0;
         }
 
         try
         {
-            storageManager.SetClusterByName(clusterName, obj);
+            storageManager.SetClusterByName(clusterName, clusterTree);
             Log.Info(logChannel, "Saved cluster storage for " + clusterName + ".");
         }
         catch (Exception e)
@@ -341,8 +341,8 @@ internal class Change
         {
             varsModel = generateRuntimeVars(clusterStorage, parallel, containerRuntime);
             var file = helper.ModelToFioFile(varsModel);
-            var path2 = Path.Combine(storageManager.limaroot, "ansible", "vars.yaml");
-            file.Writer.Write(path2, file.Tree);
+            var varsPath = Path.Combine(storageManager.limaroot, "ansible", "vars.yaml");
+            file.Writer.Write(varsPath, file.Tree);
         }
         catch (Exception e)
         {
@@ -355,10 +355,10 @@ internal class Change
         {
             inventoryModel = generateRuntimeInventory(clusterStorage);
             var file = helper.ModelToFioFile(inventoryModel);
-            var path2 = Path.Combine(pathToAnsibleRunfolder, "inventory.yaml");
+            var inventoryPath = Path.Combine(pathToAnsibleRunfolder, "inventory.yaml");
             // This overload passes "yaml" as an extra argument. The audit log inventory write does
             // not.
-            file.Writer.Write(path2, file.Tree, "yaml");
+            file.Writer.Write(inventoryPath, file.Tree, "yaml");
         }
         catch (Exception e)
         {
@@ -447,19 +447,18 @@ internal class Change
     /// in runtimeMasters and every worker in runtimeWorkers. All hosts get the master password from
     /// config.
     /// </summary>
-    public InventoryModel generateRuntimeInventory(ClusterStorageModel storageI)
+    public InventoryModel generateRuntimeInventory(ClusterStorageModel clusterStorage)
     {
         //init
         var Inventorymodel = new InventoryModel();
-        var ClusterStorage = storageI;
         Inventorymodel.all = new allModel();
         Inventorymodel.all.children = new ChildrenModel();
         Inventorymodel.all.children.runtimeClustermaster = new Dictionary<string, Dictionary<string, HostsModel>>();
-        var helper = new Dictionary<string, HostsModel>();
+        var clustermasterHosts = new Dictionary<string, HostsModel>();
         var clustermaster = string.Empty;
-        if (ClusterStorage.config.clusterMaster != null)
+        if (clusterStorage.config.clusterMaster != null)
         {
-            clustermaster = ClusterStorage.config.clusterMaster;
+            clustermaster = clusterStorage.config.clusterMaster;
         }
         else
         {
@@ -469,66 +468,64 @@ internal class Change
             return new InventoryModel();
         }
         var enc_clustermasterpassword = string.Empty;
-        if (ClusterStorage.config.masterPassword != null) enc_clustermasterpassword = ClusterStorage.config.masterPassword;
+        if (clusterStorage.config.masterPassword != null) enc_clustermasterpassword = clusterStorage.config.masterPassword;
         var clustermasteruser = string.Empty;
-        if (ClusterStorage.config.masterUser != null) clustermasteruser = ClusterStorage.config.masterUser;
+        if (clusterStorage.config.masterUser != null) clustermasteruser = clusterStorage.config.masterUser;
 
-        var help = new HostsModel();
-        help.ansible_password = enc_clustermasterpassword;
-        help.ansible_user = clustermasteruser;
-        helper.Add(clustermaster, help);
-        Inventorymodel.all.children.runtimeClustermaster.Add("hosts", helper);
+        var clustermasterHost = new HostsModel();
+        clustermasterHost.ansible_password = enc_clustermasterpassword;
+        clustermasterHost.ansible_user = clustermasteruser;
+        clustermasterHosts.Add(clustermaster, clustermasterHost);
+        Inventorymodel.all.children.runtimeClustermaster.Add("hosts", clustermasterHosts);
 
         //Add Masters
-        if (ClusterStorage.nodes.masters != null)
-            if (ClusterStorage.nodes.masters.Count > 1)
+        if (clusterStorage.nodes.masters != null)
+            if (clusterStorage.nodes.masters.Count > 1)
             {
                 Inventorymodel.all.children.runtimeMasters = new Dictionary<string, Dictionary<string, HostsModel>>();
                 var masters = new Dictionary<string, HostsModel>();
-                foreach (var mastersIterator in ClusterStorage.nodes.masters)
+                foreach (var mastersIterator in clusterStorage.nodes.masters)
                     if (mastersIterator.Key != clustermaster)
                     {
                         //init
-                        var h1 = new HostsModel();
-                        var user1 = string.Empty;
-                        var tuple = new Masters();
+                        var host = new HostsModel();
+                        var user = string.Empty;
                         // The value is already in mastersIterator.Value. The lookup always
                         // succeeds because the key comes from the same dictionary.
-                        ClusterStorage.nodes.masters.TryGetValue(mastersIterator.Key, out tuple);
-                        if (tuple.user != null) user1 = tuple.user;
-                        h1.ansible_user = user1;
+                        clusterStorage.nodes.masters.TryGetValue(mastersIterator.Key, out var master);
+                        if (master.user != null) user = master.user;
+                        host.ansible_user = user;
                         //is master
                         var enc_masterpassword = string.Empty;
-                        if (ClusterStorage.config.masterPassword != null)
-                            enc_masterpassword = ClusterStorage.config.masterPassword;
-                        h1.ansible_password = enc_masterpassword;
-                        masters.Add(mastersIterator.Key.ToString(), h1);
+                        if (clusterStorage.config.masterPassword != null)
+                            enc_masterpassword = clusterStorage.config.masterPassword;
+                        host.ansible_password = enc_masterpassword;
+                        masters.Add(mastersIterator.Key.ToString(), host);
                     }
 
                 Inventorymodel.all.children.runtimeMasters.Add("hosts", masters);
             }
 
         //Add Workers
-        if (ClusterStorage.nodes.workers != null)
+        if (clusterStorage.nodes.workers != null)
         {
             Inventorymodel.all.children.runtimeWorkers = new Dictionary<string, Dictionary<string, HostsModel>>();
             var workers = new Dictionary<string, HostsModel>();
 
-            foreach (var workersIterator in ClusterStorage.nodes.workers)
+            foreach (var workersIterator in clusterStorage.nodes.workers)
             {
                 //init
-                var h1 = new HostsModel();
+                var host = new HostsModel();
                 var user = string.Empty;
-                var tuple = new Workers();
-                ClusterStorage.nodes.workers.TryGetValue(workersIterator.Key, out tuple);
-                if (tuple.user != null) user = tuple.user;
-                h1.ansible_user = user;
+                clusterStorage.nodes.workers.TryGetValue(workersIterator.Key, out var worker);
+                if (worker.user != null) user = worker.user;
+                host.ansible_user = user;
                 //is worker
                 var enc_masterpassword = string.Empty;
-                if (ClusterStorage.config.masterPassword != null)
-                    enc_masterpassword = ClusterStorage.config.masterPassword;
-                h1.ansible_password = enc_masterpassword;
-                workers.Add(workersIterator.Key.ToString(), h1);
+                if (clusterStorage.config.masterPassword != null)
+                    enc_masterpassword = clusterStorage.config.masterPassword;
+                host.ansible_password = enc_masterpassword;
+                workers.Add(workersIterator.Key.ToString(), host);
             }
 
             Inventorymodel.all.children.runtimeWorkers.Add("hosts", workers);

@@ -176,19 +176,19 @@ namespace Kubeops.Lima.Lib
             // "registry.local/org" + image gives "registry.local/org/lima:v1.7.6_RC1". With an
             // empty registry the bare image name is used.
             string image = Path.Combine(registry, limaContainerImage);
-            string deleteContainerCon = "podman rm -if " + containerName;
+            string removeCommand = "podman rm -if " + containerName;
             string commandcontainerid;
 
             Helper helper = new Helper(Log);
-            string commandcontainerUser = "whoami";
+            string whoamiCommand = "whoami";
 
 
             // The output of whoami is trimmed and compared with the configured user.
-            helper.RunCommand(commandcontainerUser, Directory.GetCurrentDirectory(), out string output, true, true);
+            helper.RunCommand(whoamiCommand, Directory.GetCurrentDirectory(), out string output, true, true);
             if (output != null)
             {
                 string containerUserName = output.Trim();
-                Log.Info(logChannel, $"Checking User --> Command: '{commandcontainerUser}', output: '{output.Trim()}'");
+                Log.Info(logChannel, $"Checking User --> Command: '{whoamiCommand}', output: '{output.Trim()}'");
                 // The container is only created when the OS user running this process matches the
                 // configured cluster user. Otherwise only an error is logged and false is
                 // returned.
@@ -196,7 +196,7 @@ namespace Kubeops.Lima.Lib
                 {
 
                     string containerUser;
-                    string authFileCommand = string.Empty;
+                    string runCommand = string.Empty;
                     string containerPodmanPath = "/run/user/0/containers";
 
                     // For root, the home directory "/root" is mounted, and the Podman auth
@@ -206,13 +206,13 @@ namespace Kubeops.Lima.Lib
                     {
                         // An empty XDG_RUNTIME_DIR counts as not found.
                         string echoCommand = "echo $XDG_RUNTIME_DIR";
-                        helper.RunCommand(echoCommand, Directory.GetCurrentDirectory(), out string containerPreCommand, true, true);
-                        if (!string.IsNullOrWhiteSpace(containerPreCommand))
+                        helper.RunCommand(echoCommand, Directory.GetCurrentDirectory(), out string xdgRuntimeDirOutput, true, true);
+                        if (!string.IsNullOrWhiteSpace(xdgRuntimeDirOutput))
                         {
-                            string xdgRuntimeDir = containerPreCommand.Trim();
+                            string xdgRuntimeDir = xdgRuntimeDirOutput.Trim();
                             Log.Debug3(logChannel, "Podman Auth.json located at " + xdgRuntimeDir + ".");
                             containerUser = "/" + user;
-                            authFileCommand = $"podman run -d --privileged " +
+                            runCommand = $"podman run -d --privileged " +
                                         $"--attach STDIN " +
                                         $"--attach STDOUT " +
                                         $"--attach STDERR " +
@@ -254,7 +254,7 @@ namespace Kubeops.Lima.Lib
                             // under the home directory mean the same thing inside and outside the
                             // container.
                             containerUser = Path.Combine("/home", user);
-                            authFileCommand = $"podman run -d --privileged " +
+                            runCommand = $"podman run -d --privileged " +
                                         $"--attach STDIN " +
                                         $"--attach STDOUT " +
                                         $"--attach STDERR " +
@@ -281,15 +281,15 @@ namespace Kubeops.Lima.Lib
                     Log.Debug3(logChannel, "limaroot: " + limaroot);
                     Log.Debug3(logChannel, "containerName: " + containerName);
                     Log.Debug3(logChannel, "Lima container: " + image);
-                    Log.Info(logChannel, "command: " + authFileCommand);
+                    Log.Info(logChannel, "command: " + runCommand);
                     // Any earlier container with the same fixed name is force-removed first so the
                     // new run can reuse the name. A failed removal is logged, and success is then
                     // overwritten by the run command below.
-                    success = helper.RunCommand(deleteContainerCon, currentDirectory, out commandcontainerid, false, true);
-                    Log.Info(logChannel, "deleteContainerConCommand: " + deleteContainerCon);
+                    success = helper.RunCommand(removeCommand, currentDirectory, out commandcontainerid, false, true);
+                    Log.Info(logChannel, "deleteContainerConCommand: " + removeCommand);
                     Log.Info(logChannel, $"deleteContainerConCommand success check and output: {success}");
 
-                    success = helper.RunCommand(authFileCommand, currentDirectory, out commandcontainerid, false, true);
+                    success = helper.RunCommand(runCommand, currentDirectory, out commandcontainerid, false, true);
                     if (!success)
                     {
                         Log.Error(logChannel, "CreateContainer, Program terminated with Error: " + commandcontainerid);
@@ -310,7 +310,7 @@ namespace Kubeops.Lima.Lib
             }
             else
             {
-                Log.Info(logChannel, "CreateContainer, Error in running the command '" + commandcontainerUser + "'");
+                Log.Info(logChannel, "CreateContainer, Error in running the command '" + whoamiCommand + "'");
             }
             return success;
         }
@@ -320,10 +320,10 @@ namespace Kubeops.Lima.Lib
         public bool StartContainer(string containerID)
         {
             Helper helper = new Helper(Log);
-            string StartContainer = "podman start " + containerID;
-            Log.Debug3(logChannel, "command: " + StartContainer);
+            string startCommand = "podman start " + containerID;
+            Log.Debug3(logChannel, "command: " + startCommand);
 
-            bool success = helper.RunCommand(StartContainer, currentDirectory, out string commandOut, false, true);
+            bool success = helper.RunCommand(startCommand, currentDirectory, out string commandOut, false, true);
 
             if (!success)
             {
@@ -331,7 +331,7 @@ namespace Kubeops.Lima.Lib
                 return success;
             }
 
-            Log.Info(logChannel, "Successfully started container: " + StartContainer);
+            Log.Info(logChannel, "Successfully started container: " + startCommand);
 
             return success;
         }
@@ -343,9 +343,9 @@ namespace Kubeops.Lima.Lib
             Helper helper = new Helper(Log);
             // The entrypoint script is run inside an already running container, with the shell
             // resolving the path.
-            string ExecContainer = "podman exec --privileged " + containerID + " sh -c /srv/docker-entrypoint.sh";
-            Log.Debug3(logChannel, "command: " + ExecContainer);
-            bool success = helper.RunCommand(ExecContainer, currentDirectory, out string commandOut, false, false);
+            string execCommand = "podman exec --privileged " + containerID + " sh -c /srv/docker-entrypoint.sh";
+            Log.Debug3(logChannel, "command: " + execCommand);
+            bool success = helper.RunCommand(execCommand, currentDirectory, out string commandOut, false, false);
 
 
             if (!success)
@@ -365,10 +365,10 @@ namespace Kubeops.Lima.Lib
         {
             Helper helper = new Helper(Log);
             // The status is read as a single word wrapped in single quotes.
-            string StatusContainer = "podman inspect --format '{{.State.Status}}' " + containerID;
-            Log.Info(logChannel, "command: " + StatusContainer);
+            string statusCommand = "podman inspect --format '{{.State.Status}}' " + containerID;
+            Log.Info(logChannel, "command: " + statusCommand);
 
-            bool success = helper.RunCommand(StatusContainer, currentDirectory, out string commandOut, false, true);
+            bool success = helper.RunCommand(statusCommand, currentDirectory, out string commandOut, false, true);
             Log.Info(logChannel, $"StatusContainer for container success: {success}");
 
             if (!success)
@@ -391,10 +391,10 @@ namespace Kubeops.Lima.Lib
         public bool StopContainer(string containerID)
         {
             Helper helper = new Helper(Log);
-            string StopContainer = "podman stop " + containerID;
-            Log.Info(logChannel, "command: " + StopContainer);
+            string stopCommand = "podman stop " + containerID;
+            Log.Info(logChannel, "command: " + stopCommand);
 
-            bool success = helper.RunCommand(StopContainer, currentDirectory, out string commandOut, false, true);
+            bool success = helper.RunCommand(stopCommand, currentDirectory, out string commandOut, false, true);
 
             if (!success)
             {
@@ -411,10 +411,10 @@ namespace Kubeops.Lima.Lib
         public bool DeleteContainer(string containerID)
         {
             Helper helper = new Helper(Log);
-            string deletContainer = "podman rm -f " + containerID;
-            Log.Info(logChannel, "command: " + deletContainer);
+            string deleteCommand = "podman rm -f " + containerID;
+            Log.Info(logChannel, "command: " + deleteCommand);
 
-            bool success = helper.RunCommand(deletContainer, currentDirectory, out string commandOut, false, true);
+            bool success = helper.RunCommand(deleteCommand, currentDirectory, out string commandOut, false, true);
 
             if (!success)
             {
@@ -440,9 +440,9 @@ namespace Kubeops.Lima.Lib
 
                 // Mode 666 lets the container process write to the pipe. An existing path is
                 // reused as it is, without checking what it is.
-                string ansibleCommand = "mkfifo -m 666 " + pipePath;
-                Log.Info(logChannel, "Creating named pipe " + pipePath + " with command: " + ansibleCommand);
-                if (!helper.RunCommand(ansibleCommand, currentDirectory, out string error, false, true))
+                string mkfifoCommand = "mkfifo -m 666 " + pipePath;
+                Log.Info(logChannel, "Creating named pipe " + pipePath + " with command: " + mkfifoCommand);
+                if (!helper.RunCommand(mkfifoCommand, currentDirectory, out string error, false, true))
                 {
                     Log.Error(logChannel, "Can't create named pipe " + pipePath + ": " + error);
                     return false;

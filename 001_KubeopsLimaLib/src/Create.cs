@@ -169,18 +169,18 @@ namespace Kubeops.Lima.Lib
             helmVals.Writer.Write(valuesPath, helmVals.Tree);
             // This stays false unless a Linux container run succeeds, and it decides whether
             // cluster storage gets written.
-            bool sus_ansible = false;
+            bool ansibleSucceeded = false;
             // Run Ansible in the docker container
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
             {
                 try
                 {
                     ContainerManager containerManager = new ContainerManager(Log);
-                    sus_ansible = containerManager.RunAnsible(clusterConfigFile.spec.logLevel, varsModel.masterUser, clusterConfigFile.spec.registry);
-                    if (!sus_ansible)
+                    ansibleSucceeded = containerManager.RunAnsible(clusterConfigFile.spec.logLevel, varsModel.masterUser, clusterConfigFile.spec.registry);
+                    if (!ansibleSucceeded)
                     {
                         Log.Error(logChannel, "Cluster could not be created.");
-                        Log.Info(logChannel, $"Run Ansible was successful: {sus_ansible}");
+                        Log.Info(logChannel, $"Run Ansible was successful: {ansibleSucceeded}");
                         return 1;
                     }
                 }
@@ -191,9 +191,9 @@ namespace Kubeops.Lima.Lib
                 }
             }
 
-            Log.Info(logChannel, $"Run Ansible was successful: {sus_ansible}");
+            Log.Info(logChannel, $"Run Ansible was successful: {ansibleSucceeded}");
             int error = -1;
-            if (sus_ansible)
+            if (ansibleSucceeded)
             {
                 string patchCNIPackage = string.Empty;
                 switch (clusterConfigFile.spec.pluginNetwork._type)
@@ -217,7 +217,7 @@ namespace Kubeops.Lima.Lib
                     return 0;
                 }
                 // create the ClusterStorageModel
-                ISerializer cluserStorageSerializer = new SerializerBuilder().Build();
+                ISerializer clusterStorageSerializer = new SerializerBuilder().Build();
                 var clusterStorageModel = new ClusterStorageModel();
                 clusterStorageModel = GenerateClusterStorage(varsModel, clusterConfigFile);
                 Log.Info(logChannel, "Prepare CNI Installation");
@@ -229,7 +229,7 @@ namespace Kubeops.Lima.Lib
                 }
                 Log.Info(logChannel, "Finished CNI Installation");
                 string clusterStorageModel_yaml = string.Empty;
-                clusterStorageModel_yaml = cluserStorageSerializer.Serialize(clusterStorageModel);
+                clusterStorageModel_yaml = clusterStorageSerializer.Serialize(clusterStorageModel);
                 // The cluster directory is created only here, after a successful run, and its
                 // presence later marks the cluster as existing.
                 Directory.CreateDirectory(clusterPath);
@@ -679,10 +679,9 @@ namespace Kubeops.Lima.Lib
             varsModel.debug = (bool)(clusterConfig.spec.debug.HasValue ? clusterConfig.spec.debug : false);
             varsModel.sudo = (bool)(clusterConfig.spec.sudo.HasValue ? clusterConfig.spec.sudo : false);
             varsModel.auditLog = (bool)(clusterConfig.spec.auditLog != null ? clusterConfig.spec.auditLog : true);
-            // The cast has no default, unlike the flags around it. A missing useInsecureRegistry
-            // throws InvalidOperationException, which CreateCluster reports and turns into exit
-            // code 1.
-            varsModel.useInsecureRegistry = (bool)(clusterConfig.spec.useInsecureRegistry);
+            // useInsecureRegistry is a plain bool in the config model, so a missing value reads as
+            // false.
+            varsModel.useInsecureRegistry = clusterConfig.spec.useInsecureRegistry;
             varsModel.ignoreFirewallError = (bool)(clusterConfig.spec.ignoreFirewallError.HasValue ? clusterConfig.spec.ignoreFirewallError : false);
 
             var apiEndpoint_array = clusterConfig.spec.apiEndpoint.Split(':');
@@ -709,16 +708,14 @@ namespace Kubeops.Lima.Lib
 
             varsModel.serviceSubnet = clusterConfig.spec.serviceSubnet;
             varsModel.podSubnet = clusterConfig.spec.podSubnet;
-            var svnSubnetIp = clusterConfig.spec.serviceSubnet.Split('/')[0];
+            var serviceSubnetIp = clusterConfig.spec.serviceSubnet.Split('/')[0];
             var podSubnetIp = clusterConfig.spec.podSubnet.Split('/')[0];
-            if (svnSubnetIp == podSubnetIp)
+            if (serviceSubnetIp == podSubnetIp)
             {
                 throw new Exception("PodSubnet and ServiceSubnet can not have the same IP address.");
             }
 
             //PluginNetwork
-            var verify = new Verify.Verify();
-
             varsModel.pluginNetwork = clusterConfig.spec.pluginNetwork._type;
             // A weave password is only read for weave. Any other type leaves weavePassword unset.
             if (clusterConfig.spec.pluginNetwork._type == "weave")
@@ -899,19 +896,15 @@ namespace Kubeops.Lima.Lib
             {
                 System.IO.File.Delete(System.IO.Path.Combine(limaroot, "images"));
             }
-            Helper helper = new Helper(Log);
-            
             //first read yaml
 
-            KubeOps.Commons.Interface.Fio.IFile tree = new KubeOps.Commons.Fio.File();
-            string kube = string.Empty;
-            kube = varsmodel.kubernetesVersion;
-            string imageListPath = limaroot + "/packages/kubernetes-" + kube + "/imagelist.yaml";
+            KubeOps.Commons.Interface.Fio.IFile imageListFile = new KubeOps.Commons.Fio.File();
+            string imageListPath = limaroot + "/packages/kubernetes-" + varsmodel.kubernetesVersion + "/imagelist.yaml";
             try
             {
                 // This read only proves the file exists and parses. The typed model is built
                 // separately below.
-                tree.Reader.Read(imageListPath);
+                imageListFile.Reader.Read(imageListPath);
             }
             catch (Exception)
             {

@@ -49,10 +49,10 @@ internal class Delete
             Log.Error(logChannel, "Cluster " + clusterName + " not found!");
             return 1;
         }
-        IList<string> t = new List<string>();
+        IList<string> keys = new List<string>();
         try
         {
-            t = cluster.GetAllKeys();
+            keys = cluster.GetAllKeys();
         }
         catch
         {
@@ -61,7 +61,7 @@ internal class Delete
         }
         // This is a substring match, so any key containing "nodes" counts as proof that the
         // cluster has a node section.
-        var nodeKey = t.FirstOrDefault(s => s.Contains("nodes"));
+        var nodeKey = keys.FirstOrDefault(s => s.Contains("nodes"));
         if (nodeKey == null)
         {
             Log.Error(logChannel, "Cluster " + clusterName + " not found!");
@@ -259,8 +259,8 @@ internal class Delete
             Helper h = new Helper(Log);
             // The path is built from KUBEOPSROOT plus "lima", not from the storage manager's root,
             // so both must point to the same place for the playbook to find this file.
-            string? limaRoot = Environment.GetEnvironmentVariable("KUBEOPSROOT");
-            if (string.IsNullOrEmpty(limaRoot))
+            string? kubeopsRoot = Environment.GetEnvironmentVariable("KUBEOPSROOT");
+            if (string.IsNullOrEmpty(kubeopsRoot))
             {
                 string error = "Environment variable KUBEOPSROOT not set. Please set it manually.";
                 Log.Error(logChannel,"Program terminated with Error: " + error);
@@ -268,7 +268,7 @@ internal class Delete
                 // only sees the logged message.
                 throw new Exception(error);
             }
-            string inventoryPath = System.IO.Path.Combine(limaRoot, logChannel, "ansibleRun", "inventory.yaml");
+            string inventoryPath = System.IO.Path.Combine(kubeopsRoot, "lima", "ansibleRun", "inventory.yaml");
             IFile fileInventory = h.ModelToFioFile(inventory);
             fileInventory.Writer.Write(inventoryPath, fileInventory.Tree);
         }
@@ -297,14 +297,14 @@ internal class Delete
  
         // Unlike in the inventory writer, this exception is not caught here and reaches Node,
         // which does not catch it either.
-        string? limaRoot = Environment.GetEnvironmentVariable("KUBEOPSROOT");
-        if (string.IsNullOrEmpty(limaRoot))
+        string? kubeopsRoot = Environment.GetEnvironmentVariable("KUBEOPSROOT");
+        if (string.IsNullOrEmpty(kubeopsRoot))
         {
             string error = "Environment variable KUBEOPSROOT not set. Please set it manually.";
             Log.Error(logChannel,"Program terminated with Error: " + error);
             throw new Exception(error);
         }
-        string path = System.IO.Path.Combine(limaRoot, logChannel, "ansible", "vars.yaml");
+        string path = System.IO.Path.Combine(kubeopsRoot, "lima", "ansible", "vars.yaml");
         file.Writer.Write(path, file.Tree);
         return true;
     }

@@ -89,12 +89,12 @@ namespace Kubeops.Lima.Lib
             // edit values
             string valuesPath = System.IO.Path.Combine(extractPath, "default.yaml");
             ITree node = new Reader(new Tree()).Read(valuesPath);
-            // The second segment of apiVersion is taken as the registry, so "a/b" yields "b". A
+            // The second segment of apiVersion is taken as the plugin network, so "a/b" yields "b". A
             // value without a slash throws IndexOutOfRangeException.
-            string registry = ((string)node.GetElement("apiVersion")).Split("/")[1];
+            string pluginNetwork = ((string)node.GetElement("apiVersion")).Split("/")[1];
             // This writes config.pluginNetwork to storage before the install runs, so the value
             // stays recorded even when the install later fails.
-            PluginNetworkAddToStorage(registry, clusterName);
+            PluginNetworkAddToStorage(pluginNetwork, clusterName);
             StorageManager storageManager = new StorageManager(Log);
             ITree cluster = storageManager.GetClusterByName(clusterName);
             string registryDefaults = cluster.GetElement("config.registry");
@@ -103,19 +103,17 @@ namespace Kubeops.Lima.Lib
             // merge, which lets a parameter file later in the list override them in turn.
             node.SetElement("registry", registryDefaults);
             node.SetElement("podSubnet", podSubnetDefaults);
-            IFile tmp = new File();
-            List<ITree> tmpTrees = new List<ITree>();
-            ITree emptyTree = new File().Tree;
-            tmpTrees.Add(node);
+            IFile parameterFio = new File();
+            List<ITree> valuesTrees = new List<ITree>();
+            valuesTrees.Add(node);
             if (!string.IsNullOrEmpty(parameterFile))
             {
-                emptyTree = tmp.Reader.Read(parameterFile);
-                tmpTrees.Add(emptyTree);
+                valuesTrees.Add(parameterFio.Reader.Read(parameterFile));
             }
             File merged = new File();
             // Trees are merged in list order: package defaults first, then the optional parameter
             // file.
-            merged.Tree.MergeTrees(tmpTrees);
+            merged.Tree.MergeTrees(valuesTrees);
 
             string valuesfile = System.IO.Path.Combine(dir, "values.yaml");
             merged.Writer.Write(valuesfile);

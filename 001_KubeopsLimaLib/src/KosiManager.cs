@@ -58,12 +58,12 @@ namespace Kubeops.Lima.Lib
             channelLogLevel.Add("file", 32);
             if (!System.IO.File.Exists(yamlPath))
             {
-                int ll = channelLogLevel["file"];
+                int fileLogLevel = channelLogLevel["file"];
                 ConfigData.apiversion = "mivavia/sina/config/v2";
                 Models.Kosi.SpecModel spec = new Models.Kosi.SpecModel();
                 spec.hub = DispatcherPath;
                 spec.workspace = "/tmp/kosi/process/";
-                if (ll == 4)
+                if (fileLogLevel == 4)
                 {
                     spec.logging = "info";
                 }
@@ -141,7 +141,7 @@ namespace Kubeops.Lima.Lib
             // The hub argument is reassigned to "kubeops" inline, so every install uses that hub
             // whatever the caller passes.
             result = kosilib.Install(sourcePath, sourceRegistry ?? this.sourceRegistry, valuesFiles, secretFiles, secretFilesPassword,
-                isLocal, hub = "kubeops", deploymentName: deploymentName, nameSpace: nameSpace);
+                isLocal, "kubeops", deploymentName: deploymentName, nameSpace: nameSpace);
             // Success is recognised only by this exact message text; any other text, or a missing
             // element, counts as failure.
             if (result.GetElement("install") != "Installation successful.")

@@ -28,7 +28,6 @@ namespace Kubeops.Lima.Lib
         /// </remarks>
         private LoggingManager Log = null!;
         private const string logChannel = "lima";
-        private IList<string> nodeList;
         /// <summary>
         /// Package reference of the remote package list. It is handed to every PackageManager,
         /// Create, Update, Upgrade and Install built here.
@@ -48,7 +47,6 @@ namespace Kubeops.Lima.Lib
             Log.SetLogLevel(logChannel, loglevel);
             Log.AddChannel("kosi");
             Log.SetLogLevel("kosi", loglevel);
-            this.nodeList = new List<string>();
             // This throws when KUBEOPSROOT is unset or empty, so construction fails without that
             // environment variable.
             SetLogging(loglevel);
@@ -66,7 +64,6 @@ namespace Kubeops.Lima.Lib
             Log.SetLogLevel(logChannel, loglevel);
             Log.AddChannel("kosi");
             Log.SetLogLevel("kosi", loglevel);
-            this.nodeList = new List<string>();
             SetLogging(loglevel);
         }
         public void SetLogging(LoggingLevel loglevel)
@@ -89,7 +86,6 @@ namespace Kubeops.Lima.Lib
             {
                 throw new Exception("Environment variable KUBEOPSROOT not set. Please set it manually.");
             }
-            File file = new File();
             // The file name carries a timestamp down to the second, so each instance normally
             // writes to its own file. Two instances created within the same second share one file.
             string fileName = $"lima_log_{DateTime.Now:yyyyMMdd_HHmmss}.txt";
@@ -216,25 +212,25 @@ namespace Kubeops.Lima.Lib
                 Log.Error(logChannel, $"Program terminated with Error: {errMessage}");
                 return -1;
             }
-            ConsoleTable tabel = new ConsoleTable("SOFTWARE", "VERSION", "STATUS", "SOFTWARE PACKAGE", "TYPE");
+            ConsoleTable table = new ConsoleTable("SOFTWARE", "VERSION", "STATUS", "SOFTWARE PACKAGE", "TYPE");
             foreach (Kubeops.Lima.Lib.Package.Package p in packageResult)
             {
                 if (packageType == PackageType.all)
                 {
-                    tabel.AddRow(p.name, p.version, p.status, p.packageName, p.type);
+                    table.AddRow(p.name, p.version, p.status, p.packageName, p.type);
                 }
                 else if (packageType == p.type)
                 {
-                    tabel.AddRow(p.name, p.version, p.status, p.packageName, p.type);
+                    table.AddRow(p.name, p.version, p.status, p.packageName, p.type);
                 }
             }
-            using (var tabelString = new StringWriter(new StringBuilder()))
+            using (var tableString = new StringWriter(new StringBuilder()))
             {
-                tabel.Options.OutputTo = tabelString;
-                tabel.Write(Format.MarkDown);
+                table.Options.OutputTo = tableString;
+                table.Write(Format.MarkDown);
                 // The table goes to the log file, not to the console. With logFilePath null,
                 // AppendAllText throws.
-                System.IO.File.AppendAllText(logFilePath, tabelString.ToString());
+                System.IO.File.AppendAllText(logFilePath, tableString.ToString());
             }
             return 0;
         }
@@ -245,8 +241,7 @@ namespace Kubeops.Lima.Lib
         /// <returns></returns>
         public int GetOverlay()
         {
-            int listResult = this.GetPackages(PackageType.cni);
-            return listResult;
+            return this.GetPackages(PackageType.cni);
         }
 
         /// <summary>

@@ -94,14 +94,14 @@ namespace Kubeops.Lima.Lib
             try
             {
                 ContainerManager cm = new ContainerManager(Log);
-                string contregis = clusterStorage.config.registry;
+                string registry = clusterStorage.config.registry;
                 string user = clusterStorage.config.masterUser;
                 // Verbosity flag passed as-is to RunAnsible.
                 string verbose = "vvvvvvv";
 
                 // The playbook runs with the master user and pulls its image from the cluster's
                 // configured registry.
-                return (cm.RunAnsible(verbose, user, contregis));
+                return (cm.RunAnsible(verbose, user, registry));
             }
             catch (Exception ex)
             {
@@ -119,8 +119,7 @@ namespace Kubeops.Lima.Lib
             try
             {
                 /* Initialize inventory fields */
-                InventoryModel inventory = null;
-                inventory = new InventoryModel
+                InventoryModel inventory = new InventoryModel
                 {
                     all = new allModel
                     {
@@ -133,7 +132,7 @@ namespace Kubeops.Lima.Lib
                 };
 
                 /* Add Master to inventory */
-                Dictionary<string, HostsModel> cluterMasterDict = new Dictionary<string, HostsModel>();
+                Dictionary<string, HostsModel> clusterMasterDict = new Dictionary<string, HostsModel>();
                 var masterInv = new HostsModel {
                     ansible_user = clusterStorage.config.masterUser,
                     ansible_password = clusterStorage.config.masterPassword, };
@@ -144,7 +143,7 @@ namespace Kubeops.Lima.Lib
                 }
                 // Dictionary.Add throws on a duplicate or null clusterMaster key, which ends in a
                 // false result.
-                cluterMasterDict.Add(clusterStorage.config.clusterMaster, masterInv);
+                clusterMasterDict.Add(clusterStorage.config.clusterMaster, masterInv);
 
                 /* Add Nodes to inventory */
                 Dictionary<string, HostsModel> nodes = new Dictionary<string, HostsModel> { };
@@ -158,7 +157,7 @@ namespace Kubeops.Lima.Lib
                     // Each key is taken from the stored masters map, so keys stay unique.
                     nodes.Add(nodeObj.Key, newNode);
                 }
-                inventory.all.children.renewCertClusterMaster.Add("hosts", cluterMasterDict);
+                inventory.all.children.renewCertClusterMaster.Add("hosts", clusterMasterDict);
                 inventory.all.children.renewCertMasters.Add("hosts", nodes);
 
                 Helper helper = new Helper(Log);
@@ -174,7 +173,7 @@ namespace Kubeops.Lima.Lib
 
                 // Written under KUBEOPSROOT/lima/ansibleRun. This matches limaroot/ansibleRun,
                 // which renewCert creates beforehand.
-                filepath = Path.Combine(kubeopsroot, logChannel, "ansibleRun", "inventory.yaml");
+                filepath = Path.Combine(kubeopsroot, "lima", "ansibleRun", "inventory.yaml");
                 var fioFile = helper.ModelToFioFile(inventory);
 
                 fioFile.Writer.Write(filepath, fioFile.Tree, "yaml");
@@ -194,7 +193,7 @@ namespace Kubeops.Lima.Lib
                 Helper helper = new Helper(Log);
                 // Only the "config" subtree is converted, bound through VarsModel.
                 string pureJson = clusterStorage.GetSubTree("config").Map.ToString();
-                string varsJson = helper.JsonToYaml<VarsModel>(pureJson);
+                string varsYaml = helper.JsonToYaml<VarsModel>(pureJson);
 
                 string? kubeopsroot = Environment.GetEnvironmentVariable("KUBEOPSROOT");
                 if (string.IsNullOrEmpty(kubeopsroot))
@@ -204,7 +203,7 @@ namespace Kubeops.Lima.Lib
                     throw new Exception(errortxt);
                 }
                 // The target folder here is "ansible", not "ansibleRun"; renewCert creates it.
-                File.WriteAllText(Path.Combine(kubeopsroot, logChannel, "ansible", "vars.yaml"), varsJson);
+                File.WriteAllText(Path.Combine(kubeopsroot, "lima", "ansible", "vars.yaml"), varsYaml);
 
                 return true;
             }

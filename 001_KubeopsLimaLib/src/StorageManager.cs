@@ -36,7 +36,7 @@ namespace Kubeops.Lima.Lib
             }
 
             this.kubeopsroot = kubeopsroot;
-            limaroot = Path.Combine(this.kubeopsroot, logChannel);
+            limaroot = Path.Combine(this.kubeopsroot, "lima");
             kosiroot = Path.Combine(this.kubeopsroot, "kosi");
         }
 
@@ -186,12 +186,11 @@ namespace Kubeops.Lima.Lib
         {
             try
             {
-                Helper helper = new Helper(Log);
                 ITree? varsTree = clusterStorage.GetSubTree("config");
                 var file = new KubeOps.Commons.Fio.File();
                 file.Tree = varsTree;
 
-                string writeFilePath = Path.Combine(Environment.GetEnvironmentVariable("KUBEOPSROOT"), logChannel, "ansible", "vars.yaml");
+                string writeFilePath = Path.Combine(Environment.GetEnvironmentVariable("KUBEOPSROOT"), "lima", "ansible", "vars.yaml");
 
                 file.Writer.Write(writeFilePath);
 

@@ -54,8 +54,8 @@ public class PackageManager
 			}
 
 			file.Reader.Read(indexFile);
-			IList<object> packagesCount = file.Tree.GetList("packages");
-			for(int i=0; i<packagesCount.Count;i++)
+			IList<object> packageList = file.Tree.GetList("packages");
+			for(int i=0; i<packageList.Count;i++)
 			{
 				string name = file.Tree.GetElement($"packages.[{i}].name");
 				string version = file.Tree.GetElement($"packages.[{i}].version");
@@ -132,14 +132,14 @@ public class PackageManager
     public void Refresh()
     {
         KosiManager km = new KosiManager(logManager);
-        string[] programArgs = new string[0];
+        string[] valuesFiles = new string[0];
 
-        bool reinstall = false;
+        bool isLocal = false;
 		
         km.Install(
             remoteList,
-            programArgs,
-            reinstall,
+            valuesFiles,
+            isLocal,
             "kubeops",
             null,
             null,
