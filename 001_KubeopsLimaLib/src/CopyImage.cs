@@ -53,24 +53,24 @@ namespace Kubeops.Lima.Lib
             Directory.CreateDirectory(tmpRunAnsibleDir);
 
             // get ClusterYaml
-            KubeOps.Commons.Interface.Fio.ITree? tmpClusterStorage = storageManagerLib.GetClusterByName(clusterName);
+            KubeOps.Commons.Interface.Fio.ITree? clusterStorageTree = storageManagerLib.GetClusterByName(clusterName);
             // Only the stored tree's Map is checked here. The same cluster's clusterStorage.yaml
             // is then read separately below to get the typed model.
-            if (tmpClusterStorage == null || tmpClusterStorage.Map == null)
+            if (clusterStorageTree == null || clusterStorageTree.Map == null)
             {
                 Log.Error(logChannel, "clusterStorage not found.");
                 return -1;
             }
             ClusterStorageModel clusterConfig = new ClusterStorageModel();
             var configFile = Path.Combine(storageManagerLib.limaroot, clusterName, "clusterStorage.yaml");
-            IDeserializer desit = new DeserializerBuilder().Build();
+            IDeserializer deserializer = new DeserializerBuilder().Build();
             // Any read or YAML error, including a missing file, ends the run with -1. Storage
             // problems return -1, and container problems below return 1.
             try
             {
                 using (StreamReader sr = new StreamReader(configFile))
                 {
-                    clusterConfig = desit.Deserialize<ClusterStorageModel>(sr);
+                    clusterConfig = deserializer.Deserialize<ClusterStorageModel>(sr);
                 }
             }
             catch (Exception)
@@ -82,7 +82,7 @@ namespace Kubeops.Lima.Lib
             var varsModel = new VarsModel();
 
             // generate ansible vars yaml
-            varsModel = generateCopyVars(tmpClusterStorage, parallel, clusterConfig);
+            varsModel = generateCopyVars(clusterStorageTree, parallel, clusterConfig);
             // The vars file goes to limaroot/ansible, but the inventory goes to
             // limaroot/ansibleRun, matching the two directories prepared above.
             IFile varFile = helper.ModelToFioFile<VarsModel>(varsModel);
@@ -91,7 +91,7 @@ namespace Kubeops.Lima.Lib
 
             // generate ansible inventory
             var ansibleInventory = new InventoryModel();
-            ansibleInventory = genInventory(clusterConfig, tmpClusterStorage);
+            ansibleInventory = genInventory(clusterConfig, clusterStorageTree);
             if (ansibleInventory.all == null)
             {
                 return -1;
@@ -102,7 +102,6 @@ namespace Kubeops.Lima.Lib
             varFile.Writer.Write(ansibleInventoryFile, ansibleInventoryFileTree.Tree);
 
             // run ansible Container
-            ContainerManager containerLib = new ContainerManager(Log);
             List<string> mastersList = new List<string>();
             bool couldCopyImage = false;
             // The container is only started on Linux. On other platforms couldCopyImage stays
@@ -153,7 +152,6 @@ namespace Kubeops.Lima.Lib
         {
             var varsModel = new VarsModel();
             IList<string> tmpList = storageTree.GetAllKeys();
-            string stringResult = string.Empty;
             // Presence is a substring test on key names, not an exact match. For example, any key
             // containing "config.debug" counts, even one with a longer name.
             if (tmpList.FirstOrDefault(s => s.Contains("config.apiEndpointIP")) != null)
@@ -338,8 +336,7 @@ namespace Kubeops.Lima.Lib
             // may be null when the config has no entries of that kind.
             masters = clusterStor.nodes.masters;
             workers = clusterStor.nodes.workers;
-            Dictionary<string, HostsModel> childBFromTree = new Dictionary<string, HostsModel>();
-            Dictionary<string, HostsModel> childLBFromTree = new Dictionary<string, HostsModel>();
+            Dictionary<string, HostsModel> hosts = new Dictionary<string, HostsModel>();
             invModel.all.children.copyLBImage = new Dictionary<string, Dictionary<string, HostsModel>>();
             if (masters != null)
             {
@@ -370,7 +367,7 @@ namespace Kubeops.Lima.Lib
                     // Master and worker names share one dictionary. A name that appears twice
                     // makes Add throw ArgumentException, and runCopyImage does not catch that
                     // exception.
-                    childBFromTree.Add(master.Key, hostsModel);
+                    hosts.Add(master.Key, hostsModel);
                 }
             }
             if (workers != null)
@@ -395,7 +392,7 @@ namespace Kubeops.Lima.Lib
                         ansible_user = sshUser
                     };
 
-                    childBFromTree.Add(worker.Key, hostsModel);
+                    hosts.Add(worker.Key, hostsModel);
                 }
             }
 
@@ -403,7 +400,7 @@ namespace Kubeops.Lima.Lib
             // empty. With both null, copyLBImage stays an empty dictionary.
             if ((masters != null) || (workers != null))
             {
-                invModel.all.children.copyLBImage.Add("hosts", childBFromTree);
+                invModel.all.children.copyLBImage.Add("hosts", hosts);
             }
 
             return invModel;

@@ -134,11 +134,11 @@ public class Update
             retagCNI(clusterstorage , storManager.limaroot , calicoPackage);
             patchCNI(storManager.limaroot , clusterstorage.config.registry, "calico");
             string cmdCalico = "kubectl -n kube-system rollout status daemonset calico-node --timeout 60s";
-            string cmdMulticus = "kubectl -n kube-system rollout status daemonset kube-multus-ds --timeout 60s";
+            string cmdMultus = "kubectl -n kube-system rollout status daemonset kube-multus-ds --timeout 60s";
             string responseString = string.Empty;
             helper.RunCommand(cmdCalico, "", out responseString, true, true);
             this.Log.Info(logChannel , responseString);
-            helper.RunCommand(cmdMulticus, "", out responseString, true, true);
+            helper.RunCommand(cmdMultus, "", out responseString, true, true);
             this.Log.Info(logChannel , responseString);
             string configUpdateCmd = string.Empty;
             configUpdateCmd = "kubectl -n kube-system rollout status daemonset config-update --timeout 60s";
@@ -168,7 +168,7 @@ public class Update
 
         // Vars go to KUBEOPSROOT/lima/ansible, while the inventory goes to limaroot/ansibleRun.
         // KUBEOPSROOT must be set, or Path.Combine throws on null.
-        string ansibleVarsPath = Path.Combine(Environment.GetEnvironmentVariable("KUBEOPSROOT")!, logChannel, "ansible", "vars.yaml");
+        string ansibleVarsPath = Path.Combine(Environment.GetEnvironmentVariable("KUBEOPSROOT")!, "lima", "ansible", "vars.yaml");
         IFile clusterVarsFile = helper.ModelToFioFile<VarsModel>(updateVars);
         clusterVarsFile.Writer.Write(ansibleVarsPath, clusterVarsFile.Tree);
 
@@ -374,7 +374,7 @@ public class Update
             {
                 foreach (KeyValuePair<string, Workers> workerElement in workers)
                 {
-                    string user_update_lbmaster = string.Empty;
+                    string user_update_lbworker = string.Empty;
                     if (workerElement.Value.user == null)
                     {
                         this.Log.Error(logChannel, "User of node " + workerElement.Key + "  not found in  clusterConfig.");
@@ -382,19 +382,19 @@ public class Update
                     }
                     else
                     {
-                        user_update_lbmaster = workerElement.Value.user;
+                        user_update_lbworker = workerElement.Value.user;
                     }
                     string password = string.Empty;
                     password = clusterStor.config.masterPassword;
-                    HostsModel hostsModelUpdateLBMaster = new HostsModel
+                    HostsModel hostsModelUpdateLBWorker = new HostsModel
                     {
                         ansible_password = password,
-                        ansible_user = user_update_lbmaster
+                        ansible_user = user_update_lbworker
                     };
                     // Workers are added to mastersDict on purpose: the copyLBImage group takes one
                     // hosts map that holds both masters and workers, so a node name used in both
                     // lists would throw on Add.
-                    mastersDict.Add(workerElement.Key, hostsModelUpdateLBMaster);
+                    mastersDict.Add(workerElement.Key, hostsModelUpdateLBWorker);
                 }
             }
             // The group gets its hosts entry when either node list exists, so an empty map is
@@ -426,12 +426,12 @@ public class Update
                     }
                     var password = string.Empty;
                     password = clusterStor.config.masterPassword;
-                    HostsModel hostsModelUpdateLBMaster = new HostsModel
+                    HostsModel hostsModelUpdateRegistry = new HostsModel
                     {
                         ansible_password = password,
                         ansible_user = user_update_registry
                     };
-                    mastersDict.Add(masterElement.Key , hostsModelUpdateLBMaster );
+                    mastersDict.Add(masterElement.Key , hostsModelUpdateRegistry );
                 }
                 updateInventory.all.children.updatestaticRegistry.Add("hosts", mastersDict);
             }
@@ -757,7 +757,7 @@ public class Update
     }
 
     /// <summary>
-    /// Always returns true, whether or not any nodes failed.
+    /// Returns false when a node failed to update.
     /// </summary>
     public bool printNodeStatusUpdate(List<string> successfulNodes, List<string> nodeList, VarsModel varsModel , ClusterStorageModel clusterStorage, string cluster_name)
     {
@@ -792,7 +792,6 @@ public class Update
 
     public bool writeClusterStorage(VarsModel varsModel ,ClusterStorageModel clusterStorage , string cluster_name )
     {
-        Helper helper = new Helper(this.Log);
         // The stored serialVal only changes when more than one host per batch was asked for, so a
         // run with 1 keeps the earlier saved value.
         if( varsModel.serialVal > 1 )
@@ -803,7 +802,7 @@ public class Update
         newYml = new SerializerBuilder().Build().Serialize(clusterStorage);
         // The file is written to KUBEOPSROOT/lima/<cluster>. It is read from storManager.limaroot,
         // so the two paths match only when limaroot points to that same folder.
-        File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("KUBEOPSROOT")!,logChannel,cluster_name,"clusterStorage.yaml"),newYml);
+        File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("KUBEOPSROOT")!,"lima",cluster_name,"clusterStorage.yaml"),newYml);
         return true;
     }
 }

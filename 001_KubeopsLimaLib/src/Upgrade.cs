@@ -42,7 +42,7 @@ public class Upgrade
         var storage = new StorageManager(Log);
 
         string ansibleRoot = Path.Combine(storage.limaroot, "ansible");
-        string ansibleExtracted = Path.Combine(storage.limaroot, "ansibleRun");
+        string ansibleRun = Path.Combine(storage.limaroot, "ansibleRun");
 
         // Both working directories are wiped and recreated on every run, so files left by an
         // earlier upgrade never leak into this one. vars.yaml is later written under "ansible" and
@@ -53,11 +53,11 @@ public class Upgrade
         }
         Directory.CreateDirectory(ansibleRoot);
 
-        if (Directory.Exists(ansibleExtracted))
+        if (Directory.Exists(ansibleRun))
         {
-            Directory.Delete(ansibleExtracted, true);
+            Directory.Delete(ansibleRun, true);
         }
-        Directory.CreateDirectory(ansibleExtracted);
+        Directory.CreateDirectory(ansibleRun);
 
         ITree clusterStorageTree = new Tree();
         try
@@ -156,8 +156,7 @@ public class Upgrade
         // caught by the downgrade check.
         if(currentKubVersion.Contains(kubernetesVersion))
         {
-            Log.Error(logChannel, "Cluster "
-                +"" + "" + "is already up to date.");
+            Log.Error(logChannel, "Cluster is already up to date.");
             return retVal;
         }
         if (differenceOfMajor > 1)
@@ -175,12 +174,12 @@ public class Upgrade
             return retVal;
         }
 
-        var help = new Helper(Log);
+        var helper = new Helper(Log);
         VarsModel varsModel = new VarsModel();
         // The vars must be written before the image list is built, because createUpgradeImageList
         // reads the target version back from this model. A missing imagelist.yaml stops the run.
         varsModel = generateUpgradeVars(clusterStorageTree, kubernetesVersion, parallel, clusterStor);
-        IFile varsFile = help.ModelToFioFile(varsModel);
+        IFile varsFile = helper.ModelToFioFile(varsModel);
         string varsPath = Path.Combine(storage.limaroot, "ansible", "vars.yaml");
         varsFile.Writer.Write(varsPath, varsFile.Tree);
 
@@ -202,12 +201,11 @@ public class Upgrade
             return retVal;
         }
 
-        IFile inventoryFile = help.ModelToFioFile<InventoryModel>(inventoryModel);
+        IFile inventoryFile = helper.ModelToFioFile<InventoryModel>(inventoryModel);
         string inventoryPath = Path.Combine(storage.limaroot,"ansibleRun", "inventory.yaml");
         // The writer taken from the vars file is reused here to write the inventory tree.
         varsFile.Writer.Write(inventoryPath, inventoryFile.Tree);
 
-        ContainerManager containerBuilder = new ContainerManager(Log);
         var successfulNodes = new List<string>();
         bool result = false;
         Log.Info(logChannel, "cluster stor cni name: " + clusterStor.config.pluginNetwork);
@@ -333,7 +331,6 @@ public class Upgrade
         VarsModel varsModel = new VarsModel();
 
         IList<string> keys = storageTree.GetAllKeys();
-        string tmp = string.Empty;
 
         if (keys.FirstOrDefault(s => s.Contains("config.apiEndpointIP")) != null)
         {
@@ -531,13 +528,13 @@ public class Upgrade
                 masterUser = master.Value.user;
                 string masterPassword = string.Empty;
                 masterPassword = clusterStor.config.masterPassword;
-                HostsModel copyLBInvetoryMasterModel = new HostsModel()
+                HostsModel copyLBInventoryMasterModel = new HostsModel()
                 {
                     ansible_password = masterPassword,
                     ansible_user = masterUser,
                 };
 
-                copyLBInventoryHosts.Add(master.Key,copyLBInvetoryMasterModel);
+                copyLBInventoryHosts.Add(master.Key,copyLBInventoryMasterModel);
             }
         }
 
@@ -554,13 +551,13 @@ public class Upgrade
                 workerUser = worker.Value.user;
                 string workerPassword = string.Empty;
                 workerPassword = clusterStor.config.masterPassword;
-                HostsModel copyLBInvetoryWorkerModel = new HostsModel()
+                HostsModel copyLBInventoryWorkerModel = new HostsModel()
                 {
                     ansible_password = workerPassword,
                     ansible_user = workerUser,
                 };
 
-                copyLBInventoryHosts.Add(worker.Key,copyLBInvetoryWorkerModel);
+                copyLBInventoryHosts.Add(worker.Key,copyLBInventoryWorkerModel);
             }
         }
 
@@ -573,7 +570,7 @@ public class Upgrade
         clusterMaster = clusterStor.config.clusterMaster;
 
         string masterPwd = clusterStor.config.masterPassword;
-        string masterUser2 = clusterStor.config.masterUser;
+        string clusterMasterUser = clusterStor.config.masterUser;
         // A missing clusterMaster only produces a warning, and the clusterMaster group is then
         // skipped. A missing masterUser is fatal.
         if (clusterStor.config.clusterMaster == null)
@@ -585,7 +582,7 @@ public class Upgrade
             Log.Error(logChannel, "Key config.masterUser not found in clusterStorage.");
             return new InventoryModel(); 
         }
-        masterUser2 = clusterStor.config.masterUser;
+        clusterMasterUser = clusterStor.config.masterUser;
         if (clusterStor.config.masterPassword == null)
         {
             Log.Warning(logChannel, "Key config.masterPassword not found in clusterStorage.");
@@ -604,7 +601,7 @@ public class Upgrade
             inventory.all.children.upgradeClustermaster = new Dictionary<string, Dictionary<string, HostsModel>>();
             clusterMasterHM = new HostsModel();
             hosts = new Dictionary<string, HostsModel>();
-            clusterMasterHM.ansible_user = masterUser2;
+            clusterMasterHM.ansible_user = clusterMasterUser;
             clusterMasterHM.ansible_password = masterPwd;
             clusterMasterHM.ansible_systemCpu = clusterStor.config.systemCpu;
             clusterMasterHM.ansible_systemMemory = clusterStor.config.systemMemory;
@@ -686,9 +683,9 @@ public class Upgrade
     {
         clusterStorageModel.config.kubernetesVersion = kubernetesVersion;
         var helper = new Helper(Log);
-        IFile uStorFile = new KubeOps.Commons.Fio.File();
+        IFile storageFile = new KubeOps.Commons.Fio.File();
         IFile updatedClusterStorage = helper.ModelToFioFile(clusterStorageModel);
-        uStorFile.Writer.Write(clusterStoragePath, updatedClusterStorage.Tree, "yaml");
+        storageFile.Writer.Write(clusterStoragePath, updatedClusterStorage.Tree, "yaml");
         return true;
     }
 
@@ -700,13 +697,8 @@ public class Upgrade
     {
         var storage = new StorageManager(Log);
 
-        string ansibleRoot = Path.Combine(storage.limaroot, "ansible");
-        string ansibleExtracted = Path.Combine(storage.limaroot, "ansibleRun");
-
-        var temptree = storage.GetClusterByName(clusterName);
-        var clusterKeys = temptree?.Map;
-        // The cast to object makes this a plain null-reference check on the map.
-        if ((object)clusterKeys == null)
+        var clusterTree = storage.GetClusterByName(clusterName);
+        if (clusterTree?.Map == null)
         {
             Log.Error(logChannel, "clusterstorage not found");
             return -1;
@@ -730,7 +722,7 @@ public class Upgrade
 
         PackageManager packageManager = new PackageManager(Log, remoteList);
         List<Package.Package> list = packageManager.List("");
-        List<Package.Package> packageTree = new List<Package.Package>();
+        List<Package.Package> upgradablePackages = new List<Package.Package>();
         // Example: current "1.23.6". A kubernetes package of type upgrade or unknown is kept when
         // it is at most one middle part ahead and is not older. For example "1.24.5" is kept,
         // while "1.25.0" and "1.23.4" are dropped.
@@ -770,13 +762,13 @@ public class Upgrade
                         delete = true;
                     if (!delete)
                     {
-                        packageTree.Add(packageItem);
+                        upgradablePackages.Add(packageItem);
                     }
                 }
             }
         }
         var table = new ConsoleTable("SOFTWARE", "VERSION", "STATUS", "SOFTWAREPACKAGE", "TYPE");
-        foreach (Package.Package item in packageTree)
+        foreach (Package.Package item in upgradablePackages)
         {
             table.AddRow(item.name, item.version, item.status, item.packageName, item.type);
         }
@@ -800,7 +792,6 @@ public class Upgrade
         {
             System.IO.File.Delete(Path.Combine(limaRootPath, "images"));
         }
-        var helper = new Helper(Log);
         IFile imagefile = new KubeOps.Commons.Fio.File();
         string kubernetesVersion = string.Empty;
         kubernetesVersion = varsmodel.kubernetesVersion;
@@ -836,12 +827,12 @@ public class Upgrade
         // Registry path prefixes are removed and only the last path segment is kept. Example:
         // image "registry.k8s.io/kube-apiserver" with tag "v1.24.5" becomes
         // "kube-apiserver:v1.24.5". Entries missing either an image or a tag are skipped.
-        foreach (ImageListModel.ImageModel itemd in imageListModel.image)
+        foreach (ImageListModel.ImageModel image in imageListModel.image)
         {
             string imageName = string.Empty;
-            imageName = itemd.image;
+            imageName = image.image;
             string imageTag = string.Empty;
-            imageTag = itemd.tag;
+            imageTag = image.tag;
             if (imageName != null && imageTag != null)
             {
                 imageName = imageName.Split("/").Last();

@@ -14,7 +14,7 @@ public class ClusterConfigModel
     {
         get
         {
-            using var reader = new StreamReader(((IEmbeddedResourceQuery)new EmbeddedResourceQuery()).Read<EmbeddedResourceQuery>(@"Models.Lima.ClusterConfig.V1Alpha2.schema.json"));
+            using var reader = new StreamReader(new EmbeddedResourceQuery().Read<EmbeddedResourceQuery>(@"Models.Lima.ClusterConfig.V1Alpha2.schema.json"));
             return reader.ReadToEnd();
         }
     }

@@ -11,7 +11,7 @@ public class NodeConfigModel
     {
         get
         {
-            using var reader = new StreamReader(((IEmbeddedResourceQuery)new EmbeddedResourceQuery()).Read<EmbeddedResourceQuery>(@"Models.Lima.NodeConfig.V1Alpha1.schema.json"));
+            using var reader = new StreamReader(new EmbeddedResourceQuery().Read<EmbeddedResourceQuery>(@"Models.Lima.NodeConfig.V1Alpha1.schema.json"));
             return reader.ReadToEnd();
         }
     }

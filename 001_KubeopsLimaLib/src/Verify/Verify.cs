@@ -16,14 +16,14 @@ namespace Kubeops.Lima.Lib.Verify
         /// the validator reports; an unknown apiVersion is logged and thrown rather than returned
         /// as false.
         /// </summary>
-        public bool VerifyYaml(ITree userNodeConfig,ILogging logManager)
+        public bool VerifyYaml(ITree userConfig,ILogging logManager)
         {
             bool isValid = false;
             string userSchema = string.Empty;
 
             // The switch compares exact strings, so a value with a different case or extra
             // whitespace falls to the default branch and throws.
-            string userApiVersion = userNodeConfig.GetElement("apiVersion");
+            string userApiVersion = userConfig.GetElement("apiVersion");
         
             switch (userApiVersion)
             {
@@ -44,7 +44,7 @@ namespace Kubeops.Lima.Lib.Verify
                                                 {"clusterConfigSchema_v1alpha2", clusterConfigSchema_v1alpha2}
             };
 
-            KubeOps.Commons.Fio.File file = new KubeOps.Commons.Fio.File(){Validator = new Validator(userNodeConfig)};
+            KubeOps.Commons.Fio.File file = new KubeOps.Commons.Fio.File(){Validator = new Validator(userConfig)};
             file.Validator.SetSchemata(schemas);
             
             // isValid is overwritten on each pass, so only the last entry decides the result,
@@ -84,15 +84,15 @@ namespace Kubeops.Lima.Lib.Verify
                 string[] splitAddressA = ipAddressA.Split('.', '/');
                 string[] splitAddressB = ipAddressB.Split('.', '/');
                 
-                uint ipA = ((uint)(Convert.ToUInt32(splitAddressA[0]) << 24)) |
-                    ((uint)(Convert.ToUInt32(splitAddressA[1]) << 16)) |
-                    ((uint)(Convert.ToUInt32(splitAddressA[2]) << 8)) |
-                    ((uint)(Convert.ToUInt32(splitAddressA[3])));
+                uint ipA = (Convert.ToUInt32(splitAddressA[0]) << 24) |
+                    (Convert.ToUInt32(splitAddressA[1]) << 16) |
+                    (Convert.ToUInt32(splitAddressA[2]) << 8) |
+                    Convert.ToUInt32(splitAddressA[3]);
                     
-                uint ipB = ((uint)(Convert.ToUInt32(splitAddressB[0]) << 24)) |
-                    ((uint)(Convert.ToUInt32(splitAddressB[1]) << 16)) |
-                    ((uint)(Convert.ToUInt32(splitAddressB[2]) << 8)) |
-                    ((uint)(Convert.ToUInt32(splitAddressB[3])));
+                uint ipB = (Convert.ToUInt32(splitAddressB[0]) << 24) |
+                    (Convert.ToUInt32(splitAddressB[1]) << 16) |
+                    (Convert.ToUInt32(splitAddressB[2]) << 8) |
+                    Convert.ToUInt32(splitAddressB[3]);
             
 
                 // The shift is done in 64 bits, so a prefix of 0 shifts all 32 bits out and gives a
