@@ -108,8 +108,6 @@ namespace Kubeops.DralaVio.Lib
 
             string[] valuesFile = { applyYamlPath };
 
-            KubeOps.Commons.Fio.File fileUtils = new KubeOps.Commons.Fio.File();
-
            
             kosiManager = new KosiManager(kubeopsroot, Log,logging);
 
@@ -300,8 +298,6 @@ namespace Kubeops.DralaVio.Lib
         /// <returns>int value for is kosi command successfull: 0. No properly execution: -1.</returns>
         public int ApplyConfigForStateChange(DralavioModel dralavioModel)
         {
-            IDeserializer deserializer = new DeserializerBuilder()
-                  .Build();
             var serializer = new SerializerBuilder()
        .Build();
 
@@ -312,10 +308,6 @@ namespace Kubeops.DralaVio.Lib
             var helper = new Helper(Log);
             applyYamlPath = helper.WriteFileWithTimestamp(applyYamlPath, yaml);
             Log.Info(logChannel, "dralavio.yaml written to " + applyYamlPath);
-
-            string[] valuesFile = { applyYamlPath };
-
-            KubeOps.Commons.Fio.File fileUtils = new KubeOps.Commons.Fio.File();
 
             if (!ChangeNodeState())
             {
@@ -1000,18 +992,18 @@ rules:
             string combinedKey = "Prometheus-Grafana";
             string prometheusStatus = "NotReady";
             string grafanaStatus = "NotReady";
-            string[] idenitfyers = combinedKey.Split("-");
+            string[] identifiers = combinedKey.Split("-");
             var check = dralavioModel.Prometheus;
 
             string commandDeploymentStatus = $"kubectl get deployments -A -l app.kubernetes.io/instance=prometheus -o wide --no-headers 2> /dev/null";
 
             // Both web checks run only when the Prometheus deployment is fully Ready. A Grafana
             // status without Prometheus stays NotReady.
-            if (check.HasValue && check.Value && DeploymentStatus(commandDeploymentStatus, idenitfyers.First().ToLower(), prometheusStatus) == "Ready")
+            if (check.HasValue && check.Value && DeploymentStatus(commandDeploymentStatus, identifiers.First().ToLower(), prometheusStatus) == "Ready")
             {
                 string ip = dralavioModel.MasterIp;
 
-                foreach (string identifier in idenitfyers)
+                foreach (string identifier in identifiers)
                 {
                     long nodePort = 0;
                     string curlcmd = string.Empty;
@@ -1086,30 +1078,30 @@ rules:
                 { "Opensearch", "app.kubernetes.io/name=opensearch" }
             };
 
-            foreach (var idenitfyer in decision.Keys)
+            foreach (var identifier in decision.Keys)
             {
                 var status = "NotReady";
                 // The tool is checked only when its flag is true.
-                if (decision[idenitfyer].HasValue)
+                if (decision[identifier].HasValue)
                 {
-                    if (decision[idenitfyer].Value)
+                    if (decision[identifier].Value)
                     {
-                        if (idenitfyer == "Filebeat")
+                        if (identifier == "Filebeat")
                         {
                             // Filebeat is checked as a daemonset. Logstash and OpenSearch are
                             // checked as statefulsets using the same ready-column parsing as
                             // deployments.
-                            var kubectl_check_filebeat = "kubectl get daemonsets -A -l " + identify[idenitfyer] + " --no-headers -o wide 2> /dev/null";
-                            (status, _) = GetDaemonSetsStatus(idenitfyer, status, kubectl_check_filebeat);
+                            var kubectl_check_filebeat = "kubectl get daemonsets -A -l " + identify[identifier] + " --no-headers -o wide 2> /dev/null";
+                            (status, _) = GetDaemonSetsStatus(identifier, status, kubectl_check_filebeat);
                         }
                         else
                         {
-                            var kubectl_identify_statefulset = "kubectl get statefulsets -A -l " + identify[idenitfyer] + " --no-headers 2> /dev/null";
-                            status = DeploymentStatus(kubectl_identify_statefulset, idenitfyer, status);
+                            var kubectl_identify_statefulset = "kubectl get statefulsets -A -l " + identify[identifier] + " --no-headers 2> /dev/null";
+                            status = DeploymentStatus(kubectl_identify_statefulset, identifier, status);
                         }
                     }
                 }
-                loggingstatusDic.Add(idenitfyer, status);
+                loggingstatusDic.Add(identifier, status);
             }
             return loggingstatusDic;
         }
@@ -1180,10 +1172,10 @@ rules:
                                 nodePort = GetDefaultNodeport(key.ToLower());
                             }
 
-                            string curlcmd1 = "curl -ILs " + QuoteShellArgument("http://" + ip + ":" + nodePort + "/") + " 2> /dev/null";
-                            helper.RunCommand(curlcmd1, Directory.GetCurrentDirectory(), out string curloutput1, true, true);
+                            string curlcmd = "curl -ILs " + QuoteShellArgument("http://" + ip + ":" + nodePort + "/") + " 2> /dev/null";
+                            helper.RunCommand(curlcmd, Directory.GetCurrentDirectory(), out string curloutput, true, true);
 
-                            status = httpStatus(status, curlcmd1, curloutput1);
+                            status = httpStatus(status, curlcmd, curloutput);
                         }
                     }
                 }
@@ -1278,15 +1270,15 @@ rules:
 
                     if (package.Contains("calico") || package.Contains("multus"))
                     {
-                        string[] packegetags;
+                        string[] packageTags;
                         if (outlines.Length > 10)
                         {
                             // Column 10 of the wide output is the image list. For calico or multus
                             // the version is the last ':' segment before any '@'.
                             // Example: a:v3.26@sha256:abc gives v3.26.
-                            packegetags = outlines[10].Split("@").First().Split(":");
+                            packageTags = outlines[10].Split("@").First().Split(":");
                             // Sonderzeichen entfernen
-                            cniPackageVersion = packegetags.Last();
+                            cniPackageVersion = packageTags.Last();
                         }
                         else
                         {
@@ -1580,7 +1572,6 @@ rules:
                 i++;
             }
             var log = new KubeOpsLib(LoggingLevel.Debug1);
-            var buffer2 = new StringBuilder();
 
             if (files.Length > 0)
             {

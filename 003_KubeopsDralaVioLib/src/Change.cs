@@ -33,14 +33,14 @@ namespace Kubeops.DralaVio.Lib
 
         public int Registry(string parameterFile, string registry, string targetRegistry, KubeOpsLib kubeopslib)
         {
-            IDeserializer Deserializer = new DeserializerBuilder().Build();
+            IDeserializer deserializer = new DeserializerBuilder().Build();
             DralavioModelV1 model1 = new();
             DralavioModelV2 model2 = new();
             DralavioModelV3 model3 = new();
             DralavioModelV4 model4 = new();
             DralavioModel dralavioModel = new();
 
-            KubeOps.Commons.Interface.Fio.ITree rootElement = ((KubeOps.Commons.Interface.Fio.IFile)new KubeOps.Commons.Fio.File()).Reader.Read(parameterFile);
+            KubeOps.Commons.Interface.Fio.ITree rootElement = new KubeOps.Commons.Fio.File().Reader.Read(parameterFile);
 
             var apiversion = (string)rootElement.GetElement("apiVersion");
 
@@ -51,7 +51,7 @@ namespace Kubeops.DralaVio.Lib
                 case "kubeops/dralavio/alpha/v1":
                     using (StreamReader reader = new StreamReader(parameterFile))
                     {
-                        model1 = Deserializer.Deserialize<DralavioModelV1>(reader);
+                        model1 = deserializer.Deserialize<DralavioModelV1>(reader);
                     }
                     Log.Debug1(logChannel, $"convert '{apiversion}' to 'kubeops/dralavio/alpha/v2'");
                     model2 = ModelConverter.ConvertDralavioModelV1ToV2(model1);
@@ -66,7 +66,7 @@ namespace Kubeops.DralaVio.Lib
                 case "kubeops/dralavio/alpha/v2":
                     using (StreamReader reader = new StreamReader(parameterFile))
                     {
-                        model2 = Deserializer.Deserialize<DralavioModelV2>(reader);
+                        model2 = deserializer.Deserialize<DralavioModelV2>(reader);
                     }
                     Log.Debug1(logChannel, $"convert '{apiversion}' to 'kubeops/dralavio/alpha/v3'");
                     model3 = ModelConverter.ConvertDralavioModelV2ToV3(model2);
@@ -80,7 +80,7 @@ namespace Kubeops.DralaVio.Lib
                 case "kubeops/dralavio/alpha/v3":
                     using (StreamReader reader = new StreamReader(parameterFile))
                     {
-                        model3 = Deserializer.Deserialize<DralavioModelV3>(reader);
+                        model3 = deserializer.Deserialize<DralavioModelV3>(reader);
                     }
                     Log.Debug1(logChannel, $"convert '{apiversion}' to 'kubeops/dralavio/alpha/v4'");
                     model4 = ModelConverter.ConvertDralavioModelV3ToV4(model3);
@@ -91,7 +91,7 @@ namespace Kubeops.DralaVio.Lib
                 case "kubeops/dralavio/alpha/v4":
                     using (StreamReader reader = new StreamReader(parameterFile))
                     {
-                        model4 = Deserializer.Deserialize<DralavioModelV4>(reader);
+                        model4 = deserializer.Deserialize<DralavioModelV4>(reader);
                         Log.Debug1(logChannel, $"convert '{apiversion}' to 'kubeops/dralavio/alpha/v5'");
                         dralavioModel = ModelConverter.ConvertDralavioModelV4ToV5(model4);
                     }
@@ -100,7 +100,7 @@ namespace Kubeops.DralaVio.Lib
                 case "kubeops/dralavio/alpha/v5":
                     using (StreamReader reader = new StreamReader(parameterFile))
                     {
-                        dralavioModel = Deserializer.Deserialize<DralavioModel>(reader);
+                        dralavioModel = deserializer.Deserialize<DralavioModel>(reader);
                     }
                     break;
 
@@ -145,8 +145,6 @@ namespace Kubeops.DralaVio.Lib
             }
 
             var isIgnoreVersion = true;
-            var result = string.Empty;
-            string pullPath = string.Empty;
             var packageName = string.Empty;
             LimaManager limaManager = new LimaManager(Log, "Debug3");
             if (Convert.ToBoolean(dralavioModel.UpdateRegistry))
@@ -216,26 +214,26 @@ namespace Kubeops.DralaVio.Lib
 
             if ((bool)dralavioModel.Harbor!)
             {
-                KosiManager kosiManager3 = new KosiManager(kubeopsroot,Log, logLevel);
+                KosiManager kosiManager = new KosiManager(kubeopsroot,Log, logLevel);
                 packageName = plattform.harborPkg;
                 string pullPathHarbor = System.IO.Path.Combine(changeRegistryPath, "harbor");
                 foreach (var masterNode in masternodes)
                 {
-                    kosiManager3.Pull(packageName, pullPathHarbor,$"{masterNode}:5000", "localhost:5001", "kubeops",isIgnoreVersion);
-                    kosiManager3 = new KosiManager(kubeopsroot,Log, logLevel);
+                    kosiManager.Pull(packageName, pullPathHarbor,$"{masterNode}:5000", "localhost:5001", "kubeops",isIgnoreVersion);
+                    kosiManager = new KosiManager(kubeopsroot,Log, logLevel);
                 }
 
                 Log.Info(logChannel, $"Package {packageName} pulled and retagged.");
 
                 try
                 {
-                    kosiManager3.Install(pullPathHarbor, arguments, true, "kubeops", "harbor", null, null, null, "");
+                    kosiManager.Install(pullPathHarbor, arguments, true, "kubeops", "harbor", null, null, null, "");
                 }
                 catch (Exception exception)
                 {
                     if (exception.Message.Contains("already exists"))
                     {
-                        kosiManager3.Update(pullPathHarbor, arguments, true, "kubeops", "harbor", null, null, null, "");
+                        kosiManager.Update(pullPathHarbor, arguments, true, "kubeops", "harbor", null, null, null, "");
                     }
                     else
                     {
@@ -246,22 +244,18 @@ namespace Kubeops.DralaVio.Lib
                 }
 
                 //kubectl rollout
-                string command = string.Empty;
                 string resultHelper = string.Empty;
                 resultHelper = RunProcess("kubectl", "", "rollout", "status", "deployment", "harbor-core", "--timeout", "360s", "-n", dralavioModel.HarborValues!.Namespace!);
                 Log.Info(logChannel, resultHelper);
 
-                command = string.Empty;
                 resultHelper = string.Empty;
                 resultHelper = RunProcess("kubectl", "", "rollout", "status", "deployment", "harbor-registry", "--timeout", "360s", "-n", dralavioModel.HarborValues!.Namespace!);
                 Log.Info(logChannel, resultHelper);
 
-                command = string.Empty;
                 resultHelper = string.Empty;
                 resultHelper = RunProcess("kubectl", "", "rollout", "status", "deployment", "harbor-jobservice", "--timeout", "360s", "-n", dralavioModel.HarborValues!.Namespace!);
                 Log.Info(logChannel, resultHelper);
 
-                command = string.Empty;
                 resultHelper = string.Empty;
                 resultHelper = RunProcess("kubectl", "", "rollout", "status", "deployment", "harbor-nginx", "--timeout", "360s", "-n", dralavioModel.HarborValues!.Namespace!);
                 Log.Info(logChannel, resultHelper);
@@ -290,7 +284,7 @@ namespace Kubeops.DralaVio.Lib
 
             if ((bool)dralavioModel.Opensearch!)
             {
-                KosiManager kosiManager4 = new KosiManager(kubeopsroot,Log, logLevel);
+                KosiManager kosiManager = new KosiManager(kubeopsroot,Log, logLevel);
                 packageName = plattform.openSearchPkg;
                 var pullPathOpenSearch = System.IO.Path.Combine(changeRegistryPath, "opensearch");
                 List<string> commandList = new List<string>();
@@ -302,19 +296,19 @@ namespace Kubeops.DralaVio.Lib
                 commandList.Add(dralavioModel.HarborValues!.Harborpass!);
                 commandList.Add("--tls-verify=false");
                 helper.RunPodman("podman", commandList);
-                kosiManager4.Pull(packageName, pullPathOpenSearch, registry, targetRegistry, "kubeops",isIgnoreVersion);
+                kosiManager.Pull(packageName, pullPathOpenSearch, registry, targetRegistry, "kubeops",isIgnoreVersion);
 
                 Log.Info(logChannel, $"Package {packageName} pulled and retagged.");
 
                 try
                 {
-                    kosiManager4.Install(pullPathOpenSearch, arguments, true, "kubeops", "opensearch", null, null, null, "");
+                    kosiManager.Install(pullPathOpenSearch, arguments, true, "kubeops", "opensearch", null, null, null, "");
                 }
                 catch (Exception exception)
                 {
                     if (exception.Message.Contains("already exists"))
                     {
-                        kosiManager4.Update(pullPathOpenSearch, arguments, true, "kubeops", "opensearch", null, null, null, "");
+                        kosiManager.Update(pullPathOpenSearch, arguments, true, "kubeops", "opensearch", null, null, null, "");
                     }
                     else
                     {
@@ -327,7 +321,7 @@ namespace Kubeops.DralaVio.Lib
 
             if ((bool)dralavioModel.OpensearchDashboards!)
             {
-                KosiManager kosiManager5 = new KosiManager(kubeopsroot, Log, logLevel);
+                KosiManager kosiManager = new KosiManager(kubeopsroot, Log, logLevel);
                 packageName = string.Empty;
                 packageName = plattform.openSearchDashboardPkg;
                 var pullPathOpenSearchDashboard = System.IO.Path.Combine(changeRegistryPath, "sina-opensearch-dashboards");
@@ -341,18 +335,18 @@ namespace Kubeops.DralaVio.Lib
                 commandList.Add("--tls-verify=false");
                 helper.RunPodman("podman", commandList);
 
-                kosiManager5.Pull(packageName, pullPathOpenSearchDashboard, registry, targetRegistry, "kubeops",isIgnoreVersion);
+                kosiManager.Pull(packageName, pullPathOpenSearchDashboard, registry, targetRegistry, "kubeops",isIgnoreVersion);
 
                 Log.Info(logChannel, $"Package {packageName} pulled and retagged.");
                 try
                 {
-                    kosiManager5.Install(pullPathOpenSearchDashboard, arguments, true, "kubeops", "opensearch-dashboards", null, null, null, "");
+                    kosiManager.Install(pullPathOpenSearchDashboard, arguments, true, "kubeops", "opensearch-dashboards", null, null, null, "");
                 }
                 catch (Exception exception)
                 {
                     if (exception.Message.Contains("already exists"))
                     {
-                        kosiManager5.Update(pullPathOpenSearchDashboard, arguments, true, "kubeops", "opensearch-dashboards", null, null, null, "");
+                        kosiManager.Update(pullPathOpenSearchDashboard, arguments, true, "kubeops", "opensearch-dashboards", null, null, null, "");
                     }
                     else
                     {
@@ -365,10 +359,10 @@ namespace Kubeops.DralaVio.Lib
 
             if ((bool)dralavioModel.Logstash!)
             {
-                KosiManager kosiManager6 = new KosiManager(kubeopsroot, Log, logLevel);
+                KosiManager kosiManager = new KosiManager(kubeopsroot, Log, logLevel);
                 packageName = string.Empty;
                 packageName = plattform.logstashPkg;
-                var pullPathOpenSearchDashboard = System.IO.Path.Combine(changeRegistryPath, "logstash");
+                var pullPathLogstash = System.IO.Path.Combine(changeRegistryPath, "logstash");
                 List<string> commandList = new List<string>();
                 commandList.Add("login");
                 commandList.Add(registry);
@@ -379,19 +373,19 @@ namespace Kubeops.DralaVio.Lib
                 commandList.Add("--tls-verify=false");
                 helper.RunPodman("podman", commandList);
 
-                kosiManager6.Pull(packageName, pullPathOpenSearchDashboard, registry, targetRegistry, "kubeops",isIgnoreVersion);
+                kosiManager.Pull(packageName, pullPathLogstash, registry, targetRegistry, "kubeops",isIgnoreVersion);
 
                 Log.Info(logChannel, $"Package {packageName} pulled and retagged.");
 
                 try
                 {
-                    kosiManager6.Install(pullPathOpenSearchDashboard, arguments, true, "kubeops", "logstash", null, null, null, "");
+                    kosiManager.Install(pullPathLogstash, arguments, true, "kubeops", "logstash", null, null, null, "");
                 }
                 catch (Exception exception)
                 {
                     if (exception.Message.Contains("already exists"))
                     {
-                        kosiManager6.Update(pullPathOpenSearchDashboard, arguments, true, "kubeops", "logstash", null, null, null, "");
+                        kosiManager.Update(pullPathLogstash, arguments, true, "kubeops", "logstash", null, null, null, "");
                     }
                     else
                     {
@@ -404,10 +398,10 @@ namespace Kubeops.DralaVio.Lib
 
             if ((bool)dralavioModel.Filebeat!)
             {
-                KosiManager kosiManager7 = new KosiManager(kubeopsroot, Log, logLevel);
+                KosiManager kosiManager = new KosiManager(kubeopsroot, Log, logLevel);
                 packageName = string.Empty;
                 packageName = plattform.filebeatPkg;
-                var pullPathOpenSearchDashboard = System.IO.Path.Combine(changeRegistryPath, "filebeat");
+                var pullPathFilebeat = System.IO.Path.Combine(changeRegistryPath, "filebeat");
                 List<string> commandList = new List<string>();
                 commandList.Add("login");
                 commandList.Add(registry);
@@ -418,19 +412,19 @@ namespace Kubeops.DralaVio.Lib
                 commandList.Add("--tls-verify=false");
                 helper.RunPodman("podman", commandList);
 
-                kosiManager7.Pull(packageName, pullPathOpenSearchDashboard, registry, targetRegistry, "kubeops",isIgnoreVersion);
+                kosiManager.Pull(packageName, pullPathFilebeat, registry, targetRegistry, "kubeops",isIgnoreVersion);
 
                 Log.Info(logChannel, $"Package {packageName} pulled and retagged.");
 
                 try
                 {
-                    kosiManager7.Install(pullPathOpenSearchDashboard, arguments, true, "kubeops", "filebeat", null, null, null, "");
+                    kosiManager.Install(pullPathFilebeat, arguments, true, "kubeops", "filebeat", null, null, null, "");
                 }
                 catch (Exception exception)
                 {
                     if (exception.Message.Contains("already exists"))
                     {
-                        kosiManager7.Update(pullPathOpenSearchDashboard, arguments, true, "kubeops", "filebeat", null, null, null, "");
+                        kosiManager.Update(pullPathFilebeat, arguments, true, "kubeops", "filebeat", null, null, null, "");
                     }
                     else
                     {
@@ -443,10 +437,10 @@ namespace Kubeops.DralaVio.Lib
 
             if ((bool)dralavioModel.Prometheus!)
             {
-                KosiManager kosiManager8 = new KosiManager(kubeopsroot, Log, logLevel);
+                KosiManager kosiManager = new KosiManager(kubeopsroot, Log, logLevel);
                 packageName = string.Empty;
                 packageName = plattform.prometheusPkg;
-                var pullPathOpenSearchDashboard = System.IO.Path.Combine(changeRegistryPath, "prometheus");
+                var pullPathPrometheus = System.IO.Path.Combine(changeRegistryPath, "prometheus");
                 List<string> commandList = new List<string>();
                 commandList.Add("login");
                 commandList.Add(registry);
@@ -457,19 +451,19 @@ namespace Kubeops.DralaVio.Lib
                 commandList.Add("--tls-verify=false");
                 helper.RunPodman("podman", commandList);
 
-                kosiManager8.Pull(packageName, pullPathOpenSearchDashboard, registry, targetRegistry, "kubeops",isIgnoreVersion);
+                kosiManager.Pull(packageName, pullPathPrometheus, registry, targetRegistry, "kubeops",isIgnoreVersion);
 
                 Log.Info(logChannel, $"Package {packageName} pulled and retagged.");
 
                 try
                 {
-                    kosiManager8.Install(pullPathOpenSearchDashboard, arguments, true, "kubeops", "prometheus-stack", null, null, null, "");
+                    kosiManager.Install(pullPathPrometheus, arguments, true, "kubeops", "prometheus-stack", null, null, null, "");
                 }
                 catch (Exception exception)
                 {
                     if (exception.Message.Contains("already exists"))
                     {
-                        kosiManager8.Update(pullPathOpenSearchDashboard, arguments, true, "kubeops", "prometheus-stack", null, null, null, "");
+                        kosiManager.Update(pullPathPrometheus, arguments, true, "kubeops", "prometheus-stack", null, null, null, "");
                     }
                     else
                     {
@@ -482,10 +476,10 @@ namespace Kubeops.DralaVio.Lib
 
             if ((bool)dralavioModel.Opa!)
             {
-                KosiManager kosiManager9 = new KosiManager(kubeopsroot, Log, logLevel);
+                KosiManager kosiManager = new KosiManager(kubeopsroot, Log, logLevel);
                 packageName = string.Empty;
                 packageName = plattform.opaPkg;
-                var pullPathOpenSearchDashboard = System.IO.Path.Combine(changeRegistryPath, "opa");
+                var pullPathOpa = System.IO.Path.Combine(changeRegistryPath, "opa");
                 List<string> commandList = new List<string>();
                 commandList.Add("login");
                 commandList.Add(registry);
@@ -496,19 +490,19 @@ namespace Kubeops.DralaVio.Lib
                 commandList.Add("--tls-verify=false");
                 helper.RunPodman("podman", commandList);
 
-                kosiManager9.Pull(packageName, pullPathOpenSearchDashboard, registry, targetRegistry, "kubeops",isIgnoreVersion);
+                kosiManager.Pull(packageName, pullPathOpa, registry, targetRegistry, "kubeops",isIgnoreVersion);
 
                 Log.Info(logChannel, $"Package {packageName} pulled and retagged.");
 
                 try
                 {
-                    kosiManager9.Install(pullPathOpenSearchDashboard, arguments, true, "kubeops", "opa", null, null, null, "");
+                    kosiManager.Install(pullPathOpa, arguments, true, "kubeops", "opa", null, null, null, "");
                 }
                 catch (Exception exception)
                 {
                     if (exception.Message.Contains("already exists"))
                     {
-                        kosiManager9.Update(pullPathOpenSearchDashboard, arguments, true, "kubeops", "opa", null, null, null, "");
+                        kosiManager.Update(pullPathOpa, arguments, true, "kubeops", "opa", null, null, null, "");
                     }
                     else
                     {
@@ -521,10 +515,10 @@ namespace Kubeops.DralaVio.Lib
 
             if ((bool)dralavioModel.KubeOpsDashboard!)
             {
-                KosiManager kosiManager10 = new KosiManager(kubeopsroot, Log, logLevel);
+                KosiManager kosiManager = new KosiManager(kubeopsroot, Log, logLevel);
                 packageName = string.Empty;
                 packageName = plattform.kubeOpsDashboardPkg;
-                var pullPathOpenSearchDashboard = System.IO.Path.Combine(changeRegistryPath, "kubeops-dashboard");
+                var pullPathKubeOpsDashboard = System.IO.Path.Combine(changeRegistryPath, "kubeops-dashboard");
                 List<string> commandList = new List<string>();
                 commandList.Add("login");
                 commandList.Add(registry);
@@ -535,19 +529,19 @@ namespace Kubeops.DralaVio.Lib
                 commandList.Add("--tls-verify=false");
                 helper.RunPodman("podman", commandList);
 
-                kosiManager10.Pull(packageName, pullPathOpenSearchDashboard, registry, targetRegistry, "kubeops",isIgnoreVersion);
+                kosiManager.Pull(packageName, pullPathKubeOpsDashboard, registry, targetRegistry, "kubeops",isIgnoreVersion);
 
                 Log.Info(logChannel, $"Package {packageName} pulled and retagged.");
 
                 try
                 {
-                    kosiManager10.Install(pullPathOpenSearchDashboard, arguments, true, "kubeops", "kubeops-dashboard", null, null, null, "");
+                    kosiManager.Install(pullPathKubeOpsDashboard, arguments, true, "kubeops", "kubeops-dashboard", null, null, null, "");
                 }
                 catch (Exception exception)
                 {
                     if (exception.Message.Contains("already exists"))
                     {
-                        kosiManager10.Update(pullPathOpenSearchDashboard, arguments, true, "kubeops", "kubeops-dashboard", null, null, null, "");
+                        kosiManager.Update(pullPathKubeOpsDashboard, arguments, true, "kubeops", "kubeops-dashboard", null, null, null, "");
                     }
                     else
                     {
@@ -559,10 +553,10 @@ namespace Kubeops.DralaVio.Lib
             }
             if ((bool)dralavioModel.Certman!)
             {
-                KosiManager kosiManager11 = new KosiManager(kubeopsroot, Log, logLevel);
+                KosiManager kosiManager = new KosiManager(kubeopsroot, Log, logLevel);
                 packageName = string.Empty;
                 packageName = plattform.certmanPkg;
-                var pullPathOpenSearchDashboard = System.IO.Path.Combine(changeRegistryPath, "certman");
+                var pullPathCertman = System.IO.Path.Combine(changeRegistryPath, "certman");
                 List<string> commandList = new List<string>();
                 commandList.Add("login");
                 commandList.Add(registry);
@@ -573,19 +567,19 @@ namespace Kubeops.DralaVio.Lib
                 commandList.Add("--tls-verify=false");
                 helper.RunPodman("podman", commandList);
 
-                kosiManager11.Pull(packageName, pullPathOpenSearchDashboard, registry, targetRegistry, "kubeops",isIgnoreVersion);
+                kosiManager.Pull(packageName, pullPathCertman, registry, targetRegistry, "kubeops",isIgnoreVersion);
 
                 Log.Info(logChannel, $"Package {packageName} pulled and retagged.");
 
                 try
                 {
-                    kosiManager11.Install(pullPathOpenSearchDashboard, arguments, true, "kubeops", "cert-manager", null, null, null, "");
+                    kosiManager.Install(pullPathCertman, arguments, true, "kubeops", "cert-manager", null, null, null, "");
                 }
                 catch (Exception exception)
                 {
                     if (exception.Message.Contains("already exists"))
                     {
-                        kosiManager11.Update(pullPathOpenSearchDashboard, arguments, true, "kubeops", "cert-manager", null, null, null, "");
+                        kosiManager.Update(pullPathCertman, arguments, true, "kubeops", "cert-manager", null, null, null, "");
                     }
                     else
                     {
@@ -598,10 +592,10 @@ namespace Kubeops.DralaVio.Lib
 
             if ((bool)dralavioModel.Ingress!)
             {
-                KosiManager kosiManager12 = new KosiManager(kubeopsroot, Log, logLevel);
+                KosiManager kosiManager = new KosiManager(kubeopsroot, Log, logLevel);
                 packageName = string.Empty;
                 packageName = plattform.ingressPkg;
-                var pullPathOpenSearchDashboard = System.IO.Path.Combine(changeRegistryPath, "nginx");
+                var pullPathIngress = System.IO.Path.Combine(changeRegistryPath, "nginx");
                 List<string> commandList = new List<string>();
                 commandList.Add("login");
                 commandList.Add(registry);
@@ -612,19 +606,19 @@ namespace Kubeops.DralaVio.Lib
                 commandList.Add("--tls-verify=false");
                 helper.RunPodman("podman", commandList);
 
-                kosiManager12.Pull(packageName, pullPathOpenSearchDashboard, registry, targetRegistry, "kubeops",isIgnoreVersion);
+                kosiManager.Pull(packageName, pullPathIngress, registry, targetRegistry, "kubeops",isIgnoreVersion);
 
                 Log.Info(logChannel, $"Package {packageName} pulled and retagged.");
 
                 try
                 {
-                    kosiManager12.Install(pullPathOpenSearchDashboard, arguments, true, "kubeops", "ingress-nginx", null, null, null, "");
+                    kosiManager.Install(pullPathIngress, arguments, true, "kubeops", "ingress-nginx", null, null, null, "");
                 }
                 catch (Exception exception)
                 {
                     if (exception.Message.Contains("already exists"))
                     {
-                        kosiManager12.Update(pullPathOpenSearchDashboard, arguments, true, "kubeops", "ingress-nginx", null, null, null, "");
+                        kosiManager.Update(pullPathIngress, arguments, true, "kubeops", "ingress-nginx", null, null, null, "");
                     }
                     else
                     {
@@ -637,10 +631,10 @@ namespace Kubeops.DralaVio.Lib
 
             if ((bool)dralavioModel.Keycloak!)
             {
-                KosiManager kosiManager13 = new KosiManager(kubeopsroot, Log, logLevel);
+                KosiManager kosiManager = new KosiManager(kubeopsroot, Log, logLevel);
                 packageName = string.Empty;
                 packageName = plattform.keyCloakPkg;
-                var pullPathOpenSearchDashboard = System.IO.Path.Combine(changeRegistryPath, "keycloak");
+                var pullPathKeycloak = System.IO.Path.Combine(changeRegistryPath, "keycloak");
                 List<string> commandList = new List<string>();
                 commandList.Add("login");
                 commandList.Add(registry);
@@ -651,18 +645,18 @@ namespace Kubeops.DralaVio.Lib
                 commandList.Add("--tls-verify=false");
                 helper.RunPodman("podman", commandList);
 
-                kosiManager13.Pull(packageName, pullPathOpenSearchDashboard, registry, targetRegistry, "kubeops",isIgnoreVersion);
+                kosiManager.Pull(packageName, pullPathKeycloak, registry, targetRegistry, "kubeops",isIgnoreVersion);
                 Log.Info(logChannel, $"Package {packageName} pulled and retagged.");
 
                 try
                 {
-                    kosiManager13.Install(pullPathOpenSearchDashboard, arguments, true, "kubeops", "keycloak", null, null, null, "");
+                    kosiManager.Install(pullPathKeycloak, arguments, true, "kubeops", "keycloak", null, null, null, "");
                 }
                 catch (Exception exception)
                 {
                     if (exception.Message.Contains("already exists"))
                     {
-                        kosiManager13.Update(pullPathOpenSearchDashboard, arguments, true, "kubeops", "keycloak", null, null, null, "");
+                        kosiManager.Update(pullPathKeycloak, arguments, true, "kubeops", "keycloak", null, null, null, "");
                     }
                     else
                     {
@@ -675,10 +669,10 @@ namespace Kubeops.DralaVio.Lib
 
             if ((bool)dralavioModel.Velero!)
             {
-                KosiManager kosiManager14 = new KosiManager(kubeopsroot, Log, logLevel);
+                KosiManager kosiManager = new KosiManager(kubeopsroot, Log, logLevel);
                 packageName = string.Empty;
                 packageName = plattform.veleroPkg;
-                var pullPathOpenSearchDashboard = System.IO.Path.Combine(changeRegistryPath, "velero");
+                var pullPathVelero = System.IO.Path.Combine(changeRegistryPath, "velero");
                 List<string> commandList = new List<string>();
                 commandList.Add("login");
                 commandList.Add(registry);
@@ -689,19 +683,19 @@ namespace Kubeops.DralaVio.Lib
                 commandList.Add("--tls-verify=false");
                 helper.RunPodman("podman", commandList);
 
-                kosiManager14.Pull(packageName, pullPathOpenSearchDashboard, registry, targetRegistry, "kubeops",isIgnoreVersion);
+                kosiManager.Pull(packageName, pullPathVelero, registry, targetRegistry, "kubeops",isIgnoreVersion);
 
                 Log.Info(logChannel, $"Package {packageName} pulled and retagged.");
 
                 try
                 {
-                    kosiManager14.Install(pullPathOpenSearchDashboard, arguments, true, "kubeops", "velero", null, null, null, "");
+                    kosiManager.Install(pullPathVelero, arguments, true, "kubeops", "velero", null, null, null, "");
                 }
                 catch (Exception exception)
                 {
                     if (exception.Message.Contains("already exists"))
                     {
-                        kosiManager14.Update(pullPathOpenSearchDashboard, arguments, true, "kubeops", "velero", null, null, null, "");
+                        kosiManager.Update(pullPathVelero, arguments, true, "kubeops", "velero", null, null, null, "");
                     }
                     else
                     {
@@ -722,9 +716,6 @@ namespace Kubeops.DralaVio.Lib
 
         public string getKosiPackagePath(string packageName, string pullPath)
         {
-
-            var username = string.Empty;
-
             IDictionary<string, string> kosiPackageName = SplitPackageName(packageName);
             kosiPackageName.TryGetValue("username", out var userName);
             kosiPackageName.TryGetValue("packagename", out var pckgName);
@@ -771,7 +762,6 @@ namespace Kubeops.DralaVio.Lib
         private int createHarborProject(DralavioModel dralavioModel, string projectName)
         {
             string harborUser = "admin";
-            Helper helper = new Helper();
             long harborPort = 0;
             try
             {
@@ -781,7 +771,7 @@ namespace Kubeops.DralaVio.Lib
             {
                 harborPort = 30002;
             }
-            string harborProjectAdress = $"http://{dralavioModel.MasterIp}:{harborPort}/api/v2.0/projects";
+            string harborProjectAddress = $"http://{dralavioModel.MasterIp}:{harborPort}/api/v2.0/projects";
 
             var harborprojectjson = $@"
             {{
@@ -802,7 +792,7 @@ namespace Kubeops.DralaVio.Lib
             Log.Info(logChannel, "currentdir:" + System.IO.Directory.GetCurrentDirectory());
 
             //check if OCI-Repo 'project' exist
-            if (!CheckProjectInHarborRepo(dralavioModel, harborUser, harborProjectAdress, projectName))
+            if (!CheckProjectInHarborRepo(dralavioModel, harborUser, harborProjectAddress, projectName))
             {
                 Log.Info(logChannel, "Creating project " + projectName + " in the local Harbor repository");
                 ProcessStartInfo start = new();
@@ -816,7 +806,7 @@ namespace Kubeops.DralaVio.Lib
                 start.ArgumentList.Add("Content-Type: application/json");
                 start.ArgumentList.Add("-d");
                 start.ArgumentList.Add("@harborproject.json");
-                start.ArgumentList.Add(harborProjectAdress);
+                start.ArgumentList.Add(harborProjectAddress);
                 using Process process = new Process { StartInfo = start };
                 process.Start();
                 process.WaitForExit();
@@ -834,13 +824,12 @@ namespace Kubeops.DralaVio.Lib
             return 0;
         }
 
-        private bool CheckProjectInHarborRepo(DralavioModel dralavioModel, string harborUser, string harborProjectAdress, string projectName)
+        private bool CheckProjectInHarborRepo(DralavioModel dralavioModel, string harborUser, string harborProjectAddress, string projectName)
         {
-            string response = RunProcess("curl", System.IO.Directory.GetCurrentDirectory(), "-u", $"{harborUser}:{dralavioModel.HarborValues!.Harborpass}", harborProjectAdress);
+            string response = RunProcess("curl", System.IO.Directory.GetCurrentDirectory(), "-u", $"{harborUser}:{dralavioModel.HarborValues!.Harborpass}", harborProjectAddress);
             if (response != null && !response.Contains("Connection refused"))
             {
-                var projectresbonse = "\"name\":\"" + projectName + "\"";
-                string pattern = projectresbonse;
+                string pattern = "\"name\":\"" + projectName + "\"";
 
                 // Check if the pattern is found in the string
                 return Regex.IsMatch(response, pattern);

@@ -30,7 +30,6 @@ namespace Kubeops.DralaVio.Lib
             kubernetesManager = new KubernetesManager(Log);
             this.dralavioYamlPath = dralavioYamlPath;
             this.dralavioModel = dralavioModel;
-            IDeserializer _deserializer = new DeserializerBuilder().Build();
             this.kubeopsroot = kubeopsroot;
             // Every Drain instance adds a console observer under "console", so messages logged
             // there reach standard output.
@@ -52,8 +51,6 @@ namespace Kubeops.DralaVio.Lib
                 }
             }
 
-            Dictionary<string, int> internTimeout = new Dictionary<string, int>();
-            internTimeout.Add("file", 32);
              
             // The model is changed before apply, so on a non-zero result the in-memory statuses
             // stay "drained".
@@ -91,8 +88,6 @@ namespace Kubeops.DralaVio.Lib
                 }
             }
 
-            Dictionary<string, int> internTimeout = new Dictionary<string, int>();
-            internTimeout.Add("file", 32);
             
             int result = new Apply(dralavioModel, Log).ApplyConfigForStateChange(dralavioModel);
             if(result != 0)
@@ -130,8 +125,6 @@ namespace Kubeops.DralaVio.Lib
                 }
             }
                 
-            Dictionary<string, int> internTimeout = new Dictionary<string, int>();
-            internTimeout.Add("file", 32);
             
             int result = new Apply(dralavioModel, Log).ApplyConfigForStateChange(dralavioModel);
             if(result != 0)

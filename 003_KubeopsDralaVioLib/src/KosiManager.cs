@@ -62,12 +62,12 @@ public class KosiManager
         Log.RemoveChannelObserver("kosi", new DefaultObserverJsonStdout());
 
         var configPath = Path.Combine(Path.Combine(this.KubeOpsRoot, "kosi"), "config.yaml");
-        var desializer = new DeserializerBuilder().Build();
+        var deserializer = new DeserializerBuilder().Build();
         ConfigModel model = new ConfigModel();
         // A missing config file throws here, so the object is never built.
         using (StreamReader reader = new StreamReader(configPath))
         {
-            model = desializer.Deserialize<ConfigModel>(reader);
+            model = deserializer.Deserialize<ConfigModel>(reader);
         }
         string hub = model.Spec.Hub;
         string plugins = model.Spec.Plugins;

@@ -72,8 +72,6 @@ namespace Kubeops.DralaVio.Lib
     /// </summary>
     public void SetLogging()
     {
-      IFile file = new KubeOps.Commons.Fio.File();
-
       CreateDirectories(kubeopsroot);
 
 
@@ -904,7 +902,7 @@ namespace Kubeops.DralaVio.Lib
         return 1;
       }
 
-      string ressource = arguments[0];
+      string resource = arguments[0];
       string draintarget = arguments[1];
 
       // Prefers timestamped state files and falls back to the plain dralavio.yaml only when there
@@ -952,10 +950,10 @@ namespace Kubeops.DralaVio.Lib
 
       // checkExistance already rejects any resource other than cluster, zone or node, so only
       // those three reach the switch below.
-      var existance = checkExistance(olddralavioModel, ressource, draintarget);
-      if (existance != 0)
+      var existence = checkExistance(olddralavioModel, resource, draintarget);
+      if (existence != 0)
       {
-        this.Log.Error("console", ressource + " '" + draintarget + "' does not exist in existing dralavio.yaml file", false);
+        this.Log.Error("console", resource + " '" + draintarget + "' does not exist in existing dralavio.yaml file", false);
         return 1;
       }
 
@@ -963,7 +961,7 @@ namespace Kubeops.DralaVio.Lib
 
       var drain = new Drain(this.Log, oldYamlfile, this.kubeopsroot, olddralavioModel);
 
-      switch (ressource)
+      switch (resource)
       {
         case "cluster":
           return drain.Cluster(draintarget);
@@ -972,7 +970,7 @@ namespace Kubeops.DralaVio.Lib
         case "node":
           return drain.Node(draintarget);
         default:
-          this.Log.Error(logChannel, "The given resource '" + ressource + "' is not defined", false);
+          this.Log.Error(logChannel, "The given resource '" + resource + "' is not defined", false);
           break;
       }
       return 0;
@@ -1003,7 +1001,7 @@ namespace Kubeops.DralaVio.Lib
         return 1;
       }
 
-      string ressource = arguments[0];
+      string resource = arguments[0];
       string uncordontarget = arguments[1];
 
       string[] files = Directory.GetFiles(kubeopsroot, "dralavio_2*.yaml");
@@ -1045,16 +1043,16 @@ namespace Kubeops.DralaVio.Lib
       olddralavioModel.Keycloak = false;
       olddralavioModel.Velero = false;
 
-      var existance = checkExistance(olddralavioModel, ressource, uncordontarget);
-      if (existance != 0)
+      var existence = checkExistance(olddralavioModel, resource, uncordontarget);
+      if (existence != 0)
       {
-        this.Log.Error("console", ressource + " '" + uncordontarget + "' does not exist in existing dralavio.yaml file", false);
+        this.Log.Error("console", resource + " '" + uncordontarget + "' does not exist in existing dralavio.yaml file", false);
         return 1;
       }
 
       var uncordon = new Uncordon(this.Log, oldYamlfile, this.kubeopsroot, olddralavioModel);
 
-      switch (ressource)
+      switch (resource)
       {
         case "cluster":
           return uncordon.Cluster(uncordontarget);
@@ -1063,7 +1061,7 @@ namespace Kubeops.DralaVio.Lib
         case "node":
           return uncordon.Node(uncordontarget);
         default:
-          this.Log.Error(logChannel, "The given resource '" + ressource + "' is not defined", false);
+          this.Log.Error(logChannel, "The given resource '" + resource + "' is not defined", false);
           break;
       }
       return 0;
@@ -1164,8 +1162,8 @@ namespace Kubeops.DralaVio.Lib
       }
 
 
-      var existance = checkExistance(olddralavioModel, resource, upgradeObject);
-      if (existance != 0)
+      var existence = checkExistance(olddralavioModel, resource, upgradeObject);
+      if (existence != 0)
       {
         this.Log.Error("console", resource + " '" + upgradeObject + "' does not exist in existing dralavio.yaml file", false);
         return 1;
@@ -1302,9 +1300,9 @@ namespace Kubeops.DralaVio.Lib
       Helper helper = new Helper(this.Log);
 
       string commandString = "podman version";
-      string outPut = String.Empty;
-      helper.RunCommand(commandString, Directory.GetCurrentDirectory(), out outPut, true, true, false);
-      if (outPut.Contains("not found"))
+      string output = String.Empty;
+      helper.RunCommand(commandString, Directory.GetCurrentDirectory(), out output, true, true, false);
+      if (output.Contains("not found"))
       {
         this.Log.Error(logChannel, "podman not installed.", false);
         return 1;
@@ -1321,9 +1319,9 @@ namespace Kubeops.DralaVio.Lib
       Helper helper = new Helper(this.Log);
 
       string commandString = "kosi version";
-      string outPut = String.Empty;
-      helper.RunCommand(commandString, Directory.GetCurrentDirectory(), out outPut, true, true, false);
-      if (outPut.Contains("not found"))
+      string output = String.Empty;
+      helper.RunCommand(commandString, Directory.GetCurrentDirectory(), out output, true, true, false);
+      if (output.Contains("not found"))
       {
         return 1;
       }
@@ -1336,12 +1334,12 @@ namespace Kubeops.DralaVio.Lib
     /// error on the console. Nodes are matched by Name among both control-plane and worker entries.
     /// A null Zones list for a zone lookup returns 1 without that message.
     /// </summary>
-    public int checkExistance(DralavioModel dralavioModel, string ressource, string upgradeobject)
+    public int checkExistance(DralavioModel dralavioModel, string resource, string upgradeobject)
     {
       int existReturnValue = 1;
       bool objectExists = false;
 
-      switch (ressource)
+      switch (resource)
       {
         case "cluster":
           if (dralavioModel.ClusterName == upgradeobject)

@@ -64,7 +64,7 @@ public class LimaManager
     /// </summary>
     public ClusterStorageModel? getClusterStorageModel(DralavioModel dralavioModel)
     {
-        string clusterStoragePath = Path.Combine(LimaRoot.ToString(), dralavioModel.ClusterName, "clusterStorage.yaml");
+        string clusterStoragePath = Path.Combine(LimaRoot, dralavioModel.ClusterName, "clusterStorage.yaml");
         var deserializer = new DeserializerBuilder().Build();
         if (!File.Exists(clusterStoragePath))
         {
@@ -88,7 +88,7 @@ public class LimaManager
     }
     public int writeClusterStorageModel(ClusterStorageModel clusterStorageModel, DralavioModel dralavioModel)
     {
-        string clusterStoragePath = Path.Combine(LimaRoot.ToString(), dralavioModel.ClusterName, "clusterStorage.yaml");
+        string clusterStoragePath = Path.Combine(LimaRoot, dralavioModel.ClusterName, "clusterStorage.yaml");
         IFile fio = new Helper(Log).ModelToFioFile<ClusterStorageModel>(clusterStorageModel);
         // Overwrites any existing file. Always returns 0; write failures surface as exceptions,
         // not a return code.

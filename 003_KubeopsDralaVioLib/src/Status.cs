@@ -196,12 +196,12 @@ namespace Kubeops.DralaVio.Lib
                 var maxVersionLength = toolsDetails.SelectMany(tool => tool.Value.Select(package => package.Key.Length)).Max();
 
 
-                var kubectlctlVersion = GetVersions(dralavioModel);
+                var kubectlVersion = GetVersions(dralavioModel);
                 var daemonSetVersion = apply.GetDaemonsetVersion();
 
                 // ToDictionary throws if helm and the daemonset report the same key, which aborts
                 // the whole Tools section.
-                var concatenatedVersion = kubectlctlVersion.Concat(daemonSetVersion).ToDictionary(pair => pair.Key, pair => pair.Value);
+                var concatenatedVersion = kubectlVersion.Concat(daemonSetVersion).ToDictionary(pair => pair.Key, pair => pair.Value);
 
                 foreach (var tool in toolsDetails)
                 {

@@ -86,16 +86,16 @@ public class StorageManager : IStorageManager
             // Masters are searched first, so a name present in both sections resolves to the
             // master entry. Exceptions from missing sections or keys are all reported as an
             // unknown node.
-            var ma = cluster.GetSubTree("nodes.masters");
-            var wo = cluster.GetSubTree("nodes.workers");
+            var masters = cluster.GetSubTree("nodes.masters");
+            var workers = cluster.GetSubTree("nodes.workers");
 
-            var theNode = ma.Map[node];
+            var nodeValue = masters.Map[node];
             // if it was not a master then try it with workers
-            if (theNode == null)
+            if (nodeValue == null)
             {
-                theNode = wo.Map[node];
+                nodeValue = workers.Map[node];
                 // if it was not a worker either then the name is false
-                if (theNode == null)
+                if (nodeValue == null)
                 {
                     Log.Error(logChannel, "Can't find node " + node + " in cluster storage");
                     return null;
@@ -104,7 +104,7 @@ public class StorageManager : IStorageManager
             // The node is wrapped in a fresh tree keyed by its name, so callers get a one-entry
             // map rather than the bare node.
             ITree subTree = new Tree();
-            subTree.Map[node] = theNode;
+            subTree.Map[node] = nodeValue;
             return subTree;
         }
         catch

@@ -33,8 +33,6 @@ namespace Kubeops.DralaVio.Lib
             // the caller's instance is what gets mutated.
             this.dralavioModel = new DralavioModel();
 
-            var deserializer = new DeserializerBuilder().Build();
-       
             this.kubeopsroot = kubeopsroot;
             this.dralavioModel = dralavioModel;
             // Registers the console observer so the progress messages below reach the user.
@@ -59,10 +57,6 @@ namespace Kubeops.DralaVio.Lib
                     master.Status = "active";
                 }
             }
-            Dictionary<string, int> toolConfirmations = new Dictionary<string, int>
-                {
-                    { "file", 32 }
-                };
             result = new Apply(dralavioModel, Log).ApplyConfigForStateChange(dralavioModel);
             if(result != 0)
             {
@@ -95,10 +89,6 @@ namespace Kubeops.DralaVio.Lib
                     }
                 }
             }
-            Dictionary<string, int> toolConfirmations = new Dictionary<string, int>
-                {
-                    { "file", 32 }
-                };
             result = new Apply(dralavioModel, Log).ApplyConfigForStateChange(dralavioModel);
             if(result != 0)
             {
@@ -134,10 +124,6 @@ namespace Kubeops.DralaVio.Lib
                 }
             }
             Log.Info(channelName, "uncordoning node/" + name + " .........");
-            Dictionary<string, int> toolConfirmations = new Dictionary<string, int>
-                {
-                    { "file", 32 }
-                };
             // The apply runs on the whole model, so any other pending status changes in it are
             // applied as well.
             result = new Apply(dralavioModel, Log).ApplyConfigForStateChange(dralavioModel);

@@ -24,16 +24,15 @@ public class Verify
     /// only when it produces no violations. Parse errors from the schema or the configuration are
     /// not caught here, so they reach the caller as exceptions rather than as a false result.
     /// </summary>
-    public bool VerifyYaml(ITree userNodeConfig, ILogging logManager)
+    public bool VerifyYaml(ITree userConfig, ILogging logManager)
     {
         bool isValid = false;
         string schema = string.Empty;
-        string apiVersion = string.Empty;
         
-        string tmp = userNodeConfig.GetElement("apiVersion");
+        string apiVersion = userConfig.GetElement("apiVersion");
         // The comparison is exact and case-sensitive. Any other value, including a missing or
         // differently cased apiVersion, falls through to the flat value schema.
-        if (tmp == "kubeops/dralavio/alpha/v1")
+        if (apiVersion == "kubeops/dralavio/alpha/v1")
         {
             schema = dralavio_schema;
         }
@@ -43,13 +42,13 @@ public class Verify
         }
         // The schema text is parsed again on every call. Any edit to either schema string must
         // keep it valid JSON Schema, or this line throws before the configuration is looked at.
-        JSchema jscheco = JSchema.Parse(schema);
+        JSchema parsedSchema = JSchema.Parse(schema);
         IList<string> validationErrors;
         // The configuration map is turned into text and then parsed back into a JObject, so
         // validation sees the JSON form of the map. JObject.Parse throws if that text is not a
         // JSON object. The null-forgiving operator only silences the compiler warning and adds no
         // runtime check.
-        isValid = JObject.Parse(userNodeConfig.Map.ToString()!).IsValid(jscheco, out validationErrors);
+        isValid = JObject.Parse(userConfig.Map.ToString()!).IsValid(parsedSchema, out validationErrors);
         // Violations are logged only when validation fails. A valid configuration writes nothing
         // to the log.
         if (!isValid)
