@@ -102,7 +102,6 @@ namespace Kubeops.Lima.Lib
             varFile.Writer.Write(ansibleInventoryFile, ansibleInventoryFileTree.Tree);
 
             // run ansible Container
-            List<string> mastersList = new List<string>();
             bool couldCopyImage = false;
             // The container is only started on Linux. On other platforms couldCopyImage stays
             // false, and the check below logs an error and returns 1.
@@ -119,9 +118,6 @@ namespace Kubeops.Lima.Lib
                         Log.Error(logChannel, "Images could not be copied.");
                         return 1;
                     }
-                    // After a successful run, the nodes reported by the container manager are kept
-                    // in mastersList.
-                    mastersList = containerManager.successfulNodes;
                 }
                 catch (Exception e)
                 {

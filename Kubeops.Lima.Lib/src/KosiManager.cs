@@ -55,7 +55,7 @@ namespace Kubeops.Lima.Lib
             IDictionary<string, int> channelLogLevel = new Dictionary<string, int>();
             // 32 stands for debug3 in the level mapping below. Because ll is always 32 here, a
             // newly written config gets "debug3", not "info".
-            channelLogLevel.Add("file", 32);
+            channelLogLevel.Add("file", (int)LoggingLevel.Debug3);
             if (!System.IO.File.Exists(yamlPath))
             {
                 int fileLogLevel = channelLogLevel["file"];
@@ -63,7 +63,7 @@ namespace Kubeops.Lima.Lib
                 Models.Kosi.SpecModel spec = new Models.Kosi.SpecModel();
                 spec.hub = DispatcherPath;
                 spec.workspace = "/tmp/kosi/process/";
-                if (fileLogLevel == 4)
+                if (fileLogLevel == (int)LoggingLevel.Info)
                 {
                     spec.logging = "info";
                 }
@@ -102,25 +102,25 @@ namespace Kubeops.Lima.Lib
             switch (logLevel)
             {
                 case "error":
-                    channelLogLevel.Add("file", 1);
+                    channelLogLevel.Add("file", (int)LoggingLevel.Error);
                     break;
                 case "warning":
-                    channelLogLevel.Add("file", 2);
+                    channelLogLevel.Add("file", (int)LoggingLevel.Warning);
                     break;
                 case "info":
-                    channelLogLevel.Add("file", 4);
+                    channelLogLevel.Add("file", (int)LoggingLevel.Info);
                     break;
                 case "debug1":
-                    channelLogLevel.Add("file", 8);
+                    channelLogLevel.Add("file", (int)LoggingLevel.Debug1);
                     break;
                 case "debug2":
-                    channelLogLevel.Add("file", 16);
+                    channelLogLevel.Add("file", (int)LoggingLevel.Debug2);
                     break;
                 case "debug3":
-                    channelLogLevel.Add("file", 32);
+                    channelLogLevel.Add("file", (int)LoggingLevel.Debug3);
                     break;
                 default:
-                    channelLogLevel.Add("file", 1);
+                    channelLogLevel.Add("file", (int)LoggingLevel.Error);
                     break;
 
             }
