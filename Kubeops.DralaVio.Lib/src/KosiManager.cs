@@ -83,25 +83,25 @@ public class KosiManager
         switch (logging)
         {
             case "error":
-                dict.Add(logChannel, 1);
+                dict.Add(logChannel, (int)LoggingLevel.Error);
                 break;
             case "warning":
-                dict.Add(logChannel, 2);
+                dict.Add(logChannel, (int)LoggingLevel.Warning);
                 break;
             case "info":
-                dict.Add(logChannel, 4);
+                dict.Add(logChannel, (int)LoggingLevel.Info);
                 break;
             case "debug1":
-                dict.Add(logChannel, 8);
+                dict.Add(logChannel, (int)LoggingLevel.Debug1);
                 break;
             case "debug2":
-                dict.Add(logChannel, 16);
+                dict.Add(logChannel, (int)LoggingLevel.Debug2);
                 break;
             case "debug3":
-                dict.Add(logChannel, 32);
+                dict.Add(logChannel, (int)LoggingLevel.Debug3);
                 break;
             default:
-                dict.Add(logChannel, 1);
+                dict.Add(logChannel, (int)LoggingLevel.Error);
                 break;
         }
         kosilib.SetConfig(KubeOpsRoot, hub, housekeeping, dict, plugins, proxy);

@@ -331,11 +331,11 @@ namespace Kubeops.DralaVio.Lib
       // here. Debug defaults to "true" when it is empty.
       if (Convert.ToBoolean(dralavioModelV5.Debug))
       {
-        channelsToZero.Add(KubeOpsLib.logChannel, 32);
+        channelsToZero.Add(KubeOpsLib.logChannel, (int)LoggingLevel.Debug3);
       }
       else
       {
-        channelsToZero.Add(KubeOpsLib.logChannel, 32);
+        channelsToZero.Add(KubeOpsLib.logChannel, (int)LoggingLevel.Debug3);
       }
 
 

@@ -59,7 +59,7 @@ public class Upgrade
         // the same map.
         IDictionary<string, int> valueLayerPosDict = new Dictionary<string, int>
         {
-            { "file", 32 }
+            { "file", (int)LoggingLevel.Debug3 }
         };
         dralavioModel.KubernetesVersion = kubernetesVersion;
         Log.Debug3(channelName, "foreach zones");
@@ -108,7 +108,7 @@ public class Upgrade
     {
         IDictionary<string, int> valueLayerPosDict = new Dictionary<string, int>
         {
-            { "file", 32 }
+            { "file", (int)LoggingLevel.Debug3 }
         };
         // Starts at -1. If no zone matches the name, nothing is applied, -1 is returned and
         // "upgrade complete" is still logged.
@@ -209,7 +209,7 @@ public class Upgrade
         Log.Info(channelName, $"upgrading node/{name} to K8s {kubernetesVersion} .........");
         IDictionary<string, int> valueLayerPosDict = new Dictionary<string, int>
         {
-            { "file", 32 }
+            { "file", (int)LoggingLevel.Debug3 }
         };
 
         var result = new Apply(dralavioModel, Log).ApplyConfig( dralavioModel, valueLayerPosDict);
