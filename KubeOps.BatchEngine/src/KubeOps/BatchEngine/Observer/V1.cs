@@ -3,7 +3,6 @@ using KubeOps.BatchEngine.Formats;
 using KubeOps.BatchEngine.Taskrunner;
 using KubeOps.Commons.Archive;
 using KubeOps.Commons.Fio;
-using KubeOps.Commons.Interface.Archive;
 using KubeOps.Commons.Interface.Fio;
 using KubeOps.Commons.Interface.Logging;
 using KubeOps.Commons.Logging;
