@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using KubeOps.BatchEngine.Data;
-using KubeOps.BatchEngine.Formats;
 using KubeOps.BatchEngine.Observable;
 using KubeOps.BatchEngine.Observer;
 using KubeOps.BatchEngine.Taskrunner;
