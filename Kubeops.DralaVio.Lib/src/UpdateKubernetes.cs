@@ -58,8 +58,8 @@ public class UpdateKubernetes
 				foreach (YamlMappingNode node in rootNode)
 				{
 					YamlNode name = node.Children[new YamlScalarNode("name")];
-					YamlNode version1 = node.Children[new YamlScalarNode("version")];
-					if (name.ToString() == searchName && version1.ToString() == searchVersion)
+					YamlNode packageVersion = node.Children[new YamlScalarNode("version")];
+					if (name.ToString() == searchName && packageVersion.ToString() == searchVersion)
 					{
 						containsVersion = true;
 						break;
