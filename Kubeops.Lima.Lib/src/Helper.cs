@@ -52,8 +52,7 @@ public class Helper
         StringReader reader = new StringReader(yamlText);
         var obj = deserializer.Deserialize(reader);
         json = JsonConvert.SerializeObject(obj, Formatting.Indented, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-        T model = JsonConvert.DeserializeObject<T>(json);
-        return model;
+        return JsonConvert.DeserializeObject<T>(json);
 
     }
 
@@ -65,8 +64,7 @@ public class Helper
     public T FioFileToModel<T>(IFile myFile)
     {
         // The file's tree map is rendered as text and read back as JSON into T.
-        T model = JsonConvert.DeserializeObject<T>(myFile.Tree.Map.ToString());
-        return model;
+        return JsonConvert.DeserializeObject<T>(myFile.Tree.Map.ToString());
     }
 
     /// <summary>

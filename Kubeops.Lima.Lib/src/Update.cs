@@ -724,8 +724,7 @@ public class Update
     {
         try
         {
-            Byte[] oBjApp = System.IO.File.ReadAllBytes(templateFilePath);
-            return oBjApp;
+            return System.IO.File.ReadAllBytes(templateFilePath);
         }
         catch (Exception e)
         {
