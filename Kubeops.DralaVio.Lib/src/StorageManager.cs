@@ -65,8 +65,7 @@ public class StorageManager : IStorageManager
         }
 
         IReader reader = new Reader(new Tree());
-        ITree tree = reader.Read(clusterStorage);
-        return tree;
+        return reader.Read(clusterStorage);
     }
 
     public ITree? GetNodeValues(string clusterName, string node)
